@@ -1,0 +1,13 @@
+namespace PlatformVersioningSystem
+{
+    //> File deletion result codes.
+    public enum DeleteResults
+    {
+        /// <summary>
+        /// Deleted is 0; same members as RegionVersioningSystem.DeleteResults, but a distinct type.
+        /// </summary>
+        Deleted,    //!< file was deleted
+        NotDeleted, //!< file was not deleted
+        NotFound,   //!< file not found to delete
+    };
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class QualityBasedSatisfiable : MonoBehaviour, ISatisfiable
+{
+	[SerializeField]
+	private Quality.SettingsMap minRequirements;
+
+	/// <summary>
+	/// Delegates entirely to SettingsMap.Satisfied on the serialized minimum map.
+	/// </summary>
+	public bool IsSatisfied()
+	{
+		return this.minRequirements.Satisfied();
+	}
+}

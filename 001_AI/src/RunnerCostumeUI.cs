@@ -1,0 +1,112 @@
+using UnityEngine;
+
+/// <summary>
+/// Shows total and episode play time while the runner costume is worn. Its visibility follows the
+/// enabled state through OnEnable and OnDisable.
+/// </summary>
+public class RunnerCostumeUI : MonoBehaviour, IRunnerUI
+{
+	[SerializeField]
+	private UIWidget widget;
+
+	[SerializeField]
+	private UILabel totalTimeLabel;
+
+	[SerializeField]
+	private UILabel episodeTitleLabel;
+
+	[SerializeField]
+	private UILabel episodeTimeLabel;
+
+	bool IRunnerUI.enabled
+	{
+		get
+		{
+			return base.enabled;
+		}
+		set
+		{
+			base.enabled = value;
+		}
+	}
+
+	private void Awake()
+	{
+		// Without changing-room support the whole object is destroyed, so the panel never
+		// registers and never refreshes.
+		if (!ChangingRoom.Supported())
+		{
+			Object.Destroy(base.gameObject);
+		}
+		else
+		{
+			AtheleteCostume.UIInstance = this;
+			// The panel is enabled only when a ProgressionMgr exists and the current costume is an
+			// AtheleteCostume.
+			base.enabled = GlobalSingletonWrapper<ProgressionMgr>.Instance != null && GlobalSingletonWrapper<ProgressionMgr>.Instance.CostumeWearer.CurrentCostume is AtheleteCostume;
+		}
+	}
+
+	private void OnDestroy()
+	{
+		// Clear the registration only if it still points at this panel, so a newer panel's
+		// registration is not wiped.
+		if (AtheleteCostume.UIInstance == this)
+		{
+			AtheleteCostume.UIInstance = null;
+		}
+	}
+
+	private void OnEnable()
+	{
+		widget.alpha = 1f;
+	}
+
+	private void OnDisable()
+	{
+		widget.alpha = 0f;
+	}
+
+	private void Start()
+	{
+		bool flag = true;
+		string text = string.Empty;
+		switch (GlobalSingletonWrapper<ProgressionMgr>.Instance.CurrentChapter)
+		{
+		case ProgressionDatabase.EChapter.CH1:
+			text = "RunnerCostumeUI83149448";
+			break;
+		case ProgressionDatabase.EChapter.CH2:
+			text = "RunnerCostumeUI29096094";
+			break;
+		case ProgressionDatabase.EChapter.CH3:
+			text = "RunnerCostumeUI26229360";
+			break;
+		case ProgressionDatabase.EChapter.CH4:
+			text = "RunnerCostumeUI75493112";
+			break;
+		case ProgressionDatabase.EChapter.CH5:
+			text = "RunnerCostumeUI9840180";
+			break;
+		default:
+			// Chapters outside CH1 to CH5 get an empty title and a hidden episode timer.
+			flag = false;
+			break;
+		}
+		if (flag)
+		{
+			episodeTitleLabel.text = HardcodedLocalizedTextManager.getLocalizedString(text);
+		}
+		else
+		{
+			episodeTitleLabel.text = string.Empty;
+			episodeTimeLabel.alpha = 0f;
+		}
+	}
+
+	private void Update()
+	{
+		totalTimeLabel.text = PlayTimeFormatter.GetTotalGameTime();
+		episodeTimeLabel.text = PlayTimeFormatter.GetEpisodeGameTime();
+	}
+}

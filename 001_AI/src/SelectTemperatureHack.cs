@@ -1,0 +1,44 @@
+using UnityEngine;
+
+public class SelectTemperatureHack : BioHack
+{
+    private PrinterPuzzleController _ownerPrinterPuzzleController;
+
+	protected override void InitCustom()
+	{
+        hackType = hackTypes.PrinterPuzzleSelectTemperature;
+        hackName = HardcodedLocalizedTextManager.getLocalizedString("SelectTemperatureHack52238684");
+
+        if (!overrideIcons)
+        {
+            unlockedIcon = UIHackWidget.HackIcon.gear;
+            lockedIcon = UIHackWidget.HackIcon.gear;
+        }
+	}
+
+    /// <summary>
+    /// Until an owner is assigned, CanUseHack returns false and the hack stays unusable.
+    /// </summary>
+    public void SetOwnerPrinterPuzzleController(PrinterPuzzleController owner)
+    {
+        _ownerPrinterPuzzleController = owner;
+    }
+
+    public override bool CanUseHack()
+    {
+        return _ownerPrinterPuzzleController != null && _ownerPrinterPuzzleController.CanSelectTemperature();
+    }
+
+	 /// <summary>
+	 /// Relies on CanUseHack having passed, which guarantees an owner exists.
+	 /// </summary>
+	 protected override void HandleActivateHack()
+    {
+        PlaySuccessSound();
+        _ownerPrinterPuzzleController.LaunchSelectTemperatureUI();
+    }
+    protected override void OnHackUnsuccessful()
+    {
+        base.OnHackUnsuccessful();
+    }
+}

@@ -1,0 +1,21 @@
+/// <summary>
+/// The uncensor ability.
+/// </summary>
+public class UncensorAbility : Ability
+{
+
+    /// <summary>
+    /// Gets the type of the ability.
+    /// </summary>
+    /// <value>The type of the ability.</value>
+    public override AbilityType AbilityType
+    {
+        get
+        {
+            // Constant for every instance; callers can branch on this instead of the runtime
+            // class.
+            return AbilityType.Uncensor;
+        }
+    }
+
+}
