@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.AndroidJavaClass: a Java class handle with no Java side behind it.
+namespace UnityEngine
+{
+	public class AndroidJavaClass : AndroidJavaObject
+	{
+		public AndroidJavaClass(string className) : base(className)
+		{
+		}
+	}
+}

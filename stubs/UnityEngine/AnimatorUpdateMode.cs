@@ -1,0 +1,9 @@
+// Stand-in for UnityEngine.AnimatorUpdateMode: which clock an Animator follows.
+namespace UnityEngine
+{
+	public enum AnimatorUpdateMode
+	{
+		Normal = 0,
+		UnscaledTime = 2
+	}
+}

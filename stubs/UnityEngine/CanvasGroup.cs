@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.CanvasGroup: alpha and interactivity of a UI subtree (kept; nothing is drawn).
+namespace UnityEngine
+{
+	public sealed class CanvasGroup : Behaviour
+	{
+		float m_Alpha = 1f;
+
+		public float alpha
+		{
+			get { return m_Alpha; }
+			set { m_Alpha = Mathf.Clamp01(value); }
+		}
+
+		public bool interactable { get; set; } = true;
+	}
+}

@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.RangeAttribute: inspector slider bounds for a number field.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public class RangeAttribute : PropertyAttribute
+	{
+		public readonly float min;
+		public readonly float max;
+
+		public RangeAttribute(float min, float max)
+		{
+			this.min = min;
+			this.max = max;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+// Stand-in for UnityEngine.Serialization.FormerlySerializedAsAttribute: a field's old saved name.
+using System;
+
+namespace UnityEngine.Serialization
+{
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
+	public class FormerlySerializedAsAttribute : Attribute
+	{
+		public string oldName { get; private set; }
+
+		public FormerlySerializedAsAttribute(string oldName)
+		{
+			this.oldName = oldName;
+		}
+	}
+}

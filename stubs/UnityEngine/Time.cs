@@ -1,0 +1,94 @@
+// Stand-in for UnityEngine.Time: frame clock advanced by the engine loop stand-in.
+using System.Diagnostics;
+
+namespace UnityEngine
+{
+	public static class Time
+	{
+		private const float StartFixedDeltaTime = 0.02f;
+		private const float StartMaximumDeltaTime = 1f / 3f;
+
+		private static float s_Time;
+		private static float s_DeltaTime;
+		private static float s_UnscaledTime;
+		private static float s_UnscaledDeltaTime;
+		private static float s_SmoothDeltaTime;
+		private static float s_FixedTime;
+		private static float s_LevelLoadTime;
+		private static float s_TimeScale = 1f;
+		private static float s_FixedDeltaTime = StartFixedDeltaTime;
+		private static float s_MaximumDeltaTime = StartMaximumDeltaTime;
+		private static int s_FrameCount;
+		private static Stopwatch s_Clock = Stopwatch.StartNew();
+
+		// While true (set by the loop around FixedUpdate), time and deltaTime report the fixed step.
+		internal static bool inFixedTimeStep { get; set; }
+
+		public static float time { get { return inFixedTimeStep ? s_FixedTime : s_Time; } }
+		public static float deltaTime { get { return inFixedTimeStep ? s_FixedDeltaTime : s_DeltaTime; } }
+		public static float unscaledTime { get { return s_UnscaledTime; } }
+		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
+		public static float smoothDeltaTime { get { return s_SmoothDeltaTime; } }
+		public static float fixedTime { get { return s_FixedTime; } }
+		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
+		public static int frameCount { get { return s_FrameCount; } }
+		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+
+		public static float timeScale
+		{
+			get { return s_TimeScale; }
+			set { s_TimeScale = value < 0f ? 0f : value; }
+		}
+
+		public static float fixedDeltaTime
+		{
+			get { return s_FixedDeltaTime; }
+			set { s_FixedDeltaTime = value < 0.0001f ? 0.0001f : value; }
+		}
+
+		public static float maximumDeltaTime
+		{
+			get { return s_MaximumDeltaTime; }
+			set { s_MaximumDeltaTime = value; }
+		}
+
+		// One frame of 'step' real seconds.
+		internal static void Tick(float step)
+		{
+			s_UnscaledDeltaTime = step;
+			s_UnscaledTime += step;
+			s_DeltaTime = step * s_TimeScale;
+			s_Time += s_DeltaTime;
+			s_SmoothDeltaTime = s_FrameCount == 0 ? s_DeltaTime : s_SmoothDeltaTime + (s_DeltaTime - s_SmoothDeltaTime) * 0.2f;
+			s_FrameCount++;
+		}
+
+		internal static void SetFixed(float fixedTime)
+		{
+			s_FixedTime = fixedTime;
+		}
+
+		// Called when a scene is loaded.
+		internal static void ResetLevelTime()
+		{
+			s_LevelLoadTime = s_Time;
+		}
+
+		internal static void Reset()
+		{
+			s_Time = 0f;
+			s_DeltaTime = 0f;
+			s_UnscaledTime = 0f;
+			s_UnscaledDeltaTime = 0f;
+			s_SmoothDeltaTime = 0f;
+			s_FixedTime = 0f;
+			s_LevelLoadTime = 0f;
+			s_TimeScale = 1f;
+			s_FixedDeltaTime = StartFixedDeltaTime;
+			s_MaximumDeltaTime = StartMaximumDeltaTime;
+			s_FrameCount = 0;
+			inFixedTimeStep = false;
+			s_Clock.Restart();
+		}
+	}
+}
