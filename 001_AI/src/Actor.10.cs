@@ -1091,8 +1091,8 @@ public partial class Actor : MonoBehaviour
             if (!triedToPlayDialogOnRadioAnimation)
             {
                 // Wait until part of the radio animation has played before signalling the start of a radio call
-                AnimatorStateInfo currentState = currentAnimationStateInfo[0];
-                AnimatorStateInfo nextState = nextAnimationStateInfo[0];
+                Actor.AnimationStateInfo currentState = currentAnimationStateInfo[0];
+                Actor.AnimationStateInfo nextState = nextAnimationStateInfo[0];
                 const float radioAnimationFractionToStartDialogAt = 0.25f;
                 bool useRadioIsPlaying = (currentState.TagHash == AnimHashes.useRadio && currentState.NormalizedTime > radioAnimationFractionToStartDialogAt)
                     || (nextState.TagHash == AnimHashes.useRadio && nextState.NormalizedTime > radioAnimationFractionToStartDialogAt);
