@@ -20,12 +20,31 @@ namespace UnityEngine
 			{
 				m_Awoken = true;
 				EngineLoop.AddBehaviour(this);
+				AfterDeserialize();
 				Messages.Call(this, "Awake");
 				if (m_Destroyed || !m_GameObject.activeInHierarchy)
 					return;
 			}
 			if (m_Enabled && !m_Live)
 				Enable();
+		}
+
+		/// The serialized values are in place before Awake, as when a scene is loaded: tell the script and its
+		/// serialized objects that want to know.
+		void AfterDeserialize()
+		{
+			ISerializationCallbackReceiver self = this as ISerializationCallbackReceiver;
+			if (self != null)
+				self.OnAfterDeserialize();
+			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					ISerializationCallbackReceiver receiver = f.GetValue(this) as ISerializationCallbackReceiver;
+					if (receiver != null && !(receiver is Object))
+						receiver.OnAfterDeserialize();
+				}
+			}
 		}
 
 		void Enable()

@@ -71,6 +71,11 @@ namespace UnityEngine
 			w = newW;
 		}
 
+		public void SetLookRotation(Vector3 view)
+		{
+			this = LookRotation(view);
+		}
+
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
