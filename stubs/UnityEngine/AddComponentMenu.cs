@@ -6,11 +6,8 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AddComponentMenu : Attribute
 	{
-		public readonly string componentMenu;
-
 		public AddComponentMenu(string menuName)
 		{
-			componentMenu = menuName;
 		}
 	}
 }

@@ -43,14 +43,8 @@ namespace UnityEngine
 		}
 
 		public static string dataPath { get { return Path.Combine(AppContext.BaseDirectory, "Data"); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
 
 		public static RuntimePlatform platform { get; internal set; } = RuntimePlatform.LinuxPlayer;
-
-		public static bool isMobilePlatform
-		{
-			get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; }
-		}
 
 		public static bool isPlaying { get { return true; } }
 		public static bool isEditor { get { return false; } }
@@ -59,12 +53,9 @@ namespace UnityEngine
 		public static NetworkReachability internetReachability { get; internal set; } = NetworkReachability.NotReachable;
 
 		public static string version { get; internal set; } = "1.0";
-		public static string productName { get; internal set; } = string.Empty;
-		public static string companyName { get; internal set; } = string.Empty;
 		public static string identifier { get; internal set; } = string.Empty;
 
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		// Set by Quit; the host decides what to do with it.
 		internal static bool quitRequested { get; set; }

@@ -65,56 +65,6 @@ namespace UnityEngine
 			return lo.x <= ohi.x && hi.x >= olo.x && lo.y <= ohi.y && hi.y >= olo.y && lo.z <= ohi.z && hi.z >= olo.z;
 		}
 
-		public Vector3 ClosestPoint(Vector3 point)
-		{
-			return Vector3.Min(Vector3.Max(point, min), max);
-		}
-
-		public float SqrDistance(Vector3 point)
-		{
-			return (ClosestPoint(point) - point).sqrMagnitude;
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test; distance is 0 when the origin is inside.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			float tMin = float.NegativeInfinity;
-			float tMax = float.PositiveInfinity;
-			Vector3 lo = min;
-			Vector3 hi = max;
-			for (int i = 0; i < 3; i++)
-			{
-				float o = ray.origin[i];
-				float d = ray.direction[i];
-				if (Math.Abs(d) < 1E-12f)
-				{
-					if (o < lo[i] || o > hi[i])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t1 = (lo[i] - o) / d;
-				float t2 = (hi[i] - o) / d;
-				tMin = Math.Max(tMin, Math.Min(t1, t2));
-				tMax = Math.Min(tMax, Math.Max(t1, t2));
-			}
-			if (tMax < 0f || tMin > tMax)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = Math.Max(tMin, 0f);
-			return true;
-		}
-
 		public static bool operator ==(Bounds lhs, Bounds rhs) { return lhs.center == rhs.center && lhs.extents == rhs.extents; }
 		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
 

@@ -104,11 +104,6 @@ namespace UnityEngine
 			}
 		}
 
-		public void ResetProjectionMatrix()
-		{
-			m_HasProjection = false;
-		}
-
 		// World to camera space; the camera looks down its negative z axis.
 		public Matrix4x4 worldToCameraMatrix
 		{

@@ -7,8 +7,6 @@ namespace UnityEngine
 		private float m_Radius = 0.5f;
 		private float m_Height = 2f;
 		private Vector3 m_Velocity = Vector3.zero;
-		private bool m_IsGrounded;
-		private bool m_DetectCollisions = true;
 
 		public Vector3 center
 		{
@@ -34,30 +32,12 @@ namespace UnityEngine
 			get { return m_Velocity; }
 		}
 
-		public bool isGrounded
-		{
-			get { return m_IsGrounded; }
-			set { m_IsGrounded = value; }
-		}
-
-		public bool detectCollisions
-		{
-			get { return m_DetectCollisions; }
-			set { m_DetectCollisions = value; }
-		}
-
 		public CollisionFlags Move(Vector3 motion)
 		{
 			transform.position += motion;
 			float dt = Time.deltaTime;
 			m_Velocity = dt > 0f ? motion / dt : Vector3.zero;
 			return CollisionFlags.None;
-		}
-
-		public bool SimpleMove(Vector3 speed)
-		{
-			Move(new Vector3(speed.x, 0f, speed.z) * Time.deltaTime);
-			return m_IsGrounded;
 		}
 
 		protected override Bounds GetWorldBounds()

@@ -4,7 +4,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		private bool m_Enabled = true;
-		private bool m_IsTrigger;
 
 		public bool enabled
 		{
@@ -12,20 +11,9 @@ namespace UnityEngine
 			set { m_Enabled = value; }
 		}
 
-		public bool isTrigger
-		{
-			get { return m_IsTrigger; }
-			set { m_IsTrigger = value; }
-		}
-
 		public Bounds bounds
 		{
 			get { return GetWorldBounds(); }
-		}
-
-		public Rigidbody attachedRigidbody
-		{
-			get { return GetComponentInParent<Rigidbody>(); }
 		}
 
 		public Vector3 ClosestPointOnBounds(Vector3 position)

@@ -576,18 +576,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> result = new List<GameObject>();
-			foreach (Object o in LiveObjects())
-			{
-				GameObject go = o as GameObject;
-				if (!ReferenceEquals(go, null) && go.m_Tag == tag && go.activeInHierarchy)
-					result.Add(go);
-			}
-			return result.ToArray();
-		}
-
 		// The shape's renderer and collider; no mesh asset exists here, so the MeshFilter stays empty.
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{

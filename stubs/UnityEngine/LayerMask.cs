@@ -57,34 +57,5 @@ namespace UnityEngine
 				return s_Layers.Count - 1;
 			}
 		}
-
-		public static string LayerToName(int layer)
-		{
-			lock (s_Layers)
-			{
-				if (layer < 0 || layer >= s_Layers.Count || s_Layers[layer] == null)
-				{
-					return string.Empty;
-				}
-				return s_Layers[layer];
-			}
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			if (layerNames != null)
-			{
-				foreach (string layerName in layerNames)
-				{
-					int layer = NameToLayer(layerName);
-					if (layer >= 0)
-					{
-						mask |= 1 << layer;
-					}
-				}
-			}
-			return mask;
-		}
 	}
 }

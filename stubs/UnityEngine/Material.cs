@@ -101,13 +101,6 @@ namespace UnityEngine
 			m_Vectors[Shader.PropertyToID(name)] = value;
 		}
 
-		public Vector4 GetVector(string name)
-		{
-			Vector4 value;
-			m_Vectors.TryGetValue(Shader.PropertyToID(name), out value);
-			return value;
-		}
-
 		public void SetTexture(string name, Texture value)
 		{
 			SetTexture(Shader.PropertyToID(name), value);
@@ -152,11 +145,6 @@ namespace UnityEngine
 		public void DisableKeyword(string keyword)
 		{
 			m_Keywords.Remove(keyword);
-		}
-
-		public bool IsKeywordEnabled(string keyword)
-		{
-			return m_Keywords.Contains(keyword);
 		}
 
 		public bool SetPass(int pass)

@@ -11,11 +11,6 @@ namespace UnityEngine
 			get { return (string[])s_Names.Clone(); }
 		}
 
-		public static int GetQualityLevel()
-		{
-			return s_Level;
-		}
-
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges)
 		{
 			if (index >= 0 && index < s_Names.Length)

@@ -3,18 +3,10 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		private static int s_Seed = System.Environment.TickCount;
-		private static System.Random s_Random = new System.Random(s_Seed);
-
-		public static int seed
-		{
-			get { return s_Seed; }
-			set { InitState(value); }
-		}
+		private static System.Random s_Random = new System.Random(System.Environment.TickCount);
 
 		public static void InitState(int seed)
 		{
-			s_Seed = seed;
 			s_Random = new System.Random(seed);
 		}
 
@@ -45,16 +37,6 @@ namespace UnityEngine
 		public static Vector3 insideUnitSphere
 		{
 			get { return onUnitSphere * Mathf.Pow(value, 1f / 3f); }
-		}
-
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				float angle = Range(0f, 2f * Mathf.PI);
-				float r = Mathf.Sqrt(value);
-				return new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
-			}
 		}
 
 		public static Quaternion rotation

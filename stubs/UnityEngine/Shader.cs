@@ -63,23 +63,9 @@ namespace UnityEngine
 			s_Vectors[PropertyToID(name)] = value;
 		}
 
-		public static Vector4 GetGlobalVector(string name)
-		{
-			Vector4 value;
-			s_Vectors.TryGetValue(PropertyToID(name), out value);
-			return value;
-		}
-
 		public static void SetGlobalTexture(string name, Texture value)
 		{
 			s_Textures[PropertyToID(name)] = value;
-		}
-
-		public static Texture GetGlobalTexture(string name)
-		{
-			Texture value;
-			s_Textures.TryGetValue(PropertyToID(name), out value);
-			return value;
 		}
 
 		public static void EnableKeyword(string keyword)
@@ -90,11 +76,6 @@ namespace UnityEngine
 		public static void DisableKeyword(string keyword)
 		{
 			s_Keywords.Remove(keyword);
-		}
-
-		public static bool IsKeywordEnabled(string keyword)
-		{
-			return s_Keywords.Contains(keyword);
 		}
 	}
 }

@@ -12,9 +12,7 @@ namespace UnityEngine
 		private static float s_DeltaTime;
 		private static float s_UnscaledTime;
 		private static float s_UnscaledDeltaTime;
-		private static float s_SmoothDeltaTime;
 		private static float s_FixedTime;
-		private static float s_LevelLoadTime;
 		private static float s_TimeScale = 1f;
 		private static float s_FixedDeltaTime = StartFixedDeltaTime;
 		private static float s_MaximumDeltaTime = StartMaximumDeltaTime;
@@ -28,9 +26,6 @@ namespace UnityEngine
 		public static float deltaTime { get { return inFixedTimeStep ? s_FixedDeltaTime : s_DeltaTime; } }
 		public static float unscaledTime { get { return s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
-		public static float smoothDeltaTime { get { return s_SmoothDeltaTime; } }
-		public static float fixedTime { get { return s_FixedTime; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
 		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
 
@@ -59,7 +54,6 @@ namespace UnityEngine
 			s_UnscaledTime += step;
 			s_DeltaTime = step * s_TimeScale;
 			s_Time += s_DeltaTime;
-			s_SmoothDeltaTime = s_FrameCount == 0 ? s_DeltaTime : s_SmoothDeltaTime + (s_DeltaTime - s_SmoothDeltaTime) * 0.2f;
 			s_FrameCount++;
 		}
 
@@ -68,21 +62,13 @@ namespace UnityEngine
 			s_FixedTime = fixedTime;
 		}
 
-		// Called when a scene is loaded.
-		internal static void ResetLevelTime()
-		{
-			s_LevelLoadTime = s_Time;
-		}
-
 		internal static void Reset()
 		{
 			s_Time = 0f;
 			s_DeltaTime = 0f;
 			s_UnscaledTime = 0f;
 			s_UnscaledDeltaTime = 0f;
-			s_SmoothDeltaTime = 0f;
 			s_FixedTime = 0f;
-			s_LevelLoadTime = 0f;
 			s_TimeScale = 1f;
 			s_FixedDeltaTime = StartFixedDeltaTime;
 			s_MaximumDeltaTime = StartMaximumDeltaTime;

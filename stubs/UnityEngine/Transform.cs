@@ -132,11 +132,6 @@ namespace UnityEngine
 			return Find(name);
 		}
 
-		public int GetSiblingIndex()
-		{
-			return ReferenceEquals(m_Parent, null) ? 0 : m_Parent.m_Children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (ReferenceEquals(m_Parent, null))
@@ -144,16 +139,6 @@ namespace UnityEngine
 			List<Transform> list = m_Parent.m_Children;
 			list.Remove(this);
 			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
 		}
 
 		public void DetachChildren()
@@ -240,11 +225,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get { return localToWorldMatrix.inverse; }
-		}
-
 		// ---- conversions ----
 
 		public Vector3 TransformPoint(Vector3 position)
@@ -287,12 +267,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(float x, float y, float z)
 		{
 			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, vector);
-			return ReferenceEquals(m_Parent, null) ? v : m_Parent.TransformVector(v);
 		}
 
 		public Vector3 InverseTransformVector(Vector3 vector)

@@ -15,7 +15,6 @@ namespace UnityEngine
 		private readonly string m_Url;
 		private byte[] m_Bytes = new byte[0];
 		private string m_Error;
-		private Dictionary<string, string> m_ResponseHeaders = new Dictionary<string, string>();
 		private volatile bool m_IsDone;
 
 		public WWW(string url) : this(url, null, null)
@@ -57,11 +56,6 @@ namespace UnityEngine
 		public string text
 		{
 			get { return m_IsDone ? TextAsset.Decode(m_Bytes) : string.Empty; }
-		}
-
-		public Dictionary<string, string> responseHeaders
-		{
-			get { return m_IsDone ? m_ResponseHeaders : new Dictionary<string, string>(); }
 		}
 
 		internal override bool KeepWaiting
@@ -125,17 +119,6 @@ namespace UnityEngine
 				using (HttpResponseMessage response = await s_Client.SendAsync(request))
 				{
 					m_Bytes = await response.Content.ReadAsByteArrayAsync();
-					Dictionary<string, string> received = new Dictionary<string, string>();
-					received["STATUS"] = "HTTP/" + response.Version + " " + (int)response.StatusCode + " " + response.ReasonPhrase;
-					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Headers)
-					{
-						received[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
-					}
-					foreach (KeyValuePair<string, IEnumerable<string>> header in response.Content.Headers)
-					{
-						received[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
-					}
-					m_ResponseHeaders = received;
 					if (!response.IsSuccessStatusCode)
 					{
 						m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;

@@ -50,10 +50,4 @@ public class EventDelegate
 		list.Add(del);
 		return del;
 	}
-
-	public static void Set(List<EventDelegate> list, Callback callback)
-	{
-		list.Clear();
-		Add(list, callback);
-	}
 }

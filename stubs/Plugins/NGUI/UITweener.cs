@@ -33,13 +33,6 @@ public abstract class UITweener : MonoBehaviour
 	bool mStarted;
 	float mStartTime;
 
-	// The raw progress, 0 at the start and 1 at the end.
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	void Update()
 	{
 		float delta = ignoreTimeScale ? RealTime.deltaTime : Time.deltaTime;
@@ -163,11 +156,6 @@ public abstract class UITweener : MonoBehaviour
 	public void AddOnFinished(EventDelegate.Callback callback)
 	{
 		EventDelegate.Add(onFinished, callback);
-	}
-
-	public void SetOnFinished(EventDelegate.Callback callback)
-	{
-		EventDelegate.Set(onFinished, callback);
 	}
 
 	protected abstract void OnUpdate(float factor, bool isFinished);

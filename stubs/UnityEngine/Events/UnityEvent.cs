@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 			m_Listeners.Remove(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			m_Listeners.Clear();
-		}
-
 		public void Invoke()
 		{
 			foreach (UnityAction call in m_Listeners.ToArray())

@@ -19,11 +19,6 @@ namespace UnityEngine.Events
 			m_Listeners.Remove(call);
 		}
 
-		public void RemoveAllListeners()
-		{
-			m_Listeners.Clear();
-		}
-
 		public void Invoke(T0 arg0)
 		{
 			foreach (UnityAction<T0> call in m_Listeners.ToArray())

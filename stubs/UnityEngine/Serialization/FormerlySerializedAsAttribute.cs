@@ -6,11 +6,8 @@ namespace UnityEngine.Serialization
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true, Inherited = false)]
 	public class FormerlySerializedAsAttribute : Attribute
 	{
-		public string oldName { get; private set; }
-
 		public FormerlySerializedAsAttribute(string oldName)
 		{
-			this.oldName = oldName;
 		}
 	}
 }
