@@ -16,14 +16,4 @@ public class TweenPosition : UITweener
 	{
 		value = from + (to - from) * factor;
 	}
-
-	public override void SetStartToCurrentValue()
-	{
-		from = value;
-	}
-
-	public override void SetEndToCurrentValue()
-	{
-		to = value;
-	}
 }

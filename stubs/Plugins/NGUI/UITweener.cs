@@ -160,9 +160,14 @@ public abstract class UITweener : MonoBehaviour
 
 	protected abstract void OnUpdate(float factor, bool isFinished);
 
-	public abstract void SetStartToCurrentValue();
+	// The game's own tweens override these; nothing calls them.
+	public virtual void SetStartToCurrentValue()
+	{
+	}
 
-	public abstract void SetEndToCurrentValue();
+	public virtual void SetEndToCurrentValue()
+	{
+	}
 
 	// The object's tween of this kind, added if missing, set to play forward from the start once.
 	public static T Begin<T>(GameObject go, float duration) where T : UITweener
