@@ -1,6 +1,4 @@
 using System;
-using ES2;
-using Navigation;
 using UnityEngine;
 using UnityEngine.UI;
 using VacuumShaders.CurvedWorld;
@@ -314,7 +312,7 @@ public partial class Actor : MonoBehaviour
                     ObstructionType type = ClassifyObstructionType(doorNode);
 
                     // allow lock help on locked doors and only locked doors
-                    if (type == ObstructionType.LOCKED)
+                    if (type == ObstructionType.LOCK)
                     {
                         PlayDialog("LockedDoorForce");
                     }

@@ -790,7 +790,7 @@ public partial class Actor : MonoBehaviour
 
     private bool CanPlayTurnAnimationsWhileTraversing() {
         // && binds tighter than ||, so the mood test applies only to non-players.
-        return allowTurnsDuringTraversal || !isPlayer && mood <= Mood.Alarmed
+        return allowTurnsDuringTraversal || !isPlayer && mood <= Mood.AGRO
                || overGamepadControl || timePlayingMovementAnimations < coverHeightEvaluationInterval;
     }
 

@@ -20,7 +20,7 @@ public partial class Actor : MonoBehaviour
         // from rest.
         if (maxRotationSpeed > Mathf.Epsilon)
         {
-            if (directionToRotate == RotationDirection.Unspecified)
+            if (directionToRotate == RotationDirection.Shortest)
             {
                 // Positive dot means the target is on the right. A dot of exactly zero, target
                 // dead ahead or directly behind, picks counter-clockwise.
@@ -990,13 +990,13 @@ public partial class Actor : MonoBehaviour
                 if (GlobalThreatLevelManager.Instance != null)
                 {
                     // At exactly Hunting neither the penalty nor the bonus applies.
-                    if (GlobalThreatLevelManager.Instance.CurrentThreatLevel < eThreatLevel.Hunting)
+                    if (GlobalThreatLevelManager.Instance.CurrentThreatLevel < GlobalThreatLevel.ELEVATED)
                     {
                         sightRange += guardedThreatSightDistancePenalty;
                         horizontalFOV += guardedThreatHorizontalFOVPenalty;
                         verticalFOV += guardedThreatVerticalFOVPenalty;
                     }
-                    else if (GlobalThreatLevelManager.Instance.CurrentThreatLevel > eThreatLevel.Hunting)
+                    else if (GlobalThreatLevelManager.Instance.CurrentThreatLevel > GlobalThreatLevel.ELEVATED)
                     {
                         sightRange += highThreatSightDistanceBonus;
                         horizontalFOV += highThreatHorizontalFOVBous;

@@ -27,7 +27,7 @@ public partial class Actor : MonoBehaviour
 	{
 		// A remote capture counts as confined only while a guard is in the cell's outer room, so
 		// this can change without the cell flag changing.
-		return this.confinedCell != null && (this.isConfinedToCell || (this.EnableRemoteCapture() && this.confinedCell.IsGuardPresentInOuterRoom()));
+		return this.confinedCell != null && (this.isConfinedToCell || (Actor.EnableRemoteCapture() && this.confinedCell.IsGuardPresentInOuterRoom()));
 	}
 	
 	public bool IsCaptured()
@@ -639,7 +639,7 @@ public partial class Actor : MonoBehaviour
 	private void UltratechSawOther()
 	{
 		// Stopped or waiting actors hold for player input; moving ones simply end the sequence.
-		if (this.traversalStatus == TraversalStatus.NOT_TRAVERSING || this.traversalStatus == TraversalStatus.WAITING)
+		if (this.traversalStatus == TraversalStatus.COMPLETE || this.traversalStatus == TraversalStatus.WAITING)
 		{
 			this.EnterUltratechState(Actor.UltratechState.WAITING_FOR_PLAYER_INPUT);
 		}

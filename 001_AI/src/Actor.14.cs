@@ -1,9 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CloudsToyV211;
 using AI;
-using Sensing;
 
 // base class for things that are characters
 public partial class Actor : MonoBehaviour
@@ -628,11 +626,11 @@ public partial class Actor : MonoBehaviour
 
 		// Relies on Mood ordering: Motivated and above maps to Agro, Suspicious up to Motivated
 		// maps to Suspicious, anything lower to Passive.
-		if (mood >= Mood.Motivated)
+		if (mood >= Mood.AGRO)
 		{
 			moodFlags = PointOfInterest.PasiveUseMoodFlags.Agro;
 		}
-		else if (mood >= Mood.Suspicious)
+		else if (mood >= Mood.SUSPICIOUS)
 		{
 			moodFlags = PointOfInterest.PasiveUseMoodFlags.Suspicious;
 		}

@@ -488,7 +488,7 @@ public partial class Actor : MonoBehaviour
         interactionTypeInRange = UIStatus.Action.NONE;
 
         // Targeting runs only while not hiding. While hiding, the only action offered is leaving.
-        if (hidingSpotState == HideState.IDLE)
+        if (hidingSpotState == HidingSpotState.OUTSIDE)
         {
             // Do Attack Target
             // Dot product of Actor Forward and XZ delta

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using Rewired;
-using Com.Ootii.Messages;
 using System.Xml.Serialization;
 using VacuumShaders.CurvedWorld;
 

@@ -143,7 +143,7 @@ private Weapon LoadWeapon(string assetName)
 
 	public void LookAtMediumPriorityEnter()
 	{
-		if (!this.IsHopeBeingEscortedOrInStruggle())
+		if (!Actor.IsHopeBeingEscortedOrInStruggle())
 		{
 			this.PlayDialog("HopeSuspicious");
 		}
@@ -153,7 +153,7 @@ private Weapon LoadWeapon(string assetName)
 
 	public void LookAtLowPriorityEnter()
 	{
-		if (!this.IsHopeBeingEscortedOrInStruggle())
+		if (!Actor.IsHopeBeingEscortedOrInStruggle())
 		{
 			if (this.currentPerception.target != null)
 			{
@@ -171,7 +171,7 @@ private Weapon LoadWeapon(string assetName)
 
 	public void BeginLookAround()
 	{
-		if (!this.isPlayer && !this.IsHopeBeingEscortedOrInStruggle())
+		if (!this.isPlayer && !Actor.IsHopeBeingEscortedOrInStruggle())
 		{
 			if (this.currentPerception.lostTarget != null)
 			{
@@ -186,9 +186,9 @@ private Weapon LoadWeapon(string assetName)
 					}
 				}
 			}
-			else if (this.GetPlayer() != null && this.GetPlayer().Disguised)
+			else if (Actor.GetPlayer() != null && Actor.GetPlayer().Disguised)
 			{
-				TargetAwarenessRating targetAwarenessRating = this.awarenessMgr.GetTargetAwarenessRating(this.GetPlayer().gameObject);
+				TargetAwarenessRating targetAwarenessRating = this.awarenessMgr.GetTargetAwarenessRating(Actor.GetPlayer().gameObject);
 				if (targetAwarenessRating != null && (targetAwarenessRating.Sensed & SenseTypes.Seen) == SenseTypes.None)
 				{
 					this.PlayDialog("Detect");
@@ -998,11 +998,11 @@ private Weapon LoadWeapon(string assetName)
 				// Aim for the end of cover when there is no recent cover point, when the
 				// destination is on a different cover edge, or when it is itself an end of cover.
 				// Otherwise aim for an outside corner.
-				bool flag = this.mostRecentCoverPoint == null || destinationWaypoint.CoverAdjacentID != this.mostRecentCoverPoint.coverAdjacentID || (destinationWaypoint.GetCornerType() & CornerType.END_OF_COVER) != CornerType.NONE;
+				bool flag = this.mostRecentCoverPoint == null || destinationWaypoint.CoverAdjacentID != this.mostRecentCoverPoint.coverAdjacentID || ((CornerType)destinationWaypoint.GetCornerType() & CornerType.END_OF_COVER) != CornerType.NONE;
 				// Searches from the nearby safe waypoint if one was found, else from the original.
 				// A smart corner replaces the safe waypoint. The result is null when neither is
 				// found.
-				Waypoint waypoint2 = this.FindSmartCornerOnSameEdge(waypoint ?? destinationWaypoint, (!flag) ? CornerType.OUTSIDE_CORNER : CornerType.END_OF_COVER);
+				Waypoint waypoint2 = this.FindSmartCornerOnSameEdge(waypoint ?? destinationWaypoint, (int)((!flag) ? CornerType.OUTSIDE_CORNER : CornerType.END_OF_COVER));
 				if (waypoint2 != null)
 				{
 					waypoint = waypoint2;

@@ -463,7 +463,7 @@ public partial class Actor : MonoBehaviour
 
             // The order of these branches matters. Being close with a direct path wins first, then
             // allies, then resuming, then direct movement, and only then a throttled repath.
-            if (traversalStatus != TraversalStatus.NONE && distSqrToTarget < pursuitWaitingDistanceSqr && IsPathToTargetDirect(target))
+            if (traversalStatus != TraversalStatus.COMPLETE && distSqrToTarget < pursuitWaitingDistanceSqr && IsPathToTargetDirect(target))
             {
                 PauseMovement();
                 SetRequestedHeadingIfWillPlayTurn(dirToTarget);
@@ -507,7 +507,7 @@ public partial class Actor : MonoBehaviour
                             // where neither cover nor direct line of sight to the target is possible.
                             // The system still needs to be conservative to avoid actor getting stuck in a corner
                             // indefinitely.
-                            MoveToDestination(target.transform.position, allowBlockedPeek: true);
+                            MoveToDestination(target.transform.position, forceShortestPath: true);
                             float dist = (target.transform.position - transform.position).sqrMagnitude;
                             // Beyond the weapon's stay-in-cover range, both values are squared,
                             // cover is turned off for pathfinding and covering is blocked. This is
@@ -520,7 +520,7 @@ public partial class Actor : MonoBehaviour
                         }
                         else
                         {
-                            MoveToDestination(target.transform.position, allowBlockedPeek: false);
+                            MoveToDestination(target.transform.position, forceShortestPath: false);
                         }
                         // This is updated only when a request is made, so the distance check above
                         // measures movement since the last repath.
@@ -816,7 +816,7 @@ public partial class Actor : MonoBehaviour
 
         //this value should be set already in the 'FollowHandshake' in pursuit generator that this is called from
 
-        if ( traversalStatus == TraversalStatus.NONE ||
+        if ( traversalStatus == TraversalStatus.COMPLETE ||
              (confinedCell != null && confinedCell.IsActorAtInsideAlignment(this)) )         //guard escaped
         {
             // The leader does not wait if this actor has no traversal or is already at the cell's
@@ -892,7 +892,7 @@ public partial class Actor : MonoBehaviour
 
         //this value (Actor::needsToWaitForLeader) should be set already in the 'FollowHandshake' in pursuit generator that this is called from
 
-        if ( targetActor.traversalStatus == TraversalStatus.NONE || IsConfined() )
+        if ( targetActor.traversalStatus == TraversalStatus.COMPLETE || IsConfined() )
         {
             // The follower does not wait when the leader has no traversal or this actor is already
             // confined.
@@ -1017,7 +1017,7 @@ public partial class Actor : MonoBehaviour
                 (
                     traversalStatus == TraversalStatus.INVALID
                     || traversalStatus == TraversalStatus.NO_PATH
-                    || traversalStatus == TraversalStatus.NONE
+                    || traversalStatus == TraversalStatus.COMPLETE
                     || currentPath == null
                     || ( currentPath.Empty() && nextDestination == null )
                 ) &&
@@ -1287,7 +1287,7 @@ public partial class Actor : MonoBehaviour
                         Door door = targetAINode.GetComponent<Door>();
                         if (door == null)
                         {
-                            GameObject align = GetEngagementAlignment(targetAINode.gameObject, forceUpdate: true, forceReserve: true, moveToReservation: true);
+                            GameObject align = GetEngagementAlignment(targetAINode.gameObject);
 
                             if (align != null)
                             {
@@ -1405,7 +1405,7 @@ public partial class Actor : MonoBehaviour
         bool canDoQuickEscapeToCoverInIdle = idle
             && !IsBeingEscorted()
             && !IsConfined()
-            && (traversalStatus == TraversalStatus.NONE || traversalStatus == TraversalStatus.NO_PATH)
+            && (traversalStatus == TraversalStatus.COMPLETE || traversalStatus == TraversalStatus.NO_PATH)
             && coverStatus == CoverStatus.NOT_IN_COVER
             && GetThreatLevel() != PerceivedSafetyLevel.IN_DANGER;
 
@@ -1436,7 +1436,7 @@ public partial class Actor : MonoBehaviour
                         if ( influencerActor != null && influencerActor.Sensors.IsTargetVisible( gameObject ) )
                         {
                             BecameStartled();
-                            DoQuickEscapeToCover( panicRunDistance: 1.5f );
+                            DoQuickEscapeToCover( maxAttemptDistance: 1.5f );
                             break;
                         }
                     }

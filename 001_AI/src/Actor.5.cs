@@ -2,12 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
-using Blackboards;
-using ExtensionMethods;
-using Keepsake;
-using Keepsake.Common;
-using Plugins.Keepsake.Common;
-using RainText;
 using Rewired;
 using Rewired.Data;
 using UnityEngine;
@@ -24,7 +18,7 @@ public partial class Actor : MonoBehaviour {
         automaticCoverSelection = (enableAutoCoverMovement && (captor == null) && (targetAINode == null) && (destinationMatch == null || destinationMatch.FinishedMatch()) && this.attackingStatus == AttackingStatus.NOT_ATTACKING) && ultratechState != UltratechState.WAITING_FOR_PLAYER_INPUT;
         if (automaticCoverSelection) {
             timeSinceLastCoverEvaluation += Time.deltaTime;
-            if (this.traversalStatus == TraversalStatus.NOT_TRAVERSING) {
+            if (this.traversalStatus == TraversalStatus.COMPLETE) {
                 if (currentWaypoint != null && currentWaypoint.IsCover) {
                     Waypoint result;
                     if (this.CurrentWaypointIsPotentiallyDangerous()) {
@@ -37,7 +31,7 @@ public partial class Actor : MonoBehaviour {
                         } else {
                             result = null;
                         }
-                    } else if (timeSinceLastCoverEvaluation > 0.5f && !currentWaypoint.GetCornerType().Contains(Waypoint.CornerType.Middle)) {
+                    } else if (timeSinceLastCoverEvaluation > 0.5f && (currentWaypoint.GetCornerType() & Waypoint.cornerMask) != Waypoint.nonCornerMask) {
                         timeSinceLastCoverEvaluation = 0;
                         result = currentWaypoint;
                     } else {
@@ -207,7 +201,7 @@ public partial class Actor : MonoBehaviour {
             bool value9 = this.combatStance == CombatStance.Ready;
             this.animator.SetBool(AnimHashes.agro, value9);
             Actor.Mood mood = this.mood;
-            this.animator.SetBool(AnimHashes.suspicious, mood >= Actor.Mood.Suspicious);
+            this.animator.SetBool(AnimHashes.suspicious, mood >= Actor.Mood.SUSPICIOUS);
             this.animator.SetBool(AnimHashes.escort, this.ShouldGuardPlayEscortAnimations());
         }
         this.animator.SetFloat(AnimHashes.moving, value);
@@ -331,7 +325,7 @@ public partial class Actor : MonoBehaviour {
         }
     }
 
-    private bool IsPlayingTraversalAnimation(bool currentOnly) {
+    private bool IsPlayingTraversalAnimation(bool currentOnly = false) {
         return this.IsPlayingAnimationTag(AnimHashes.standingForward, 0, currentOnly) || this.IsPlayingAnimationTag(AnimHashes.coverMovement, 0, currentOnly) || this.IsPlayingAnimationName(AnimHashes.escortedWalk, 0, currentOnly);
     }
 
@@ -462,7 +456,7 @@ public partial class Actor : MonoBehaviour {
         }
     }
 
-    public bool IsPlayingAnimationTag(int animationTag, int animationLayer) {
+    public bool IsPlayingAnimationTag(int animationTag, int animationLayer = 0) {
         bool result = this.IsPlayingAnimationTag(animationTag, animationLayer, out float num, false);
         return result;
     }
@@ -476,7 +470,7 @@ public partial class Actor : MonoBehaviour {
     /// The next state counts only when mustBeCurrentAnimation is false. normalizedTime is NaN when
     /// nothing matches or the layer is out of range.
     /// </summary>
-    public bool IsPlayingAnimationTag(int animationTag, int animationLayer, out float normalizedTime, bool mustBeCurrentAnimation) {
+    public bool IsPlayingAnimationTag(int animationTag, int animationLayer, out float normalizedTime, bool mustBeCurrentAnimation = false) {
         bool result;
         if (this.ValidateAnimatorLayer(animationLayer)) {
             if (this.currentAnimationStateInfo[animationLayer].TagHash == animationTag) {
@@ -526,7 +520,7 @@ public partial class Actor : MonoBehaviour {
         return result;
     }
 
-    public bool IsEndingAnimationTag(int animationTag, int layer) {
+    public bool IsEndingAnimationTag(int animationTag, int layer = 0) {
         // Ending means in transition, with the current state carrying the tag and the next state
         // not carrying it.
         return this.ValidateAnimatorLayer(layer) && this.animator.IsInTransition(layer) && this.currentAnimationStateInfo[layer].TagHash == animationTag && this.nextAnimationStateInfo[layer].TagHash != animationTag;
@@ -781,7 +775,7 @@ public partial class Actor : MonoBehaviour {
                 if (this.IsCrawling()) {
                     // Off the crawl route, crawl persists while using air-duct cover or while
                     // still under cover.
-                    if (this._airDuctUsageState != Actor.AirDuctUsageState.NOT_USING_AIRDUCT_COVER || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, num, navigationCollisionLayers)) {
+                    if (this._airDuctUsageState != AirDuct.AirDuctUsageState.NONE || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, num, navigationCollisionLayers)) {
                         this.crawlCoverStatus = CrawlCoverStatus.InCrawlCover;
                         return;
                     }
@@ -789,7 +783,7 @@ public partial class Actor : MonoBehaviour {
                 if (this.crawlCoverStatus != CrawlCoverStatus.NotInCrawlCover) {
                     // A probe radius of 0.7, wider than the capsule probe, keeps the exit state
                     // until clear.
-                    if (this._airDuctUsageState != Actor.AirDuctUsageState.NOT_USING_AIRDUCT_COVER || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, 0.7f, navigationCollisionLayers)) {
+                    if (this._airDuctUsageState != AirDuct.AirDuctUsageState.NONE || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, 0.7f, navigationCollisionLayers)) {
                         this.crawlCoverStatus = CrawlCoverStatus.ExitingCrawlCover;
                         return;
                     }

@@ -614,9 +614,9 @@ public partial class Actor : MonoBehaviour {
         // any-unlocking-item. Whether the door can simply be opened is ignored.
         if (isPlayer && restrictiveDoor.ShouldStopHopeWhenUnlocked())
         {
-            return restrictiveDoor.CanBeUnlockedBy(this, allowSpecialUnlocks: true, allowTemporaryUnlocks: true, allowAnyUnlockingItem: false);
+            return restrictiveDoor.CanBeUnlockedBy(this, true);
         }
-        return restrictiveDoor.CanBeOpened || restrictiveDoor.CanBeUnlockedBy(this, allowSpecialUnlocks: true);
+        return restrictiveDoor.CanBeOpened || restrictiveDoor.CanBeUnlockedBy(this, true);
     }
 
     // Returns true if the path has restrictive doors
@@ -832,7 +832,7 @@ public partial class Actor : MonoBehaviour {
                 if (targetActor != null)
                 {
                     // The hiding spot becomes irrelevant if the target is about to leave it or is just out
-                    if (targetActor.hidingSpotState != Actor.HidingSpotState.ABOUT_TO_LEAVE && targetActor.hidingSpotState != Actor.HidingSpotState.LEAVING && targetActor.hidingSpotState != Actor.HidingSpotState.ON_COVER)
+                    if (targetActor.hidingSpotState != Actor.HidingSpotState.ABOUT_TO_LEAVE && targetActor.hidingSpotState != Actor.HidingSpotState.LEAVING && targetActor.hidingSpotState != Actor.HidingSpotState.OUTSIDE)
                     { 
                         currentPerception.hidingSpotWithTargetInside = targetActor.currentHidingSpot;
                     }
@@ -930,7 +930,7 @@ public partial class Actor : MonoBehaviour {
         // Proximity means within 1.4 units of the door.
         if (IsApproxAtPosition(doorPosition, 1.4f))
         {
-            bool canBeUnlocked = door.CanBeUnlockedBy(this, allowSpecialUnlocks: false);
+            bool canBeUnlocked = door.CanBeUnlockedBy(this, true);
             bool stopsHopeAndCanNotBeUnlocked = isPlayer && door.ShouldStopHopeWhenUnlocked();
             if (!canBeUnlocked || stopsHopeAndCanNotBeUnlocked)
             {

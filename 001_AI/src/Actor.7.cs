@@ -408,7 +408,7 @@ public partial class Actor : MonoBehaviour {
                 break;
             case CombatStance.Entering:
                 if (ShouldEquipWeaponBeforePursuing()) {
-                    if (IsPlayingAnimationTag(AnimHashes.weaponEquipping, canBeAnyParameter: false)) {
+                    if (IsPlayingAnimationTag(AnimHashes.weaponEquipping, 0)) {
                         // The trigger is cleared once the equip state is playing, so it does not
                         // play again.
                         animator.SetInteger(AnimHashes.weaponEquipping, 0);
@@ -418,14 +418,14 @@ public partial class Actor : MonoBehaviour {
                             && normalizedTime > 0.5f) {
                             combatStance = CombatStance.Ready;
                             if (equippedWeapon != null) {
-                                equippedWeapon.Unholster(pose : true);
+                                equippedWeapon.Unholster(playEffects : true);
                             }
                         }
                     } else if (animator.GetInteger(AnimHashes.weaponEquipping) == 0) {
                         // Should already have played past equipping, move to Ready
                         combatStance = CombatStance.Ready;
                         if (equippedWeapon != null) {
-                            equippedWeapon.Unholster(pose : true);
+                            equippedWeapon.Unholster(playEffects : true);
                         }
                     } else if (!enterStance && combatStanceExitTimer < Mathf.Epsilon) {
                         // Should cancel out qf equipping, probably target escaped
@@ -834,7 +834,7 @@ public partial class Actor : MonoBehaviour {
         if (targetAINode == null)
             return true;
 
-        if (traversalStatus != TraversalStatus.NOT_TRAVERSING || engagementStatus == EngagementStatus.WAITING) {
+        if (traversalStatus != TraversalStatus.COMPLETE || engagementStatus == EngagementStatus.WAITING) {
             Actor targetActor = targetAINode.GetComponent<Actor>();
             // Targets that are not Actors, or that were partially disabled for a vignette, keep
             // the capture valid. Otherwise it is valid only while the target is a threat.
@@ -865,7 +865,7 @@ public partial class Actor : MonoBehaviour {
 
         if (isPlayer) {
             BioCamManager.Instance.FindHope();
-            PlayDialog("Danger", interrupting : true);
+            PlayDialog("Danger", important : true);
         } else if (this == grappleInfo.WinningActor) {
             MusicStingerManager.PlayHopeCapturedStinger();
         }

@@ -1,19 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EP6.Core;
 using UnityEngine;
 using Vectrosity;
-using EP6.PlayerAbility;
-using EP6.AI.Sensors.Vision;
-using Locpro;
-using EP6;
-using Cloudstoy;
 using VacuumShaders.CurvedWorld;
-using AnimationEvents;
 using EP4Puzzle;
-using Hope5Core;
-using I2.Loc;
 
 public partial class Actor : MonoBehaviour {
     private static void ApplyGrappleWinLoseEffects(GrappleInfo grappleInfo) {
@@ -21,7 +12,7 @@ public partial class Actor : MonoBehaviour {
 		{
 			grappleInfo.LosingActor.ReceiveDamage(grappleInfo.WinningActor, grappleInfo.Winner.Weapon.EffectType, true, grappleInfo.Winner.Weapon.IncapacitationDuration, Facing.NONE);
 		}
-		else if(grappleInfo.WinningActor.unarmedDamageType != EffectType.None)
+		else if(grappleInfo.WinningActor.unarmedDamageType != CombatEffect.EffectType.NoEffect)
 		{
 			// Unarmed wins pass an unbounded incapacitation duration, unlike the weapon branch,
 			// which uses the weapon's IncapacitationDuration.
@@ -637,7 +628,7 @@ public partial class Actor : MonoBehaviour {
 		}
 		
 		// The same setting is read here as a Difficulty, not as a DifficultyMask.
-		if((Difficulty)InGameOptions.Instance.DifficultySetting > Difficulty.HARD)
+		if((Difficulty)InGameOptions.Instance.DifficultySetting > Difficulty.Hard)
 		{
 			// Confiscation enabled on VERY HARD or INSANE difficulty.
 			return true;
@@ -834,7 +825,7 @@ public partial class Actor : MonoBehaviour {
 
 		// When the radio animation will play, the dialog is held back for the radio check-in
 		// instead of playing on arrival.
-		if(!playRadioAnimOnPatrolPoint && mood <= Alert.Suspicious)
+		if(!playRadioAnimOnPatrolPoint && mood <= Mood.SUSPICIOUS)
 		{
 			PlayDialog(patrolPoint.DialogCue);
 		}
@@ -921,7 +912,7 @@ public partial class Actor : MonoBehaviour {
 
 					bool isHopeBeingEscortedOrInStruggle = IsHopeBeingEscortedOrInStruggle();
 					if (!isHopeBeingEscortedOrInStruggle &&
-						(GlobalThreatLevelManager.Instance == null && mood <= Alert.Suspicious ||
+						(GlobalThreatLevelManager.Instance == null && mood <= Actor.Mood.SUSPICIOUS ||
 						 GlobalThreatLevelManager.Instance != null && mood <= GlobalThreatLevelManager.Instance.GetMinimumMood()))
 					{
                         // Chatter plays only when there is no threat manager or the threat level

@@ -41,10 +41,12 @@ public partial class Actor : MonoBehaviour
     {
         this.PlayDialog(poi);
         Actor.POI_Info pOI_Info;
-        if (this.pointsOfInterestInfos.TryGetValue(poi, out pOI_Info))
+        if (!this.pointsOfInterestInfos.TryGetValue(poi, out pOI_Info))
         {
-            pOI_Info.OnUse();
+            pOI_Info = new Actor.POI_Info(poi);
+            this.pointsOfInterestInfos.Add(poi, pOI_Info);
         }
+        pOI_Info.OnUse();
         if (!this.IsPlayer() && poi.IsHidingSpot)
         {
             // Non-player searchers get fugitiveFound set to whether the spot is occupied when they

@@ -603,13 +603,13 @@ public partial class Actor : MonoBehaviour
 	private void HandleCorners()
   {
     ProfileHelper.BeginiOSSample("UpdateCorners");
-    if (traversalStatus == TraversalStatus.NOT_TRAVERSING && !respectAnimationRotation)
+    if (traversalStatus == TraversalStatus.COMPLETE && !respectAnimationRotation)
     {
 
       if (timeSinceLastCornerFacingCheck >= 0.5f && currentWaypoint != null)
       {
         float unused;
-        CornerType cornerType = currentWaypoint.GetCornerType();
+        CornerType cornerType = (CornerType)currentWaypoint.GetCornerType();
         if ((cornerType & CornerType.OUTSIDE_CORNER) != CornerType.NONE)
         {
           bool isFacingOutsideCornerInCurrentFacingDirection = IsFacingOutsideCorner(coverFacing, out unused);

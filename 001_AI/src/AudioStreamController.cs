@@ -357,11 +357,11 @@ public class AudioStreamController : MonoBehaviour
             {
                 threatAisac = ThreatAisac.Danger;
             }
-            else if(GlobalThreatLevelManager.Instance != null && GlobalThreatLevelManager.Instance.CurrentThreatLevel > ThreatLevel.ALERTED)
+            else if(GlobalThreatLevelManager.Instance != null && GlobalThreatLevelManager.Instance.CurrentThreatLevel > GlobalThreatLevel.ELEVATED)
             {
                 threatAisac = ThreatAisac.Danger;
             }
-            else if (GlobalThreatLevelManager.Instance != null &&  GlobalThreatLevelManager.Instance.CurrentThreatLevel > ThreatLevel.CALM)
+            else if (GlobalThreatLevelManager.Instance != null &&  GlobalThreatLevelManager.Instance.CurrentThreatLevel > GlobalThreatLevel.GUARDED)
             {
                 threatAisac = ThreatAisac.Suspicious;
             }

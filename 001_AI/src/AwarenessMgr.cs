@@ -324,7 +324,7 @@ public class AwarenessMgr : MonoBehaviour {
 
 		if (soundCanReachHighTreshold) {
 			awarenessCap = maxRating;
-		} else if (GlobalThreatLevelManager.Instance != null && GlobalThreatLevelManager.Instance.CurrentThreatLevel >= ThreatLevel.Four) {
+		} else if (GlobalThreatLevelManager.Instance != null && GlobalThreatLevelManager.Instance.CurrentThreatLevel >= GlobalThreatLevel.SEVERE) {
 			awarenessCap = maxRating;
 		} else {
 			var targetRating = GetTargetAwarenessRating( target );

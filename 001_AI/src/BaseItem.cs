@@ -158,7 +158,7 @@ public class BaseItem
     /// settings allow 5 and Difficult allows 2. The setting is read on every call, so the limit
     /// follows it at runtime.
     /// </summary>
-    public int MaxQuantity { get { return (InGameOptions.Instance.DifficultySetting >= Difficulty.Difficult) ? _hardMaxQuantity : _maxQuantity; } }
+    public int MaxQuantity { get { return ((Difficulty)InGameOptions.Instance.DifficultySetting >= Difficulty.Hard) ? _hardMaxQuantity : _maxQuantity; } }
     public bool IsStackable { get { return _isStackable; } }
     public bool IsConfiscatable { get { return _isConfiscatable; } }
     public bool IsSellable { get { return _sellPrice >= 0; } }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using GalroMex;
 
 using Object = UnityEngine.Object;
 using ShaderVersioningSystem;
@@ -116,7 +115,7 @@ public class BioCam : BioObject, IBioCam
 	public Texture2D ColorCorrectionRamp => colorRamp;
 	public float ColorVibrance => colorVibrance;
 	public float ActiveColorVibrance =>
-		(ShaderVersioningUtil.ActiveShaderVersion == ShaderVersion.GLES || !_overrideVibranceOnMobile) ? colorVibrance : _colorVibranceMobile;
+		(PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType == ShaderVersion.GLES || !_overrideVibranceOnMobile) ? colorVibrance : _colorVibranceMobile;
 	public FogSettings FogSettings => fogSettings;
 	protected virtual string CameraCueSheetName => "UI_CAMERA";
 	protected virtual string CameraMoveStartAudioCue => "UI_Camera_ServoStart";
@@ -176,7 +175,7 @@ public class BioCam : BioObject, IBioCam
 	//---------------------
 
 	public bool IsInVisibleSet(BioObject obj) {
-		return VisibleBioObjects != null && SyvaRio.Contains(VisibleBioObjects, obj);
+		return VisibleBioObjects != null && CamoArrayUtil.Contains(VisibleBioObjects, obj);
 	}
 	public Vector2 GetRotationPercentage() {
 		return joint.GetRotationPercentage();
@@ -375,7 +374,7 @@ public class BioCam : BioObject, IBioCam
 	protected virtual void Update() {
 		// Only one controller runs per frame: cinematic, then player, then auto-search. Player
 		// input is driven by the capped realtime delta rather than Time.deltaTime.
-		if(NetworkMode.Instance.IsIn3DWorldCameraState() && NetworkMode.Instance.state == NetworkMode.State.PLAYER_IN_CONTROL) {
+		if(NetworkMode.Instance.IsIn3DWorldCameraState() && NetworkMode.Instance.state == NetworkMode.State.IDLE) {
 			if(cinematicControl.Enabled){
 				cinematicControl.Update(Time.deltaTime);
 			}

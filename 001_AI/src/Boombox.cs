@@ -1,4 +1,3 @@
-using Audio;
 using UnityEngine;
 
 // Behavior for the boombox, which can turn on and off CounsellorBoombox

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using Topaz;
 
 /// <summary>
 /// Lets the player-controlled actor change costume while inside. A per-frame routine shows or

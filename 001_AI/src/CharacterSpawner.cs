@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Topaz;
 using UnityEngine;
 
 /// <summary>
@@ -229,7 +228,7 @@ public sealed class CharacterSpawner : BaseNPCSpawner
     /// </summary>
     private bool RestrictionsSatisfied()
     {
-        return InGameOptions.Instance.DifficultySetting >= _minimumDifficultySetting
+        return (Difficulty)InGameOptions.Instance.DifficultySetting >= _minimumDifficultySetting
             && (_progressionRestrictions == null || _progressionRestrictions.IsSatisfied());
     }
 

@@ -86,7 +86,7 @@ public class EquipmentSelectionMode {
 	public static void TryEnter() {
 		if (NetworkMode.Instance != null) {
 			if (NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Gameplay || NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Network) {
-                if (NetworkMode.Instance.state == NetworkMode.NetworkState.Unlocked && AbcController.IsThereActiveInputReceiver()) {
+                if (NetworkMode.Instance.state == NetworkMode.State.IDLE && AbcController.IsThereActiveInputReceiver()) {
                     // Remembered so that TryExit(true) can return to Network mode.
                     _enteredFromGameplay = (NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Gameplay);
                     NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.ItemSelection);

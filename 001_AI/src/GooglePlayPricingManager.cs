@@ -26,6 +26,7 @@ public static class GooglePlayPricingManager
 		{ Products.MakingOfPart3, GooglePlayIABDataHolder.Identifiers.MakingOfPart3 },
 		{ Products.MakingOfPart4, GooglePlayIABDataHolder.Identifiers.MakingOfPart4 },
 		{ Products.MakingOfPart5, GooglePlayIABDataHolder.Identifiers.MakingOfPart5 },
+		{ Products.FullGame, GooglePlayIABDataHolder.Identifiers.SeasonPass },
 		{ Products.SeasonPass, GooglePlayIABDataHolder.Identifiers.SeasonPass }
 	};
 	
@@ -158,7 +159,7 @@ public static class GooglePlayPricingManager
 		ProductPurchaseState state = GetProductPurchaseState(product);
 		switch(state)
 		{
-			case(ProductPurchaseState.Unowned):
+			case(ProductPurchaseState.Purchasable):
 				isPurchasing = true;
 				productId = GooglePlayIABDataHolder.instance.GetProductIdentifier(neededPurchase);
 				Init();
@@ -189,20 +190,20 @@ public static class GooglePlayPricingManager
 			Action<DWAlertWrapper.ReturnValue> outdatedCompletion = (DWAlertWrapper.ReturnValue result) =>
 			{
 				callbackFalse();
-				if(result == DWAlertWrapper.ReturnValue.BUTTON_ONE)
+				if(result == DWAlertWrapper.ReturnValue.Positive)
 					DLCDownloader.RedownloadProduct(product);
 			};
 			Action<DWAlertWrapper.ReturnValue> upToDateCompletion = (DWAlertWrapper.ReturnValue result) =>
 			{
 				callbackFalse();
-				if(result == DWAlertWrapper.ReturnValue.BUTTON_ONE)
+				if(result == DWAlertWrapper.ReturnValue.Positive)
 				{
 					Application.OpenURL("https://play.google.com/store/apps/details?id=com.example.game");
 				}
 			};
 			Action<DWAlertWrapper.ReturnValue> wifiCompletion = (DWAlertWrapper.ReturnValue result) =>
 			{
-				if(result == DWAlertWrapper.ReturnValue.BUTTON_ONE)
+				if(result == DWAlertWrapper.ReturnValue.Positive)
 				{
 					callbackFalse();
 					DLCDownloader.RedownloadProduct(product);
@@ -223,11 +224,11 @@ public static class GooglePlayPricingManager
 					callbackFalse();
 					DLCDownloader.DownloadProduct(product);
 					break;
-				case ProductPurchaseState.Unowned:
+				case ProductPurchaseState.Purchasable:
 					callbackFalse();
 					BuyProduct(product);
 					break;
-				case ProductPurchaseState.Downloaded:
+				case ProductPurchaseState.Ready:
 					AndroidDLCLoader.OpenOBB(product, completionCallback);
 					break;
 				case ProductPurchaseState.OutOfDate:
@@ -288,7 +289,7 @@ public static class GooglePlayPricingManager
 		GooglePlayIABDataHolder.Identifiers neededPurchase = GetNeededPurchase(product);
 		if(!s_skus.ContainsKey(product))
 			return ProductPurchaseState.NotDetermined;
-		if(!s_purchases.ContainsKey(neededPurchase))
+		if(s_purchases.ContainsKey(neededPurchase))
 		{
 			if(DLCDownloader.HasDownload(product))
 			{
@@ -301,18 +302,18 @@ public static class GooglePlayPricingManager
 					else if(!DLCDownloader.IsProductUpToDate(product))
 						return ProductPurchaseState.OutOfDate;
 					else
-						return ProductPurchaseState.Downloaded;
+						return ProductPurchaseState.Ready;
 				}
 				else
 					return ProductPurchaseState.Downloadable;
 			}
 			else
-				return ProductPurchaseState.Downloaded;
+				return ProductPurchaseState.Ready;
 		}
 		else if(s_skus.ContainsKey(product))
 		{
 			return isBusy && isPurchasing && productId == GooglePlayIABDataHolder.instance.GetProductIdentifier(neededPurchase) ? 
-				ProductPurchaseState.Purchasing : ProductPurchaseState.Unowned;
+				ProductPurchaseState.Purchasing : ProductPurchaseState.Purchasable;
 		}
 		return ProductPurchaseState.NotDetermined;
 	}

@@ -336,7 +336,7 @@ public class MasterInventory
 		else // (currentItem == null)
 		{
 			// 0-quantity = TOOL
-			if ((itemToAdd.Quantity > 0) || (itemToAdd.BaseItem.ItemType == ItemDatabase.ItemType.TOOL))
+			if ((itemToAdd.Quantity > 0) || CommonItemFilters.GetToolItems(itemToAdd))
 			{
 				// The filter is applied only to new item types. Merges into an existing entry skip
 				// it.

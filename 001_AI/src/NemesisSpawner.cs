@@ -67,9 +67,9 @@ public sealed class NemesisSpawner : BaseNPCSpawner
         if (spawnee != null)
         {
             SpawnPointTraverser traverser = spawnee.GetComponent<SpawnPointTraverser>();
-            // Despawns only while the traverser reports Alive. Its plan is cleared first so it no
+            // Despawns only once the traverser is back outside. Its plan is cleared first so it no
             // longer follows it.
-            if (traverser.Status == SpawnPointTraverser.LifeStatus.Alive)
+            if (traverser.Status == SpawnPointTraverser.State.Outside)
             {
                 if (plan.WantsToDespawn())
                 {

@@ -29,7 +29,7 @@ public class PhoneViewModeLauncher {
 			return false;
 		}
 
-		if (NetworkMode.GetNetworkModeState() != NetworkMode.State.NORMAL) {
+		if (NetworkMode.GetNetworkModeState() != NetworkMode.State.IDLE) {
 			return false;
 		}
 

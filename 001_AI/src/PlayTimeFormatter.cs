@@ -1,6 +1,5 @@
 using System;
 
-using Cloudstoy;
 
 public static class PlayTimeFormatter
 {

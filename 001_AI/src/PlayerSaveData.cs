@@ -643,7 +643,7 @@ public class PlayerSaveData
 
             // Only the dictionary keys are kept. The values are dropped, and each event is
             // restored through SetEventIDToTriggered.
-            Dictionary<string, string>.KeyCollection loadedTriggeredEventIDs = progressionMgr.EventIDsTriggered.Keys;
+            Dictionary<string, ProgressionEventID>.KeyCollection loadedTriggeredEventIDs = progressionMgr.EventIDsTriggered.Keys;
             int loadedTriggeredEventCount = ProgressionMgr.Instance.EventIDsTriggered.Count;
             _eventIDsTriggered = new List<string>(loadedTriggeredEventCount);
             foreach (string eventID in loadedTriggeredEventIDs)
@@ -704,7 +704,7 @@ public class PlayerSaveData
         // large text everywhere else.
         _gamepadMode = BuildPlatformUtil.GetPlatform() == BuildPlatform.PS4 ? true : false;
         _textDisplayMode = BuildPlatformUtil.GetPlatform() == BuildPlatform.PS4 || BuildPlatformUtil.IsMobilePlatform() ?
-            ScreenScalingMode.SmallText : ScreenScalingMode.LargeText;
+            ScreenScalingMode.TV : ScreenScalingMode.Monitor;
         _camSwitchMethod = CamSwitchMethod.BlendWorldHeading;
     }
 
@@ -752,7 +752,7 @@ public class PlayerSaveData
         _autoswitchEnabled = true;
         _camSwitchMethod = CamSwitchMethod.BlendWorldHeading;
         _textDisplayMode = BuildPlatformUtil.GetPlatform() == BuildPlatform.PS4 || BuildPlatformUtil.IsMobilePlatform() ?
-            ScreenScalingMode.SmallText : ScreenScalingMode.LargeText;
+            ScreenScalingMode.TV : ScreenScalingMode.Monitor;
     }
     #endregion
 

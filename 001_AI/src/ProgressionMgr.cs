@@ -501,7 +501,7 @@ public class ProgressionMgr : GlobalSingletonWrapper<ProgressionMgr>
             SetEventIDToTriggered(chapterEndEventID);
 
             // Only post a speedrun leaderboard entry if we're actually playing the game not on the easiest difficulty
-            if (((Difficulty)InGameOptions.Instance.DifficultySetting) > Difficulty.Initiate)
+            if (((Difficulty)InGameOptions.Instance.DifficultySetting) > Difficulty.Easy)
             {
                 // Multiplies play time by 1000 and rounds, so 12.3456 becomes 12346.
                 long playtime = (long)System.Math.Round(this._statTracker.CurrentEpisode.Playtime * 1000.0, System.MidpointRounding.AwayFromZero);

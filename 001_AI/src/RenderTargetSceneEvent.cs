@@ -31,7 +31,7 @@ public class RenderTargetSceneEvent : DynamicEvent {
                 if( myInstance != null ) {
                     sceneToRenderOnCopy = myInstance.GetComponent<RenderTargetScene>();
                     if( sceneToRenderOnCopy != null ) {
-                        sceneToRenderOnCopy.RenderGameToTexture( RepubliqueCameraParameterModifiers.GetParameterModifiersForCameras( renderNPCs: true, renderObjects: true, renderGame: true, renderEnvironment: true ) );
+                        sceneToRenderOnCopy.RenderGameToTexture( RepubliqueCameraParameterModifiers.GetParameterModifiersForCameras( true, true, true, true ) );
                     }
                 }
             }

@@ -13,7 +13,7 @@ public class SecurityScreens : MonoBehaviour {
 
 	float CostMultiplier {
 		get {
-			return (int)InGameOptions.Instance.DifficultySetting >= (int)Difficulty.DIFFICULTY4 ? 2.0f : 1.0f;
+			return (int)InGameOptions.Instance.DifficultySetting >= (int)Difficulty.Survival ? 2.0f : 1.0f;
 		}
 	}
 

@@ -976,13 +976,13 @@ public partial class UIHackWidget : MonoBehaviour, IUIHackRestrictionPopupClient
     }
 
     /// <summary>
-    /// Camera and any unlisted state hide the widget. PhoneView shows only phone-scan points.
+    /// Gameplay and any unlisted state hide the widget. PhoneView shows only phone-scan points.
     /// </summary>
     private void OnChangeControlState(NetworkMode.UserControlState state)
     {
         switch (state)
         {
-            case NetworkMode.UserControlState.Camera:
+            case NetworkMode.UserControlState.Gameplay:
             default:
                 enabledByUserControlState = false;
                 break;

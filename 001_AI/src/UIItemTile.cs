@@ -1,5 +1,4 @@
 using UnityEngine;
-using Cloudstoyv5;
 
 // Represents a UI tile for an inventory item.
 public class UIItemTile : MonoBehaviour

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using LQ;
 
 /// <summary>
 /// Scrolls the credits camera from above the first label down to the final logo over the XML's

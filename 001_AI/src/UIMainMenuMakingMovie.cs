@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using PlatformIndependentStoreSystem;
 using Rewired;
 
 /// <summary>
@@ -89,7 +88,7 @@ public class UIMainMenuMakingMovie : UIMainMenuContentManager
 
 		useDefaultDisplay = true;
 		
-		if (state == ProductPurchaseState.Enabled)
+		if (state == ProductPurchaseState.Purchasable)
 		{
 			// Special case, playing part 0 requires the season pass
 			if (product == Products.MakingOfPart0)
@@ -117,7 +116,7 @@ public class UIMainMenuMakingMovie : UIMainMenuContentManager
 				useDefaultDisplay = true;
 			}
 		}
-		else if (state == ProductPurchaseState.Owned)
+		else if (state == ProductPurchaseState.Ready)
 		{
 			PlatformIndependentStoreManager.PlayVideo(product);
 		}		

@@ -16,7 +16,7 @@ public class UIMainMenuProgressionLockedWindow : MonoBehaviour
 	[SerializeField] UILabel cancelButtonText;
 	
 	#region Private Variables
-	ProgressionDatabase.EChapter progressionDbEpisodeID = ProgressionDatabase.EChapter.NONE;
+	ProgressionDatabase.EChapter progressionDbEpisodeID = ProgressionDatabase.EChapter.Unknown;
 	#endregion
 	
 	// callback functions

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class UIMainMenuRateAppbutton : MonoBehaviour
+public class UIMainMenuRateAppButton : MonoBehaviour
 {
     #region Private Fields
     [SerializeField]

@@ -103,7 +103,7 @@ public class UIMainMenuSaveDataList : UIMainMenuContentManager
 		{
 			DWAlertWrapper.ShowAlert	(
 				obj =>	{
-							if(obj == DWAlertWrapper.ReturnValue.POSITIVE_BUTTON)
+							if(obj == DWAlertWrapper.ReturnValue.Positive)
 								Delete();
 						},
 										 HardcodedLocalizedTextManager.getLocalizedString("UIMainMenuStoreItemDisplay58027012"), // Are you sure?

@@ -192,7 +192,7 @@ public class UIMainMenuSocialRoot : UIMainMenuContentManager
 		openURLText = HardcodedLocalizedTextManager.getLocalizedString("UIMainMenuSocialRoot95243928");
 		
 		DWAlertWrapper.ShowAlert(
-			obj=> { if(obj == DWAlertWrapper.ReturnValue.POSITIVE_BUTTON) Application.OpenURL("http://studio-radio.example/rss"); },
+			obj=> { if(obj == DWAlertWrapper.ReturnValue.Positive) Application.OpenURL("http://studio-radio.example/rss"); },
 			title,
 			openURLText,
 			noText,yesText,

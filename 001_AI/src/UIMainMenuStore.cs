@@ -131,7 +131,7 @@ public class UIMainMenuStore : UIMainMenuContentManager {
 	{
 		ProductPurchaseState productPurchaseState = PlatformIndependentStoreManager.GetProductPurchaseState(product);
 
-		if (productPurchaseState == ProductPurchaseState.CanBePurchased) {
+		if (productPurchaseState == ProductPurchaseState.Purchasable) {
 			// Recorded before switching content, so the bundle screen's close button can return to
 			// the page that was showing.
 			UIMainMenuBundle.closeButtonContent = Singleton<UIMainMenu>.Instance.currentContent;

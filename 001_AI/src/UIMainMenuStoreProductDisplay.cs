@@ -131,19 +131,19 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 		
 		switch (currentPurchaseState)
 		{
-		case ProductPurchaseState.DOWNLOADING:
+		case ProductPurchaseState.Downloading:
 			// Progress is a fraction. For example, 0.456 rounds to "46%".
 			int intProgress = Mathf.RoundToInt( PlatformIndependentStoreManager.GetDownloadProgress( representedProduct ) * 100);
 			text = intProgress.ToString() + "%";
 			break;
 			
-		case ProductPurchaseState.COMING_SOON:
+		case ProductPurchaseState.Downloadable:
 			text = HardcodedLocalizedTextManager.getLocalizedString( "UIMainMenuEpisodeStore38505536" ); // "Coming Soon"
 			break;
 			
 		// Once the season pass is verified, an available product shows the "Coming Soon" text and
 		// the download icon instead of a price.
-		case ProductPurchaseState.AVAILABLE:
+		case ProductPurchaseState.Purchasable:
 			if( PlatformIndependentStoreManager.SeasonPassPurchasedVerified )
 			{
 				text = HardcodedLocalizedTextManager.getLocalizedString( "UIMainMenuEpisodeStore38505536" ); // "Coming Soon"
@@ -163,11 +163,11 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			}
 			break;
 
-		case ProductPurchaseState.INSTALLING:
+		case ProductPurchaseState.Purchasing:
 			text = string.Empty;
 			break;
 
-		case ProductPurchaseState.INSTALLED:
+		case ProductPurchaseState.Ready:
 			if( representedProduct == Products.SeasonPass )
 			{
 				text = string.Empty;
@@ -178,7 +178,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			}
 			break;
 			
-		case ProductPurchaseState.INVALID:
+		case ProductPurchaseState.NotDetermined:
 			text = string.Empty;
 			break;
 			
@@ -196,11 +196,11 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 		
 		switch (currentPurchaseState)
 		{
-		case ProductPurchaseState.DOWNLOADING:			
+		case ProductPurchaseState.Downloading:			
 			text = STATUS_SPRITE_DOWNLOAD;
 			break;
 			
-		case ProductPurchaseState.COMING_SOON:
+		case ProductPurchaseState.Downloadable:
 			// check if the icon required for season pass.
 			if( representedProduct == Products.SeasonPass )
 			{
@@ -212,7 +212,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			}
 			break;
 			
-		case ProductPurchaseState.AVAILABLE:
+		case ProductPurchaseState.Purchasable:
 			if( PlatformIndependentStoreManager.SeasonPassPurchasedVerified )
 			{
 				text = STATUS_SPRITE_DOWNLOAD;
@@ -223,11 +223,11 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			}
 			break;
 
-		case ProductPurchaseState.INSTALLING:
+		case ProductPurchaseState.Purchasing:
 			text = string.Empty;
 			break;
 
-		case ProductPurchaseState.INSTALLED:
+		case ProductPurchaseState.Ready:
 			if( representedProduct == Products.SeasonPass )
 			{
 				text = STATUS_SPRITE_CHECK; // "Check";
@@ -238,7 +238,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			}
 			break;
 			
-		case ProductPurchaseState.INVALID:
+		case ProductPurchaseState.NotDetermined:
 			text = string.Empty;
 			break;
 			
@@ -252,18 +252,18 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 
 	bool GetShowCommingSoon()
 	{
-		// The coming-soon overlay follows INVALID, not the COMING_SOON state.
-		return currentPurchaseState == ProductPurchaseState.INVALID;
+		// The coming-soon overlay follows NotDetermined, not the Downloadable state.
+		return currentPurchaseState == ProductPurchaseState.NotDetermined;
 	}
 	
 	bool GetShowDeleteButton()
 	{
-		return currentPurchaseState == ProductPurchaseState.INSTALLED;
+		return currentPurchaseState == ProductPurchaseState.Ready;
 	}
 	
 	bool GetShowDiscountBanner()
 	{
-		return currentPurchaseState == ProductPurchaseState.AVAILABLE;
+		return currentPurchaseState == ProductPurchaseState.Purchasable;
 	}
 	
 	void Awake()
@@ -329,28 +329,28 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 	{
 		switch (currentPurchaseState)
 		{
-		case ProductPurchaseState.DOWNLOADING:
+		case ProductPurchaseState.Downloading:
 			// we are currently downloading
 			break;
 			
-		// Both COMING_SOON and AVAILABLE start a purchase. Every other state ignores the click.
-		case ProductPurchaseState.COMING_SOON:
+		// Both Downloadable and Purchasable start a purchase. Every other state ignores the click.
+		case ProductPurchaseState.Downloadable:
 			PlatformIndependentStoreManager.BuyProduct( representedProduct );
 			break;
 			
-		case ProductPurchaseState.AVAILABLE:
+		case ProductPurchaseState.Purchasable:
 			PlatformIndependentStoreManager.BuyProduct( representedProduct );
 			break;
 
-		case ProductPurchaseState.INSTALLING:
+		case ProductPurchaseState.Purchasing:
 			// we are currently downloading and installing content
 			// we really can't do anything here
 			break;
 
-		case ProductPurchaseState.INSTALLED:
+		case ProductPurchaseState.Ready:
 			break;
 			
-		case ProductPurchaseState.INVALID:
+		case ProductPurchaseState.NotDetermined:
 			break;
 			
 		default:
@@ -360,7 +360,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 	
 	/// <summary>
 	/// Applies the same stale-state check as the screen button. The uninstall prompt only appears
-	/// in INSTALLED.
+	/// in Ready.
 	/// </summary>
 	void HandleDeleteButtonClicked()
 	{
@@ -383,7 +383,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 			DWAlertWrapper.ShowAlert(
 				obj =>
 			{
-				if (obj == DWAlertWrapper.ReturnValue.SECOND_BUTTON)
+				if (obj == DWAlertWrapper.ReturnValue.Negative)
 				{
 					DeleteItem(string.Empty);
 				}
@@ -475,7 +475,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 				// there is not enough space for the new product, display warning.
 				DWAlertWrapper.ShowAlert(obj =>
 				{
-					if (obj == DWAlertWrapper.ReturnValue.SECOND_BUTTON)
+					if (obj == DWAlertWrapper.ReturnValue.Negative)
 					{
 						ContinueWithPurchase(string.Empty);
 					}
@@ -528,7 +528,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 		}
 
 		// Download progress is redrawn every frame, independent of the poll interval.
-		if ( bottomLabel != null && currentPurchaseState == ProductPurchaseState.DOWNLOADING )
+		if ( bottomLabel != null && currentPurchaseState == ProductPurchaseState.Downloading )
 		{
 			bottomLabel.text = GetBottomLabelText();
 		}
@@ -546,7 +546,7 @@ public class UIMainMenuStoreProductDisplay : MonoBehaviour
 
 	/// <summary>
 	/// Every widget is optional. The status sprite is hidden when its name is empty, which happens
-	/// in INSTALLING, INVALID and unknown states.
+	/// in Purchasing, NotDetermined and unknown states.
 	/// </summary>
 	void RefreshDisplay( ProductPurchaseState state )
 	{

@@ -49,7 +49,7 @@ public class UINetworkExitButton : MonoBehaviour {
 		}
 		else if( PlatformVersioningSystem.BuildPlatformUtil.IsDesktopPlatform() == true )
 		{
-			NetworkMode.Instance.DisplayPCPauseMenuUI( show: true );
+			NetworkMode.Instance.DisplayPCPauseMenuUI( display: true );
 		}
 		if( UINetwork.Instance != null )
 		{

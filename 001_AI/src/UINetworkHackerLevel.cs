@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 
-[RequireComponent(typeof(Network))]
+[RequireComponent(typeof(UINetwork))]
 public class UINetworkHackerLevel : MonoBehaviour {
 
 	[SerializeField] private UINetworkHackerLevelCircle[] circles;

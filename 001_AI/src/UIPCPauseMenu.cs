@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using RGCharacterLocomotion;
 using UnityEngine;
 using Rewired;
 using PlatformVersioningSystem;

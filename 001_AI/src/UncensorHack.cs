@@ -139,7 +139,7 @@ public class UncensorHack : BioHack
         // the animated sprite.
         if (GlobalSingletonWrapper<GlobalAppController>.Instance != null)
         {   
-            if (Quality.PostEffects.EValue >= QualitySettingsValue.Value.HIGH)
+            if (Quality.PostEffects.EValue >= Quality.EPostEffects.High)
             {
                 newCensorer = new CensorPixelation(visibleState, censorRenderer);
             }

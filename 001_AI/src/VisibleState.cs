@@ -1,7 +1,5 @@
 using System;
 using UnityEngine;
-using Republique;
-using Cameras;
 
 /// <summary>
 /// Decides whether an interactive object and its net overlay render, from the active camera, range,
@@ -366,12 +364,12 @@ public class VisibleState : MonoBehaviour, IDistributedUpdateable
 			// line-of-sight evaluation.
 			if(activeBioCam == null
 			|| bioObject.IsDynamic
-			|| Republique.CamoArrayUtil.Contains(activeBioCam.VisibleBioObjects, bioObject)) {
+			|| CamoArrayUtil.Contains(activeBioCam.VisibleBioObjects, bioObject)) {
 				SetRendererLayer(myBioRendererLayer);
 				SetVisibilityBasedOnCurrentState();
 			}
 			else if(alwaysRender
-			|| Republique.CamoArrayUtil.Contains(activeBioCam.NonInteractiveBioObjects, bioObject)) {
+			|| CamoArrayUtil.Contains(activeBioCam.NonInteractiveBioObjects, bioObject)) {
 				// Shown on the VisibleAddress layer without its net, with the widget out of range.
 				// The state variables are left unchanged.
 				SetRendererLayer(RepubliqueCollision.VisibleAddress);
@@ -394,7 +392,7 @@ public class VisibleState : MonoBehaviour, IDistributedUpdateable
 			// An environment point the active camera does not list is left as it was.
 			if(activeBioCam != null
 			&& (alwaysRender
-			|| Republique.CamoArrayUtil.Contains(activeBioCam.VisibleEnvironmentDataPoints, envData))) {
+			|| CamoArrayUtil.Contains(activeBioCam.VisibleEnvironmentDataPoints, envData))) {
 				Refresh();
 			}
 		}

@@ -49,7 +49,7 @@ public class WaterQualityModifier : MonoBehaviour
     private void Start()
     {
         // With water Off, the whole object is destroyed, not just the Water component.
-        if (Quality.Water.EValue > Quality.EWater.Off)
+        if (Quality.Water.EValue > Quality.EWater.VeryLow)
         {
             Water component = base.GetComponent<Water>();
             if (component != null)

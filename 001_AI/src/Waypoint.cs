@@ -72,6 +72,8 @@ public class Waypoint : MonoBehaviour
     public const int outsideCornerNeighborMask = 4;    // Mask of an outside corner neighbor. NOT A VALID CORNER 
     public const int edgeCornerMask = 8;               // Waypoint we want to move onto in crawl mode to peek from the corner
     public const int potentialCornerPeekPointMask = 16;// Waypoint is potential corner peek point in crawl mode (used for threat calculation for enemies)
+    public const int Corner_Protrusion = outsideCornerMask; // The cover sticks out here
+    public const int Corner_LeftCorner = edgeCornerMask;    // Past the corner, off the cover's edge
 	#endregion CornerMasks
     
     public const int notUnderCover = 0;

@@ -11,6 +11,14 @@ public class DWAlertWrapper : MonoBehaviour
 		Error = 4,
 	}
 
+	/// <summary>
+	/// What the two buttons mean; the value is handed on in place of a theme, so YES_NO gets the
+	/// device's default theme.
+	/// </summary>
+	public enum ALERT_BEHAVIOR {
+		YES_NO = 0,
+	}
+
 	public const int THEME_TRADITIONAL        = 1;
 	public const int THEME_HOLO_DARK          = 2;
 	public const int THEME_HOLO_LIGHT         = 3;
@@ -67,6 +75,14 @@ public class DWAlertWrapper : MonoBehaviour
 		} else if (callback != null) {
 			callback(ReturnValue.Error);
 		}
+	}
+
+	/// <summary>
+	/// The first button answers Positive and the second Negative; without a second button the
+	/// alert has one.
+	/// </summary>
+	public static void ShowAlert(Action<ReturnValue> callback, string title, string message1, string button1Text, string button2Text = null, ALERT_BEHAVIOR behavior = ALERT_BEHAVIOR.YES_NO) {
+		ShowAlert(callback, title, message1, button1Text, button2Text, (int)behavior);
 	}
 
 	/// <summary>

@@ -154,7 +154,7 @@ public static class EtceteraBridge
 
 public class AppleAlertButtonData
 {
-    public AppleAlertButtonData(string myButtonLabel, Action<string> myAction)
+    public AppleAlertButtonData(string myButtonLabel, Action<string> myAction = null)
     {
         buttonLabel = myButtonLabel;
         action = myAction;

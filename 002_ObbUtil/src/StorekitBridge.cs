@@ -299,7 +299,7 @@ public static class StorekitBridge
 			}
 			else
 			{
-				returnState = ProductPurchaseState.NeedsRedownloading;
+				returnState = ProductPurchaseState.Downloadable;
 			}
 		}
 		else

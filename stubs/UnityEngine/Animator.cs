@@ -95,6 +95,13 @@ namespace UnityEngine
 			m_Floats[id] = value;
 		}
 
+		public void SetFloat(int id, float value, float dampTime, float deltaTime)
+		{
+			float current = GetFloat(id);
+			float t = dampTime > 0f ? Mathf.Clamp01(deltaTime / dampTime) : 1f;
+			m_Floats[id] = current + (value - current) * t;
+		}
+
 		public float GetFloat(string name)
 		{
 			return GetFloat(StringToHash(name));
@@ -237,6 +244,10 @@ namespace UnityEngine
 		{
 		}
 
+		public void InterruptMatchTarget(bool completeMatch)
+		{
+		}
+
 		public void SetTarget(AvatarTarget targetIndex, float targetNormalizedTime)
 		{
 		}
@@ -250,6 +261,10 @@ namespace UnityEngine
 		}
 
 		public void SetLookAtPosition(Vector3 lookAtPosition)
+		{
+		}
+
+		public void SetLookAtWeight(float weight)
 		{
 		}
 	}

@@ -57,6 +57,8 @@ namespace UnityEngine
 
 		public static int targetFrameRate { get; set; } = -1;
 
+		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
+
 		// Set by Quit; the host decides what to do with it.
 		internal static bool quitRequested { get; set; }
 

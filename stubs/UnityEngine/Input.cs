@@ -58,5 +58,10 @@ namespace UnityEngine
 		{
 			return false;
 		}
+
+		public static bool GetKey(KeyCode key)
+		{
+			return false;
+		}
 	}
 }

@@ -17,6 +17,15 @@ namespace UnityEngine
 			return true;
 		}
 
+		// Every point lies on the open area.
+		public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
+		{
+			hit = new NavMeshHit();
+			hit.position = sourcePosition;
+			hit.mask = 1; // the built-in Walkable area
+			return true;
+		}
+
 		// An open area has no edge to find.
 		public static bool FindClosestEdge(Vector3 sourcePosition, out NavMeshHit hit, int areaMask)
 		{

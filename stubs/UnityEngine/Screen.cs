@@ -19,6 +19,8 @@ namespace UnityEngine
 
 		public static bool fullScreen { get; set; } = true;
 
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+
 		public static Resolution currentResolution
 		{
 			get { return new Resolution { width = s_Width, height = s_Height, refreshRate = RefreshRate }; }

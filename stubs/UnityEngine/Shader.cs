@@ -10,6 +10,7 @@ namespace UnityEngine
 		static readonly Dictionary<int, float> s_Floats = new Dictionary<int, float>();
 		static readonly Dictionary<int, Vector4> s_Vectors = new Dictionary<int, Vector4>();
 		static readonly Dictionary<int, Texture> s_Textures = new Dictionary<int, Texture>();
+		static readonly Dictionary<int, Matrix4x4> s_Matrices = new Dictionary<int, Matrix4x4>();
 		static readonly HashSet<string> s_Keywords = new HashSet<string>();
 
 		Shader(string name)
@@ -61,6 +62,11 @@ namespace UnityEngine
 		public static void SetGlobalVector(string name, Vector4 value)
 		{
 			s_Vectors[PropertyToID(name)] = value;
+		}
+
+		public static void SetGlobalMatrix(string name, Matrix4x4 value)
+		{
+			s_Matrices[PropertyToID(name)] = value;
 		}
 
 		public static void SetGlobalTexture(string name, Texture value)

@@ -167,7 +167,7 @@ namespace AI
 
         /// <summary>
         /// True as soon as one effect is not already met in current, meaning the property is
-        /// missing, differs in bool or type, or has type None or InvalidType. False when all
+        /// missing, differs in bool or type, or has type Unset or InvalidType. False when all
         /// effects are met or there are none.
         /// </summary>
         public bool ValidateEffects(WorldState current, WorldState goal)
@@ -184,7 +184,7 @@ namespace AI
 
                 currentProperty = current.GetProperty(effectProperty.key);
                 if (currentProperty != null && currentProperty.boolValue == effectProperty.boolValue && currentProperty.type == effectProperty.type &&
-                    currentProperty.type != PROPERTY_TYPE.None && currentProperty.type != PROPERTY_TYPE.InvalidType)
+                    currentProperty.type != PROPERTY_TYPE.Unset && currentProperty.type != PROPERTY_TYPE.InvalidType)
                     continue;
 
                 same = true;

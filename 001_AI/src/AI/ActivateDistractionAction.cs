@@ -30,7 +30,7 @@ namespace AI
 
 			// The use is marked Completed only as the generic interact animation ends, not when it
 			// starts.
-			if (context.IsEndingAnimationTag(AnimHashes.interactGeneric, AnimatorLayer.Base))
+			if (context.IsEndingAnimationTag(AnimHashes.interactGeneric, 0))
 			{
 				data.State = Actor.SmartObjectUseState.Completed;
 			}

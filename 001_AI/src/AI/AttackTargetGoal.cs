@@ -120,7 +120,7 @@ namespace AI
 		private bool IsRelevantByPerception_IsTimingRelevant() {
 			if (contextOwner.EquippedWeapon.GetAnimationType() == Weapon.AnimationType.Throw) {
 				if (contextOwner.MinTimeBetweenThrows > 0f) {
-					float timeSince = contextOwner.GetTimeSinceLastUse(WeaponAnimationID.Throw);
+					float timeSince = contextOwner.GetTimeSinceLastUse((int)ActionID.Attack);
 					return (timeSince >= contextOwner.MinTimeBetweenThrows);
 				} else {
 					return true;							

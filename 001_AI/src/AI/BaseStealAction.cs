@@ -48,7 +48,7 @@ namespace AI
 		{
 			// Looting and stealing read their target from different goal keys, so activate,
 			// execute and deactivate must be given the same flag.
-			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.IsLootableFilled : PROPERTY_KEY.IsStealableFilled;
+			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.TargetLooted : PROPERTY_KEY.TargetPickpocketed;
 
 			WorldStateProperty looter = goal.GetProperty(looterKey);
 			if (looter != null && looter.contextualData != null)
@@ -59,7 +59,7 @@ namespace AI
 
 		protected void OnExecute(Actor context, WorldState goal, bool looting)
 		{
-			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.IsLootableFilled : PROPERTY_KEY.IsStealableFilled;
+			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.TargetLooted : PROPERTY_KEY.TargetPickpocketed;
 
 			WorldStateProperty looter = goal.GetProperty(looterKey);
 			if (looter != null && looter.contextualData != null)
@@ -74,7 +74,7 @@ namespace AI
 			// a target, so StealEnd is then skipped.
 			base.Deactivate(context, goal);
 
-			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.IsLootableFilled : PROPERTY_KEY.IsStealableFilled;
+			PROPERTY_KEY looterKey = looting ? PROPERTY_KEY.TargetLooted : PROPERTY_KEY.TargetPickpocketed;
 
 			WorldStateProperty looter = goal.GetProperty(looterKey);
 			if (looter != null && looter.contextualData != null)

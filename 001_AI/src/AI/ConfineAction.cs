@@ -1,5 +1,4 @@
 using System;
-using Cloudstoy.AI;
 using UnityEngine;
 using UnityEngine.Scripting;
 

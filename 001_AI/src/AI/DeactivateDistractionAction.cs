@@ -1,18 +1,17 @@
-using Cloudstoy.AI;
 using UnityEngine;
 using UnityEngine.Scripting;
 
 namespace AI
 {
 	/// <summary>
-	/// Reuses the ActivateDistraction id, but its effect sets DistractionActive to false.
+	/// Its effect sets DistractionActive to false.
 	/// </summary>
 	[Preserve]
 	public class DeactivateDistractionAction : UseSmartObjectAction
 	{
 		public DeactivateDistractionAction()
 		{
-			id = ActionID.ActivateDistraction;
+			id = ActionID.DeactivateDistraction;
 			mainPropertyKey = PROPERTY_KEY.DistractionActive;
 			mainPropertyValue = false;
 			dataType = typeof(DeactivateDistractionActionData);

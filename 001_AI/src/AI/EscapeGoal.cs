@@ -1,4 +1,3 @@
-using ULib;
 using UnityEngine;
 using UnityEngine.Scripting;
 

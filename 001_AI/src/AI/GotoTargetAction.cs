@@ -126,9 +126,9 @@ namespace AI
             else if (atPosWSP.contextualData != null && context.AwarenessMgr != null && context.AwarenessMgr.GetObjectAwarenessLevel(atPosWSP.contextualData) == AwarenessLevel.Low) {
 
             }
-            else if (context.SuspicionGauge != null && context.SuspicionGauge.CurrentSuspicionStage <= SuspicionStage.IDLE && atPosWSP.contextualData != null) {
+            else if (context.SuspicionGauge != null && context.SuspicionGauge.CurrentSuspicionStage <= SuspicionGauge.SuspicionStage.NO_SUSPICION && atPosWSP.contextualData != null) {
                 // Reached only when the target's awareness level is not Low, since that branch
-                // sets nothing and ends the chain. At IDLE suspicion or below, an unconscious
+                // sets nothing and ends the chain. With no suspicion, an unconscious
                 // Actor target becomes the disturbance.
                 Actor act = atPosWSP.contextualData.GetComponent<Actor>();
                 if (act != null && act.IsUnconscious())
@@ -192,7 +192,7 @@ namespace AI
 			bool result;
 			// Arrival alone is not enough. Engagement must not be WAITING, and
 			// CanCompleteGoToTarget must agree.
-			if(context.GetTraversalStatus() == TraversalStatus.DESTINATION_REACHED && context.GetEngagementStatus() != Actor.EngagementStatus.WAITING && context.CanCompleteGoToTarget())
+			if(context.GetTraversalStatus() == TraversalStatus.COMPLETE && context.GetEngagementStatus() != Actor.EngagementStatus.WAITING && context.CanCompleteGoToTarget())
 			{
 				result = true;
             }

@@ -1,4 +1,3 @@
-using Cloudstoy.AI;
 
 namespace AI
 {

@@ -1,4 +1,3 @@
-using ULib;
 using UnityEngine;
 using UnityEngine.Scripting;
 
@@ -33,12 +32,12 @@ namespace AI
 
         public override void ApplySatisfactionProperties(ref WorldState worldState)
         {
-            // Low awareness together with a suspicion stage below CLUELESS turns this into a
+            // Low awareness together with a suspicion stage below local search turns this into a
             // disturbance check of the target itself.
             if (contextOwner.AwarenessMgr != null && 
-                contextOwner.AwarenessMgr.GetObjectAwarenessLevel(investigationTarget) <= AwarenessLevel.RECOGNIZED &&
+                contextOwner.AwarenessMgr.GetObjectAwarenessLevel(investigationTarget) <= AwarenessLevel.Low &&
                 contextOwner.SuspicionGauge != null && 
-                contextOwner.SuspicionGauge.CurrentSuspicionStage < SuspicionStage.CLUELESS)
+                contextOwner.SuspicionGauge.CurrentSuspicionStage < SuspicionGauge.SuspicionStage.LOCAL_SEARCH_BEHAVIOR)
             {
                 worldState.SetProperty(PROPERTY_KEY.DisturbanceExists, PROPERTY_TYPE.Variable, investigationTarget);
                 lookAtVers = true;
@@ -57,7 +56,7 @@ namespace AI
             if (currentPerception.target != null && contextOwner.IsTargetAThreat(currentPerception.target))
             {
                 TargetAwarenessRating tar = contextOwner.AwarenessMgr.GetTargetAwarenessRating(currentPerception.target);
-                if (tar != null && tar.CurrentAwarenessLevel >= AwarenessLevel.SUSPECTED)
+                if (tar != null && tar.CurrentAwarenessLevel >= AwarenessLevel.Med)
                 {
                     // Aims at a waypoint near where awareness last rose, not at the target itself.
                     Waypoint wp = Waypoint.LocateNearWaypoint(tar.LastIncreasePosition);
@@ -90,7 +89,7 @@ namespace AI
                 if (currentPerception.target != null)
                 {
                     TargetAwarenessRating tar = contextOwner.AwarenessMgr.GetTargetAwarenessRating(currentPerception.target);
-                    result = tar.CurrentAwarenessLevel >= AwarenessLevel.SUSPECTED;
+                    result = tar.CurrentAwarenessLevel >= AwarenessLevel.Med;
                 }
                 else
                 {
@@ -137,7 +136,7 @@ namespace AI
 
             // if we are seeing the investigation target don't cancel
             
-            if (otherTargetRating == null || otherTargetRating.CurrentAwarenessLevel <= AwarenessLevel.BLIP)
+            if (otherTargetRating == null || otherTargetRating.CurrentAwarenessLevel <= AwarenessLevel.None)
             {
                 return false;
             }

@@ -159,7 +159,7 @@ namespace AI
 									// IsLookAtOnLowAwarenessComplete.
 									lookAtTime = 2.0f;
 								}
-								else if(awareness >= AwarenessLevel.Medium)
+								else if(awareness >= AwarenessLevel.Med)
 								{
 									// Shortens the random look, e.g. max 5 gives Random.Range(1,
 									// 5) * 0.4 = 0.4 to 2.0 seconds.

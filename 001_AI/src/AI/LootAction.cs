@@ -47,7 +47,7 @@ namespace AI
 
 			//The key here is that for this preconditions to work they need to be added compatible with the way GotoTarget action 
 			//add the same parameters along with the target
-			preConditions.SetProperty( PROPERTY_KEY.AtTargetPosition, PROPERTY_TYPE.Vector3,  PROPERTY_KEY.TargetLooted);
+			preConditions.SetProperty( PROPERTY_KEY.AtTargetPosition, PROPERTY_TYPE.Variable,  PROPERTY_KEY.TargetLooted);
 			// Looting is the only way this action lets the planner satisfy TargetLooted.
 			effects.SetProperty( PROPERTY_KEY.TargetLooted, PROPERTY_TYPE.Boolean, true );			
 		}

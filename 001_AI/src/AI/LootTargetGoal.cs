@@ -78,7 +78,7 @@ namespace AI
                     {
                         // A loot drop comes from the clicked object, not from the perceived
                         // target.
-                        LootDrop lootDrop = contextOwner.InputInformation.SingleClick.gameObject != null ? contextOwner.InputInformation.SingleClick.gameObject.GetComponent<LootDrop>() : null;
+                        PickUpInventory lootDrop = contextOwner.InputInformation.SingleClick.gameObject != null ? contextOwner.InputInformation.SingleClick.gameObject.GetComponent<PickUpInventory>() : null;
                         if (lootDrop != null)
                         {
                             relevance = intrinsicRelevance;

@@ -71,7 +71,7 @@ namespace AI
 			TryActivate(context);
 
 			// Make sure our hope faces the way she's looking
-			if (PhoneViewMode.IsActive() && context.CoverStatus == eCoverStatus.None)
+			if (PhoneViewMode.IsActive() && context.CoverStatus == CoverStatus.NotInCover)
 			{
 				BioPhone	phone = context.GetOwnPhone();
 				if (phone != null)

@@ -49,7 +49,7 @@ namespace AI
 		{			
 			// Pickpocketing may run alongside pursuit or no action, but not GotoTarget, unlike
 			// looting.
-			if( other.GetID() == ActionID.Pursuit || other.GetID() == ActionID.None)
+			if( other.GetID() == ActionID.Pursuit || other.GetID() == ActionID.Invalid)
 				return true;
 			
 			return false;

@@ -60,7 +60,7 @@ namespace AI
 							Actor targetActor = currentAwareness.target.GetComponent<Actor>();
 							if(targetActor != null && !targetActor.IsIncapacitated())
 							{
-								if(context.AwarenessMgr == null || context.AwarenessMgr.GetObjectAwarenessLevel(currentAwareness.target) >= ai.AwarenessLevel.Aggravated)
+								if(context.AwarenessMgr == null || context.AwarenessMgr.GetObjectAwarenessLevel(currentAwareness.target) >= AwarenessLevel.High)
 								{
 									isValid = targetActor.IsConscious();
 								}

@@ -6,9 +6,7 @@ namespace AI {
     public class UseItemContainerAction : UseSmartObjectAction {
         
         public UseItemContainerAction() {
-            // This shares the UsePointOfInterest id with UsePointOfInterestAction and differs by
-            // the HasItem effect key.
-            id = ActionID.UsePointOfInterest;
+            id = ActionID.UseItemContainer;
             mainPropertyKey = PROPERTY_KEY.HasItem;
         }
 

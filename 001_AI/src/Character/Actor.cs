@@ -471,7 +471,7 @@ public partial class Actor : MonoBehaviour
 
         private void MovingToDoor()
         {
-            if (Context.traversalStatus == TraversalStatus.COMPLETED || Context.traversalStatus == TraversalStatus.NO_PATH)
+            if (Context.traversalStatus == TraversalStatus.COMPLETE || Context.traversalStatus == TraversalStatus.NO_PATH)
             {
                 State = EscortDoorInterruption.LeaderState.Engage_Door;
             }
@@ -535,7 +535,7 @@ public partial class Actor : MonoBehaviour
 
         private void GettingBackInLine()
         {
-            if (Context.traversalStatus == TraversalStatus.COMPLETED || Context.traversalStatus == TraversalStatus.NO_PATH)
+            if (Context.traversalStatus == TraversalStatus.COMPLETE || Context.traversalStatus == TraversalStatus.NO_PATH)
             {
                 State = EscortDoorInterruption.LeaderState.Tell_Captive_To_Get_Back_In_Line;
             }
@@ -683,7 +683,7 @@ public partial class Actor : MonoBehaviour
 
         private void SteppingAside()
         {
-            if (Context.traversalStatus == TraversalStatus.COMPLETED || Context.traversalStatus == TraversalStatus.NO_PATH)
+            if (Context.traversalStatus == TraversalStatus.COMPLETE || Context.traversalStatus == TraversalStatus.NO_PATH)
             {
                 State = EscortDoorInterruption.FollowerState.Waiting_For_Engaged_Captor;
             }
@@ -724,7 +724,7 @@ public partial class Actor : MonoBehaviour
 
         private void GettingBackInLine()
         {
-            if (Context.traversalStatus == TraversalStatus.COMPLETED || Context.traversalStatus == TraversalStatus.NO_PATH)
+            if (Context.traversalStatus == TraversalStatus.COMPLETE || Context.traversalStatus == TraversalStatus.NO_PATH)
             {
                 State = EscortDoorInterruption.FollowerState.Ready_To_Resume_Escort;
             }
@@ -797,13 +797,6 @@ public partial class Actor : MonoBehaviour
         COVER_NORMAL_OUT,
         COVER_NORMAL_IN,
         WAYPOINT_NEIGHBOR,
-    }
-
-    public enum EngagementStatus
-    {
-        NONE = 0,
-        ENGAGING = 1,
-        WAITING = 2,
     }
 
     public delegate void BeginUsingSmartObjectHandler(GameObject smartObject, Actor user);

@@ -34,9 +34,9 @@ namespace MapMode
             MapGeoColor color;
             // The colour depends only on door type and lock state; restriction does not affect it.
             if(doorType == DoorType.Double) {
-                color = locked ? MapGeoColor.DoorDoubleLocked : MapGeoColor.DoorDoubleOpen;
+                color = locked ? MapGeoColor.DOUBLEDOOR_LOCKED : MapGeoColor.DOUBLEDOOR_UNLOCKED;
             } else {
-                color = locked ? MapGeoColor.DoorSingleLocked : MapGeoColor.DoorSingleOpen;
+                color = locked ? MapGeoColor.SINGLEDOOR_LOCKED : MapGeoColor.SINGLEDOOR_UNLOCKED;
             }
             return WorldMapManager.Instance.RetrieveColorByType(color);
         }

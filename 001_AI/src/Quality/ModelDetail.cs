@@ -35,7 +35,7 @@ namespace Quality
 				QualitySettings.blendWeights = BlendWeights.FourBones;
 
 			} 
-			else if (EValue <= EModelDetail.Normal)
+			else if (EValue <= EModelDetail.Medium)
 			{
 				QualitySettings.maximumLODLevel = 0; 
 				QualitySettings.lodBias = 1.0f;

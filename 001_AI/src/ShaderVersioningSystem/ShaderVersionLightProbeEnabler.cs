@@ -17,7 +17,7 @@ namespace ShaderVersioningSystem
         private void Awake()
         {
             // Applied once at runtime, after which the component removes itself.
-            EnableLightProbesOnRenderersFor(ShaderVersioningUtil.ActiveShaderVersion);
+            EnableLightProbesOnRenderersFor(PlatformVersioningSystem.PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType);
             Destroy(this);
         }
 

@@ -14,7 +14,7 @@ namespace ShaderVersioningSystem
         void Awake()
         {
             // Applied once at runtime, after which the component removes itself.
-            DisableLightmapsOnRenderersFor(ShaderVersioningUtil.ActiveShaderVersion);
+            DisableLightmapsOnRenderersFor(PlatformVersioningSystem.PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType);
             Destroy(this);
         }
 

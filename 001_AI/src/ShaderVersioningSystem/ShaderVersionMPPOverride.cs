@@ -16,7 +16,7 @@ namespace ShaderVersioningSystem
 
         void Awake()
         {
-            SwapToVersion(ShaderVersioningUtil.ActiveShaderVersion);
+            SwapToVersion(PlatformVersioningSystem.PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType);
             // Applied once at runtime, after which the component removes itself.
             Destroy(this);
         }

@@ -316,7 +316,7 @@ namespace TorbeRen
 
 		void SetGlitchEnableState( bool enabled ){
 			// The glitch turns on only above High post-effect quality, even when asked for.
-			glitch.enabled = enabled && (int)Quality.PostEffects.EValue > (int)Quality.PostEffects.High;
+			glitch.enabled = enabled && (int)Quality.PostEffects.EValue > (int)Quality.EPostEffects.High;
 		}
 	}
 }	

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Haystack.Vectrosity {
+namespace Vectrosity {
 /// <summary>
 /// Fog is 0, so an unset field means Fog rather than None.
 /// </summary>

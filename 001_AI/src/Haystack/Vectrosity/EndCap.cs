@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Haystack.Vectrosity {
+namespace Vectrosity {
 /// <summary>
 /// Front is 0, so an unset field means Front rather than None.
 /// </summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Haystack.Vectrosity {
+namespace Vectrosity {
 /// <summary>
 /// Fill is 0, so an unset field means Fill rather than None.
 /// </summary>

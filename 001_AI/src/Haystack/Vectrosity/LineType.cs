@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Haystack.Vectrosity {
+namespace Vectrosity {
 /// <summary>
 /// Continuous is 0, so an unset field means a continuous line.
 /// </summary>

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-namespace Haystack.Vectrosity {
+namespace Vectrosity {
 /// <summary>
 /// Dynamic is 0, so an unset field means Dynamic rather than None.
 /// </summary>

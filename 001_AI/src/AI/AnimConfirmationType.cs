@@ -1,0 +1,8 @@
+namespace AI
+{
+	public enum AnimConfirmationType
+	{
+		Name,
+		Tag,
+	}
+}

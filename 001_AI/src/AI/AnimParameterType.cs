@@ -1,0 +1,10 @@
+namespace AI
+{
+	public enum AnimParameterType
+	{
+		Int,
+		Bool,
+		Trigger,
+		Crossfade,
+	}
+}

@@ -1,0 +1,8 @@
+public partial class Actor
+{
+	public enum OneShotType
+	{
+		BOOLEAN,
+		INTEGER,
+	}
+}

@@ -1,0 +1,9 @@
+public enum AttackingStatus
+{
+	NOT_ATTACKING,
+	ACTIVELY_ATTACKING,
+	COMPLETED_ATTACKING,
+	NO_WEAPON,
+	INVALID,
+	TOO_FAR,
+}

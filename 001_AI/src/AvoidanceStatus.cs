@@ -1,0 +1,5 @@
+public enum AvoidanceStatus
+{
+	NOT_AVOIDING,
+	ACTIVELY_AVOIDING,
+}

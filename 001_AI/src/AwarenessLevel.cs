@@ -1,0 +1,7 @@
+public enum AwarenessLevel
+{
+	None,
+	Low,
+	Med,
+	High,
+}

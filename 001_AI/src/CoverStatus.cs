@@ -1,0 +1,7 @@
+public enum CoverStatus
+{
+	NotInCover,
+	EnteringCover,
+	InCover,
+	ExitingCover,
+}

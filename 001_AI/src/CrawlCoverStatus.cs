@@ -1,0 +1,7 @@
+public enum CrawlCoverStatus
+{
+	NotInCrawlCover,
+	EnteringCrawlCover,
+	InCrawlCover,
+	ExitingCrawlCover,
+}

@@ -1,0 +1,7 @@
+public enum EStealingStatus
+{
+	NOT_STEALING,
+	ACTIVELY_STEALING,
+	COMPLETED_STEALING,
+	TOO_FAR,
+}

@@ -1,0 +1,8 @@
+public enum Facing
+{
+	NONE,
+	FORWARD,
+	BACK,
+	LEFT,
+	RIGHT,
+}

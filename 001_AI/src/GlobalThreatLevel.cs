@@ -1,0 +1,7 @@
+public enum GlobalThreatLevel
+{
+	GUARDED,
+	ELEVATED,
+	HIGH,
+	SEVERE,
+}

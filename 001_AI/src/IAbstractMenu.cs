@@ -1,0 +1,4 @@
+public interface IAbstractMenu
+{
+	void Close();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an item that is used up.
+/// </summary>
+public interface IConsumable
+{
+}

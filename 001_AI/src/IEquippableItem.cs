@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks an item that can be equipped.
+/// </summary>
+public interface IEquippableItem
+{
+}

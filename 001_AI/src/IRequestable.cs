@@ -1,0 +1,9 @@
+/// <summary>
+/// Something that can be requested and released, such as a RequestCounter.
+/// </summary>
+public interface IRequestable
+{
+    bool Request();
+
+    bool Release();
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Something that saves and restores its own state.
+/// </summary>
+public interface ISerializable
+{
+    void Save();
+
+    void Load();
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// What a hack restriction popup tells when it is closed.
+/// </summary>
+public interface IUIHackRestrictionPopupClient
+{
+    void HandleOnRestrictionClose();
+}

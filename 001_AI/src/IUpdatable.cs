@@ -1,0 +1,7 @@
+/// <summary>
+/// Something advanced once a frame by its owner.
+/// </summary>
+public interface IUpdatable
+{
+	void Update(float deltaTime);
+}

@@ -1,0 +1,8 @@
+public enum RadioStatus
+{
+	NO_CALL,
+	STARTING_CALL,
+	CALLING,
+	FINISHED_CALLING,
+	CANCELED,
+}

@@ -1,0 +1,81 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class PlatformServicesTests
+{
+	public PlatformServicesTests()
+	{
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void GooglePlayGamesHasNoSignedInPlayer()
+	{
+		bool? signedIn = null;
+		GooglePlayGamesBridge.AskToAuthenticatePlayer(ok => signedIn = ok);
+		GooglePlayGamesBridge.UnlockAchievement(0, true);
+		TestScene.Run(0.5f);
+
+		Assert.False(GooglePlayGamesBridge.isAuthenticated());
+		Assert.Null(signedIn);
+		Assert.Null(GooglePlayGamesBridge.playerDisplayName);
+	}
+
+	[Fact]
+	public void OrbTextMarkedWithLocIdsIsLocalized()
+	{
+		LocalizationManager.SetCurrentLanguage(LocalizationManager.Languages.English);
+		TorbeRen.HaystackSettingsOrbData orb = new GameObject("Orb").AddComponent<TorbeRen.HaystackSettingsOrbData>();
+		TestScene.SetField(orb, "_phaseOneData", new TorbeRen.HaystackSettingsOrbAudioData());
+		TestScene.SetField(orb, "_phaseTwoData", new TorbeRen.HaystackSettingsOrbAudioDataPhaseTwo());
+		TestScene.SetField(orb, "_phaseThreeData", new TorbeRen.HaystackSettingsOrbAudioDataPhaseThree());
+		TestScene.SetField(orb, "_name", "TestDialog1");
+
+		orb.Init();
+
+		Assert.Equal("First line\nsecond \"line\"", orb.GetName(1));
+		Assert.Equal("LOCALIZED NOT FOUND", orb.GetLocation(1));
+		Assert.Equal("127.0.0.1", orb.GetIP(1));
+	}
+
+	[Fact]
+	public void ZipDownloadProgressCountsTheLocalCopyAgainstTheRemoteFile()
+	{
+		string dir = TestScene.FreshDataPath();
+		string remote = Path.Combine(dir, "remote.zip");
+		File.WriteAllBytes(remote, new byte[100]);
+		string local = Path.Combine(dir, "local", "content.zip");
+		Directory.CreateDirectory(Path.GetDirectoryName(local));
+		File.WriteAllBytes(local, new byte[50]);
+
+		Assert.Equal(0.475f, new ZipFileDownloader(local, new System.Uri(remote).AbsoluteUri).DownloadProgress, 3);
+
+		File.WriteAllBytes(local, new byte[100]);
+		ZipFileDownloader complete = new ZipFileDownloader(local, remote);
+		complete.UnzipFile();
+		Assert.True(complete.IsUnzipping);
+		Assert.True(File.Exists(Path.Combine(dir, "local", "content.txt")));
+		Assert.Equal(0.95f, complete.DownloadProgress, 3);
+	}
+
+	[Fact]
+	public void JsonValuesAreWrittenWithTheTagOfTheirType()
+	{
+		Assert.Equal("a\nb", SimpleJSON.JSON.Parse("\"a\\nb\"").Value);
+		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.IntValue, Serialized("5")[0]);
+		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.FloatValue, Serialized("2.5")[0]);
+		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.BoolValue, Serialized("true")[0]);
+		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.Value, Serialized("\"word\"")[0]);
+		Assert.Equal("\"say \\\"hi\\\"\"", new SimpleJSON.JSONData("say \"hi\"").ToString());
+	}
+
+	static byte[] Serialized(string json)
+	{
+		using (MemoryStream stream = new MemoryStream())
+		{
+			SimpleJSON.JSON.Parse(json).Serialize(new BinaryWriter(stream));
+			return stream.ToArray();
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class StoreTests
+{
+	public StoreTests()
+	{
+		EngineLoop.Reset();
+	}
+
+	[Fact]
+	public void WithNoStoreOnThisPlatformNothingIsOwnedAndBuyingChangesNothing()
+	{
+		BooleanExpression notSeasonPass = BooleanExpressionFactory.CreateFromPrefixList(new BooleanExpressionFactory.BooleanExpressionType[] {
+			BooleanExpressionFactory.BooleanExpressionType.NOT, BooleanExpressionFactory.BooleanExpressionType.SeasonPassPurchased });
+		BooleanExpression episodeTwo = BooleanExpressionFactory.CreateFromPrefixList(new BooleanExpressionFactory.BooleanExpressionType[] {
+			BooleanExpressionFactory.BooleanExpressionType.EpisodeTwoPurchased });
+
+		PlatformIndependentStoreManager.BuyProduct(Products.SeasonPass, "test");
+		PlatformIndependentStoreManager.BuyProduct(Products.Chapter2);
+		TestScene.Run(1f);
+
+		Assert.True(notSeasonPass.IsTrue());
+		Assert.False(episodeTwo.IsTrue());
+		Assert.Equal(0, PlatformIndependentStoreManager.PaidChaptersPurchased);
+		Assert.False(PlatformIndependentStoreManager.SeasonPassPurchasedVerified);
+		Assert.Equal(ProductPurchaseState.NotDetermined, PlatformIndependentStoreManager.GetProductPurchaseState(Products.Chapter2));
+	}
+
+	// The Google Play store with its billing answering unpaid: the products are known and can be
+	// bought, but a chapter that was not bought is neither owned nor opened.
+	[Fact]
+	public void GooglePlayKeepsAnUnboughtChapterClosed()
+	{
+		TestScene.FreshDataPath();
+		GooglePlayIABDataHolder holder = new GameObject("GooglePlayIABDataHolder").AddComponent<GooglePlayIABDataHolder>();
+		foreach (GooglePlayIABDataHolder.Identifiers identifier in Enum.GetValues(typeof(GooglePlayIABDataHolder.Identifiers)))
+			holder.identifiers.Add("sku." + identifier);
+		typeof(GooglePlayIABDataHolder).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, holder);
+		Products? purchased = null;
+		GooglePlayPricingManager.PurchasedProductEvent += p => purchased = p;
+
+		GooglePlayPricingManager.Init();
+		Assert.Equal(ProductPurchaseState.Purchasable, GooglePlayPricingManager.GetProductPurchaseState(Products.Chapter2));
+		Assert.Equal(ProductPurchaseState.Purchasable, GooglePlayPricingManager.GetProductPurchaseState(Products.SeasonPass));
+
+		bool? opened = null;
+		GooglePlayPricingManager.PrepareLevel(Products.Chapter2, ok => opened = ok);
+
+		Assert.False(opened);
+		Assert.Null(purchased);
+		Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter2));
+		Assert.Equal(0, GooglePlayPricingManager.PaidChaptersPurchased);
+		Assert.Equal(ProductPurchaseState.Purchasable, GooglePlayPricingManager.GetProductPurchaseState(Products.Chapter2));
+	}
+
+	[Fact]
+	public void PurchaseCacheEncryptionNeedsTheSameKey()
+	{
+		byte[] data = System.Text.Encoding.UTF8.GetBytes("purchases");
+		byte[] sealedData = new Encryption("device", "salt-of-sixty-four-characters", "vector0123456789").EncryptBytes(data);
+
+		Assert.Equal(data, new Encryption("device", "salt-of-sixty-four-characters", "vector0123456789").DecryptBytes(sealedData));
+		Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() =>
+			new Encryption("other device", "salt-of-sixty-four-characters", "vector0123456789").DecryptBytes(sealedData));
+	}
+}
