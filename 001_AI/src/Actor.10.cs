@@ -440,7 +440,7 @@ public partial class Actor : MonoBehaviour
                 }
                 else if (float.IsInfinity(actor.currentPerception.primaryCombatEffect.TimeLeft))
                 {
-                    if ((int)suspicionGauge.GetCurrentSuspicionStage() < (int)SuspicionGauge.SuspicionLevel.HIGH)
+                    if ((int)suspicionGauge.GetCurrentSuspicionStage() < (int)SuspicionGauge.SuspicionWeight.HIGH)
                     {
                         AddSuspicionStimuli(SuspicionGauge.SuspicionWeight.HIGH);
                     }

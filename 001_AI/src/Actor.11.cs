@@ -212,7 +212,7 @@ public partial class Actor : MonoBehaviour
             suspicionGauge.AddStimuli(stimuli);
             // Reaching Suspicious or above restarts the 30 second local search countdown. Any
             // stimulus re-arms the global threat raise.
-            if (suspicionGauge.GetCurrentSuspicionStage() >= SuspicionGauge.Stage.Suspicious) {
+            if (suspicionGauge.GetCurrentSuspicionStage() >= SuspicionGauge.SuspicionStage.LOCAL_SEARCH_BEHAVIOR) {
                 countdownOnLocalSearch = 30f;
             }
             hasRaisedGlobalThreatLevelAfterLastStimuli = false;

@@ -602,7 +602,7 @@ public partial class Actor : MonoBehaviour
     {
         if (suspicionGauge != null)
         {
-            if (newSuspicionStage == SuspicionGauge.SuspicionStage.NONE)
+            if (newSuspicionStage == SuspicionGauge.SuspicionStage.NO_SUSPICION)
             {
                 // NONE is the only stage that lowers minimumMood. The others only raise it to at
                 // least SUSPICIOUS.

@@ -195,7 +195,7 @@ public partial class Actor : MonoBehaviour
 				{
 					// Hiding-spot cues play only below the HAS_TALKED threat level; a cue missing
 					// from the sheet falls back to the generic line.
-					if (component.IsHidingSpot && this.currentPerception.perceivedThreatLevel < EncounterNumber.HAS_TALKED)
+					if (component.IsHidingSpot && this.currentPerception.perceivedThreatLevel < Actor.PerceivedSafetyLevel.IN_DANGER)
 					{
 						string text;
 						bool cueForWalkingToHidingSpot = HopeDialogIds.GetCueForWalkingToHidingSpot(component.HidingSpotType, out text);
@@ -450,7 +450,7 @@ public partial class Actor : MonoBehaviour
 				this.EnterUltratechState(Actor.UltratechState.STARTING_PEEK);
 				this.peekScheduled = false;
 			}
-			else if (this.currentPerception.perceivedThreatLevel < EncounterNumber.HAS_TALKED)
+			else if (this.currentPerception.perceivedThreatLevel < Actor.PerceivedSafetyLevel.IN_DANGER)
 			{
 				if (this.CouldSeeAThreatAroundCorner(this.coverFacing, num, false))
 				{

@@ -325,7 +325,7 @@ public partial class Actor : MonoBehaviour
 		{
 			if (traversalStatus == TraversalStatus.TRAVERSING || traversalStatus == TraversalStatus.NO_PATH)
 			{
-				if (avoidanceStatus == AvoidanceStatus.NONE)
+				if (avoidanceStatus == AvoidanceStatus.NOT_AVOIDING)
 				{
 					Vector3 dirToDestination = other.nextDestination != null ? other.nextDestination.position - other.transform.position : other.transform.forward;
 					Vector3 dirForward = dirToDestination;
@@ -363,7 +363,7 @@ public partial class Actor : MonoBehaviour
 			}
 			else if (traversalStatus == TraversalStatus.WAITING)
 			{
-				if (avoidanceStatus == AvoidanceStatus.NONE && currentPath != null)
+				if (avoidanceStatus == AvoidanceStatus.NOT_AVOIDING && currentPath != null)
 				{
 					Vector3 dirToDestination = other.nextDestination != null ? other.nextDestination.position - other.transform.position : other.transform.forward;
 					Vector3 dirForward = dirToDestination;

@@ -237,7 +237,7 @@ public partial class Actor : MonoBehaviour
                 {
                     switch (activeWeapon.GetAnimationType())
                     {
-                        case Weapon.AnimationType.Tase:
+                        case Weapon.AnimationType.Melee:
                             action = UIStatus.Action.ATTACKING_TASE;
                             break;
 

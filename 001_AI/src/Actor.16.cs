@@ -711,24 +711,24 @@ public partial class Actor : MonoBehaviour
         // Slots 0 to 4 are Left, ForwardLeft, Forward, ForwardRight and Right. searchHits is only
         // OR-ed, so callers must pass it in as 0.
         if (Physics.Raycast(kneelocation, forwardLeft, out results[1], distance, layerMask))
-            searchHits |= (int)CollisionSensorHit.ForwardLeft;
+            searchHits |= (int)CollisionSensor.ForwardLeft;
 
         // The side rays reach just past the capsule, so they only catch walls directly beside it.
         if (Physics.Raycast(kneelocation, -Transform.right, out results[0],
             (IsGamepadCrouched ? gamepadCapsuleRadius : colliderData.GetRadius()) + lookAheadHorizOffsets, layerMask))
-            searchHits |= (int)CollisionSensorHit.Left;
+            searchHits |= (int)CollisionSensor.Left;
 
         if (Physics.Raycast(kneelocation, forwardRight, out results[3],
             distance, layerMask))
-            searchHits |= (int)CollisionSensorHit.ForwardRight;
+            searchHits |= (int)CollisionSensor.ForwardRight;
 
         if (Physics.Raycast(kneelocation, Transform.right, out results[4],
             (IsGamepadCrouched ? gamepadCapsuleRadius : colliderData.GetRadius()) + lookAheadHorizOffsets, layerMask))
-            searchHits |= (int)CollisionSensorHit.Right;
+            searchHits |= (int)CollisionSensor.Right;
 
         if (Physics.Raycast(kneelocation, Transform.forward, out results[2],
             distance, layerMask))
-            searchHits |= (int)CollisionSensorHit.Forward;
+            searchHits |= (int)CollisionSensor.Forward;
     }
 
     private bool FoundFalseCornerCoverEntry(out NavMeshHit result)
@@ -1111,7 +1111,7 @@ public partial class Actor : MonoBehaviour
             {
                 switch (activeWeapon.GetAnimationType())
                 {
-                    case Weapon.AnimationType.Tased:
+                    case Weapon.AnimationType.Melee:
                         ret = UIStatus.Action.ATTACKING_TASE;
                         break;
                     case Weapon.AnimationType.Spray:

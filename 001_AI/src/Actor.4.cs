@@ -71,7 +71,7 @@ public partial class Actor : MonoBehaviour
                                     // waypoint leaves the status as it was.
                                     if (wasAvoidanceWaypoint)
                                     {
-                                        avoidanceStatus = nextDestination.avoidancePoint ? AvoidanceStatus.AVOIDING : AvoidanceStatus.NOT_AVOIDING;
+                                        avoidanceStatus = nextDestination.avoidancePoint ? AvoidanceStatus.ACTIVELY_AVOIDING : AvoidanceStatus.NOT_AVOIDING;
                                     }
                                 }
                                 else
@@ -477,7 +477,7 @@ public partial class Actor : MonoBehaviour
             {
                 ResumeMovement();
             }
-            else if (coverStatus == CoverStatus.NOT_IN_COVER && IsPathToPositionDirect(target.transform.position, Vector3.up))
+            else if (coverStatus == CoverStatus.NotInCover && IsPathToPositionDirect(target.transform.position, Vector3.up))
             {
                 // There's still a direct line of sight to target;
                 // just follow it (skip cover, skip walls).
@@ -1406,7 +1406,7 @@ public partial class Actor : MonoBehaviour
             && !IsBeingEscorted()
             && !IsConfined()
             && (traversalStatus == TraversalStatus.COMPLETE || traversalStatus == TraversalStatus.NO_PATH)
-            && coverStatus == CoverStatus.NOT_IN_COVER
+            && coverStatus == CoverStatus.NotInCover
             && GetThreatLevel() != PerceivedSafetyLevel.IN_DANGER;
 
         return canDoQuickEscapeToCoverInIdle;

@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 using Rewired;
 using Rewired.Data;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.Assertions;
 using UnityEngine.Events;
 using VacuumShaders.CurvedWorld;
@@ -62,7 +61,7 @@ public partial class Actor : MonoBehaviour {
                         if (waypointBase != null && !waypointBase.IsOccluded()) {
                             // This uses a radius of 0 and passes not-occluded, because the goal
                             // was just tested as not occluded.
-                            Waypoint safeWaypointNearby = Waypoint.CheckSafeWaypointNearby(waypointBase, 0, coverSelectionSearchDepth, false, true, false, true);
+                            Waypoint safeWaypointNearby = Waypoint.CheckSafeWaypointNearby(waypointBase, 0, coverSelectionSearchDepth, false, true, false, true, false);
                             if (safeWaypointNearby != null && safeWaypointNearby != waypointBase) {
                                 Waypoint waypointToOccupy2 = FindSmartCornerOnSameEdge(safeWaypointNearby, 1);
                                 if (waypointToOccupy2 != null) {

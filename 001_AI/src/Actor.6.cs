@@ -413,7 +413,7 @@ public partial class Actor : MonoBehaviour {
                         if (target != null)
                         {
                             //Current objects attention oracle aware
-                            if (awarenessMgr == null || awarenessMgr.GetObjectAwarenessLevel(objComps.gameObject) > AwarenessLevel.Unaware)
+                            if (awarenessMgr == null || awarenessMgr.GetObjectAwarenessLevel(objComps.gameObject) > AwarenessLevel.None)
                             {
                                 //Measure distance from target
                                 float sqrDistance = (objComps.transform.position - _cachedTransform.position).sqrMagnitude;

@@ -451,19 +451,19 @@ public partial class Actor : MonoBehaviour {
                 if (equippedWeapon != null) {
                     if (!equippedWeapon.Holstered) {
                         // If they aren't holstered yet
-                        if (IsPlayingAnimationTag(AnimHashes.weaponUnequipping, canBeAnyParameter: false)) {
+                        if (IsPlayingAnimationTag(AnimHashes.weaponUnequipping, 0)) {
                             animator.SetInteger(AnimHashes.weaponUnequipping, 0);
 
                             float normalizedTime;
                             if (IsPlayingAnimationTag(AnimHashes.weaponUnequipping, 0, out normalizedTime)
                                 && normalizedTime > 0.5f) {
                                 combatStance = CombatStance.NotReady;
-                                equippedWeapon.Holster(pose : true);
+                                equippedWeapon.Holster(playEffects : true);
                             }
                         } else if (animator.GetInteger(AnimHashes.weaponUnequipping) == 0) {
                             // Already finished unequipping, go to NotReady and holster
                             combatStance = CombatStance.NotReady;
-                            equippedWeapon.Holster(pose : true);
+                            equippedWeapon.Holster(playEffects : true);
                         } else if (enterStance) {
                             // Changed mind, go back to Ready
                             combatStance = CombatStance.Ready;
@@ -506,7 +506,7 @@ public partial class Actor : MonoBehaviour {
         if (equippedWeapon != null) {
             animator.SetInteger(AnimHashes.weaponEquipping, 0);
             animator.SetInteger(AnimHashes.weaponUnequipping, 0);
-            equippedWeapon.Holster(pose : false);
+            equippedWeapon.Holster(playEffects : false);
         }
     }
 
@@ -920,7 +920,7 @@ public partial class Actor : MonoBehaviour {
             // actor's hurt sound.
             bool isLastBullet = this == grappleInfo.WinningActor && nextAlreadyFiredCount == info.ShotsToBeFired;
             
-            if (info.Weapon.CinematicFire(grappleInfo.GetOtherActor(this), isLastBullet, winner : this == grappleInfo.WinningActor)) {    // true if they hear
+            if (info.Weapon.CinematicFire(grappleInfo.GetOtherActor(this), isLastBullet, useAmmo : this == grappleInfo.WinningActor)) {    // true if they hear
                 // The count only advances when CinematicFire returns true. Otherwise the same shot
                 // is retried on a later frame.
                 info.ShotsAlreadyFired = nextAlreadyFiredCount;

@@ -432,7 +432,7 @@ public partial class Actor : MonoBehaviour {
 		if(captive != null) {
 			if(confiningStatus == EConfiningStatus.NOT_CONFINING)
 			{
-				if(traversalStatus == Character.TraversalStatus.COMPLETE)
+				if(traversalStatus == TraversalStatus.COMPLETE)
 				{
 					BeginConfine(true);
 				}
@@ -796,7 +796,7 @@ public partial class Actor : MonoBehaviour {
             // Sentries with a single wait direction pause for a while.
             if (currentPerception.assignedPatrol != null)
             {
-                AIPatrol patrol = currentPerception.assignedPatrol;
+                PatrolRoute patrol = currentPerception.assignedPatrol;
                 if (patrol.Sentry && patrolPoint.WaitDirections.Count <= 1)
                 {
                     // A sentry with at most one direction waits at least 10 seconds, even when the
@@ -996,12 +996,13 @@ public partial class Actor : MonoBehaviour {
 			Actor lookAtActor = lookAtTarget.GetComponent<Actor>();
 			// A target that vanished adds LOW suspicion, NONE for a disguised actor. A target
 			// without an Actor also counts as LOW.
-			AddSuspicionStimuli(lookAtActor != null && lookAtActor.Disguised ? SuspicionGauge.SuspicionWeight.NONE : SuspicionGauge.SuspicionWeight.LOW);
+			if (lookAtActor == null || !lookAtActor.Disguised)
+				AddSuspicionStimuli(SuspicionGauge.SuspicionWeight.LOW);
 		} else {
-			AwarenessMgr.EAwareness awareness = awarenessMgr.GetObjectAwarenessLevel(lookAtTarget);
+			AwarenessLevel awareness = awarenessMgr.GetObjectAwarenessLevel(lookAtTarget);
 
 			// Awareness at Unaware or above ends the look. Anything below it keeps the look going.
-			if(awareness >= AwarenessMgr.EAwareness.Unaware) {
+			if(awareness >= AwarenessLevel.None) {
 				isComplete = true;
 			} else {
 				isComplete = false;

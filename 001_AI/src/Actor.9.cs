@@ -336,7 +336,7 @@ public partial class Actor : MonoBehaviour
         this.ClearRequestedHeading();
         // Match targeting needs a tagged state to track, so it is started only for tag-confirmed
         // animations.
-        if (playbackData.ConfirmationType == AnimController.PlayConfirmationType.ByAnimatorTag)
+        if (playbackData.ConfirmationType == AnimConfirmationType.Tag)
         {
             // The weight mask matches horizontal position only (Y weight 0) with full rotation,
             // between normalized times 0.4 and 0.74 of the tagged state.
@@ -348,7 +348,7 @@ public partial class Actor : MonoBehaviour
         this.SetEngagementNode(null);
         // The entry cue is spoken only below Medium threat. The specific cue is used when the wild
         // sheet has it, otherwise the generic one. Spot types without a cue stay silent.
-        if (this.currentPerception.perceivedThreatLevel < AwarenessMgr.RatingThreatLevels.Medium)
+        if (this.currentPerception.perceivedThreatLevel < Actor.PerceivedSafetyLevel.POTENTIAL_DANGER)
         {
             string nameCue;
             bool cueForEnteringHidingSpot = HopeDialogIds.GetCueForEnteringHidingSpot(hidingPOI.HidingSpotType, out nameCue);
@@ -853,7 +853,7 @@ public partial class Actor : MonoBehaviour
     {
         bool result;
         // Tag-confirmed animations are checked by state tag, and the others by state name.
-        if (anim.ConfirmationType == AnimController.PlayConfirmationType.ByAnimatorTag)
+        if (anim.ConfirmationType == AnimConfirmationType.Tag)
         {
             result = this.IsPlayingAnimationTag(anim.TagHash, layer, out n, currentOnly);
         }
@@ -872,7 +872,7 @@ public partial class Actor : MonoBehaviour
     public bool IsEndingAnimation(IAnimationPlaybackData anim, int layer = 0)
     {
         bool result;
-        if (anim.ConfirmationType == AnimController.PlayConfirmationType.ByAnimatorTag)
+        if (anim.ConfirmationType == AnimConfirmationType.Tag)
         {
             result = this.IsEndingAnimationTag(anim.TagHash, layer);
         }

@@ -308,6 +308,31 @@ public partial class Actor : MonoBehaviour
     }
     #endregion
 
+    #region Escort
+    /// <summary>
+    /// Ends this captive's escort at once: it is locked in its cell, and its captor carries on as
+    /// after a confinement. Without a cell the captive is simply released.
+    /// </summary>
+    public void SkipEscort()
+    {
+        Actor leader = captor;
+        if (leader == null)
+        {
+            return;
+        }
+        if (confinedCell == null)
+        {
+            EscapeEscort(false);
+            return;
+        }
+        Teleport(confinedCell.transform.position, false);
+        isConfinedToCell = true;
+        confinedCell.LockUp(false);
+        captor = null;
+        leader.SkipToConfinement_Captor(this);
+    }
+    #endregion
+
     #region Doors
     public void BeginOpenDoor()
     {

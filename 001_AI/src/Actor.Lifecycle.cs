@@ -39,8 +39,8 @@ public partial class Actor : MonoBehaviour
             currentAnimationStateInfo = new AnimationStateInfo[animator.layerCount];
             nextAnimationStateInfo = new AnimationStateInfo[animator.layerCount];
             lookAtManager = new LookAtManager(animator);
+            headTransform = GetBoneTransform(HumanBodyBones.Head);
         }
-        headTransform = GetBoneTransform(HumanBodyBones.Head);
         if (visionReference == null)
         {
             visionReference = headTransform != null ? headTransform : _cachedTransform;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using AI;
 using Rewired;
 using UnityEngine;
-using UnityEngine.AI;
 
 /// <summary>
 /// The state of an actor: its components, its tuning values, and what its other pieces keep

@@ -862,7 +862,7 @@ public class AudioStreamController : MonoBehaviour
 
                 if (actor != null && !actor.IsPlayer() && actor.SuspicionGauge != null)
                 {
-                    if (actor.SuspicionGauge.CurrentSuspicionStage > SuspicionStage.NONE || actor.HighlyAwareOfAnyThreat)
+                    if (actor.SuspicionGauge.CurrentSuspicionStage > SuspicionGauge.SuspicionStage.NO_SUSPICION || actor.HighlyAwareOfAnyThreat)
                     {
                         awareOfHopeOnAnySuspiciousGuard = true;
                         break;

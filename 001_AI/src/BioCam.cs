@@ -115,7 +115,7 @@ public class BioCam : BioObject, IBioCam
 	public Texture2D ColorCorrectionRamp => colorRamp;
 	public float ColorVibrance => colorVibrance;
 	public float ActiveColorVibrance =>
-		(PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType == ShaderVersion.GLES || !_overrideVibranceOnMobile) ? colorVibrance : _colorVibranceMobile;
+		(PlatformVersioningSystemUtil.GetPlatformEmulationMode().ShaderType == ShaderVersion.PhysicallyBased || !_overrideVibranceOnMobile) ? colorVibrance : _colorVibranceMobile;
 	public FogSettings FogSettings => fogSettings;
 	protected virtual string CameraCueSheetName => "UI_CAMERA";
 	protected virtual string CameraMoveStartAudioCue => "UI_Camera_ServoStart";

@@ -362,7 +362,7 @@ public abstract class BioHack : BaseHack
 	    if (!this.hasBeenInitialized)
 	    {
 		    this.OverrideHackLevel(this.hackerLevel);
-		    CueSheetManager.RequestCueSheet(this.hackSoundCueSheet);
+		    CueSheetManager.RequestCueSheet(hackSoundCueSheet);
 		    this.SetupHackSounds();
 		    this.hasBeenInitialized = true;
 		    this.InitCustom();
@@ -413,7 +413,7 @@ public abstract class BioHack : BaseHack
 
     protected virtual string GetDefaultLoopCue()
     {
-	    return this.defaultSuccessLoopCue;
+	    return defaultSuccessLoopCue;
     }
 
     protected virtual string GetDefaultSuccessCue()
@@ -423,7 +423,7 @@ public abstract class BioHack : BaseHack
 
     protected virtual string GetDefaultFailCue()
     {
-	    return this.defaultFailCue;
+	    return defaultFailCue;
     }
 
     private void OnDestroy()
@@ -435,7 +435,7 @@ public abstract class BioHack : BaseHack
     {
 	    if (this.hasBeenInitialized)
 	    {
-		    CueSheetManager.ReleaseCueSheet(this.hackSoundCueSheet);
+		    CueSheetManager.ReleaseCueSheet(hackSoundCueSheet);
 	    }
 	    this.StopHackLoop();
 	    // The shared list is nulled when its last entry leaves, so AllBioHacks can be null.

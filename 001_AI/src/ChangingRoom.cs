@@ -47,8 +47,7 @@ public class ChangingRoom : MonoBehaviour
 
     public static bool Supported()
     {
-        var platform = PlatformVersioningSystem.BuildPlatformUtil;
-        return platform.IsPlaystationPlatform();
+        return PlatformVersioningSystem.BuildPlatformUtil.IsPlaystationPlatform();
     }
 
     /// <summary>

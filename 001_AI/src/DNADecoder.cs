@@ -151,7 +151,7 @@ public class DNADecoder : ItemBasedInteractableGeneric<DNADecoder> {
             if (deletedEncodedDish &&
                 ItemDatabase.Instance
                 .ConstructBaseItemInstance(null, decodedID, out decItemInst,
-                allowUnowned: true)) {
+                isVisibleOnInventory: true)) {
                 if (Actor.GetPlayer().AddItem(decItemInst)) {
                     ProgressionMgr.StatTracker.CurrentEpisode.OnPetriDishDecoded();
                 }

@@ -183,7 +183,7 @@ public class DoorTrigger : MonoBehaviour
 
 	private void OnTriggerEnter( Collider other )
     {
-    	Actor actor = Actor.GetActorFromCollider( other, includeChildren: true );
+    	Actor actor = Actor.GetActorFromCollider( other, helperOnly: true );
 
     	// The Contains check keeps a second collider of the same actor from adding it twice and
     	// subscribing to its inventory twice.
@@ -234,7 +234,7 @@ public class DoorTrigger : MonoBehaviour
 
     private void OnTriggerExit( Collider other )
     {
-    	Actor actor = Actor.GetActorFromCollider( other, includeChildren: true );
+    	Actor actor = Actor.GetActorFromCollider( other, helperOnly: true );
 
         // Remove returns false for an actor that was never tracked, so an exit without a matching
         // enter does nothing.

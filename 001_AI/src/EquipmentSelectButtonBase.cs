@@ -9,8 +9,6 @@ using UnityEngine;
 /// </summary>
 public abstract class EquipmentSelectButtonBase : MonoBehaviour
 {
-    private const string AudioCueSheet = "UI_NETWORK";
-
     [SerializeField]
     private UINetworkButtonSlot _buttonSlotPrefab = null;
     [SerializeField]
@@ -133,7 +131,10 @@ public abstract class EquipmentSelectButtonBase : MonoBehaviour
         SetButtonStates(selecting || controlState == NetworkMode.UserControlState.Gameplay || controlState == NetworkMode.UserControlState.Network);
         if (selecting != _showingSlots)
         {
-            AudioCuePlayer.PlayAudioCue(AudioCueSheet, selecting ? GetOpenAudioCue() : GetCloseAudioCue(), Vector3.zero, AudioCuePlayer.PlaySpeedMatch.AlwaysContinue);
+            if (UINetwork.Instance != null)
+            {
+                UINetwork.Instance.PlaySoundEffect(selecting ? GetOpenAudioCue() : GetCloseAudioCue());
+            }
             ShowButtonSlots(selecting);
         }
     }

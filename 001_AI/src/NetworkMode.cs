@@ -187,6 +187,7 @@ public class NetworkMode : MonoBehaviour
 
 	public static NetworkMode Instance { get { return instance; } }
 	public static bool Debug_ForceNetworkReplacementShader { get; set; }
+	public static bool _debugAllowNetworkMode = false;
 
 	private PhoneCall	_currentPhoneCall = null;
 

@@ -23,13 +23,14 @@ public class PinCodeHack : BioHack
                 UsageRestrictions usageRestrictions = containingDoor.UsageRestrictions;
                 if (usageRestrictions != null)
                 {
-                    // The OnActivate result picks the sound.
-                    if (usageRestrictions.OnActivate(Actor.GetPlayer()) == false)
+                    // Whether the player satisfies the restrictions picks the sound.
+                    if (UsageRestrictions.IsSatisfied(usageRestrictions.DoesActorSatisfy(Actor.GetPlayer())) == false)
                     {
                         PlayFailSound();
                     }
                     else
                     {
+                        usageRestrictions.OnUsed(Actor.GetPlayer());
                         PlaySuccessSound();
                     }
                 }

@@ -291,7 +291,7 @@ public class OnlyNormalSpeedStrategy : PlaySpeedMatchStrategy
     public override void OnPlaySpeedChange(AudioCuePlayerData cuePlayerData, TimeManager.PlaySpeed playSpeed)
     {
         // The cue is paused in both slow and pause modes.
-        if (playSpeed == TimeManager.PlaySpeed.NORMAL)
+        if (playSpeed == TimeManager.PlaySpeed.DEFAULT_SPEED)
         {
             cuePlayerData.ResumeCue();
         }

@@ -354,7 +354,7 @@ public class PlayerSaveData
         _equippedWeaponBaseItemID = null;
 
         // hidden inventory
-        _hiddenInventory = new MasterInventory();
+        _hiddenInventory = new MasterInventory(null, null);
     }
 
     bool CacheLiveStateSnapshot_Inventory()
@@ -368,8 +368,8 @@ public class PlayerSaveData
             {
                 // Builds a separate instance instead of keeping a reference to the live inventory,
                 // so the snapshot is not the same object the game keeps changing.
-                _inventory = new MasterInventory();
-                _inventory.ReplaceWithInventory(inventory);
+                _inventory = new MasterInventory(null, null);
+                _inventory.ReplaceWithInventory(inventory, false);
 
                 // which weapon was the player using at the time of save
                 _equippedWeaponBaseItemID = inventory.EquippedWeaponItem != null ? inventory.EquippedWeaponItem.BaseItem.ID : null;
@@ -404,8 +404,8 @@ public class PlayerSaveData
             MasterInventory hiddenInventory = ProgressionMgr.Instance.HiddenPlayerInventory;
             if (hiddenInventory != null)
             {
-                _hiddenInventory = new MasterInventory();
-                _hiddenInventory.ReplaceWithInventory(hiddenInventory);
+                _hiddenInventory = new MasterInventory(null, null);
+                _hiddenInventory.ReplaceWithInventory(hiddenInventory, false);
 
                 success = true;
             }
@@ -425,7 +425,7 @@ public class PlayerSaveData
             {
                 if (_inventory != null)
                 {
-                    inventory.ReplaceWithInventory(_inventory);
+                    inventory.ReplaceWithInventory(_inventory, false);
 
                     // Every weapon in the restored inventory gets SetupWeaponInstance before any
                     // equip is attempted.
@@ -495,7 +495,7 @@ public class PlayerSaveData
             {
                 if (_hiddenInventory != null)
                 {
-                    hiddenInventory.ReplaceWithInventory(_hiddenInventory);
+                    hiddenInventory.ReplaceWithInventory(_hiddenInventory, false);
 
                     success = true;
                 }

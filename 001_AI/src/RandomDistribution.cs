@@ -2,8 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public interface IDistributionSet {
-  System.Collections.Generic.IList<int[]> Items { get; set; }
-  int Quota { get; set; }
+  System.Collections.Generic.IList<int[]> Items { get; }
+  int Quota { get; }
 }
 
 public class DistributionSet : IDistributionSet {

@@ -145,7 +145,7 @@ public class ToggleHack : BioHack
     {
         if (this.CanUseHack())
         {
-            if ((usageRestrictions == null) || (UsageRestrictions.ESatisfaction.REGULAR == usageRestrictions.DoesPlayerSatisfy(hackChecks: true)))
+            if ((usageRestrictions == null) || (UsageRestrictions.ESatisfaction.REGULAR == usageRestrictions.DoesPlayerSatisfy(testOnly: true)))
             {
                 if (!NeedsToLaunchUsedUIPopUpBasedOnRestrictions())
                     this.OnClickedInternalBaseHack();
@@ -176,7 +176,7 @@ public class ToggleHack : BioHack
         if( usageRestrictions != null && player != null)
         {
             object outObj;
-            UsageRestrictions.ESatisfaction result = usageRestrictions.DoesPlayerSatisfy(out outObj, hackChecks : true);
+            UsageRestrictions.ESatisfaction result = usageRestrictions.DoesPlayerSatisfy(out outObj, testOnly : true);
 
             //feedback to player that his hack doesn't have the high enough level required to gain access
             switch (result)

@@ -37,6 +37,8 @@ public class UIInventory : MonoBehaviour
     private UIPassportPanel passportPanel = null;
     [SerializeField]
     private GameObject sidebar = null;
+    [SerializeField]
+    private GenericUIClickButtonCallback closeButton = null;
 
     private UICollectManager collectManager;
     private InventoryStyle inventoryStyle = InventoryStyle.FULL_INVENTORY;
@@ -72,6 +74,10 @@ public class UIInventory : MonoBehaviour
     {
         instance = this;
         collectManager = GetComponent<UICollectManager>();
+        if (closeButton != null)
+        {
+            closeButton.RegisterCallback(Close);
+        }
     }
 
     void OnDestroy()

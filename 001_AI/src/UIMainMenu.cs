@@ -82,6 +82,14 @@ public class UIMainMenu : Singleton<UIMainMenu>
         get { return episode4WarningUI; }
     }
 
+    protected override void OnDestroyCustom()
+    {
+        if (saveDataManager != null)
+        {
+            SaveLoadMgr.OnPostReconcile -= saveDataManager.Refresh;
+        }
+    }
+
     /// <summary>
     /// Hides the page shown and shows the new one. Going back to the page this one was opened from
     /// keeps that page's own way back.

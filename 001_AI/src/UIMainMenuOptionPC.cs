@@ -358,7 +358,7 @@ public class UIMainMenuOptionPC : UIMainMenuContentManager
 
             // The disclaimer appears only for languages other than English. If the string has no
             // localization, "English Only" is shown.
-            if (LocalizationManager.GetCurrentLanguage() != Language.English)
+            if (LocalizationManager.GetCurrentLanguage() != LocalizationManager.Languages.English)
             {
                 _devComDisclaimer.gameObject.SetActive(true);
                 _devComDisclaimer.text = HardcodedLocalizedTextManager.getLocalizedString("UIMainMenuOptionPC73468168", "English Only");

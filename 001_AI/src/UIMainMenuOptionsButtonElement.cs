@@ -5,6 +5,11 @@ using UnityEngine;
 /// </summary>
 public class UIMainMenuOptionsButtonElement : UIMainMenuOptionsElement
 {
+    /// <summary>
+    /// The script on the button that acts on its click.
+    /// </summary>
+    public MonoBehaviour button;
+
     [SerializeField]
     private UILabel buttonLabel = null;
 

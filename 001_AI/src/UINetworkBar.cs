@@ -55,6 +55,7 @@ public class UINetworkBar : MonoBehaviour
     }
 
     private static UINetworkBar instance = null;
+    private static WorldProperties createdFor = null;
 
     /// <summary>
     /// Screens ask for the screen points of the widgets' leader lines: each handler adds its pairs.
@@ -67,6 +68,8 @@ public class UINetworkBar : MonoBehaviour
     public UIPanel uiPanel;
     public UIAtlas uiAtlas;
 
+    [SerializeField]
+    private GameObject barRoot = null;
     [SerializeField]
     private UILabel cameraNameLabel = null;
     [SerializeField]
@@ -103,14 +106,20 @@ public class UINetworkBar : MonoBehaviour
 
     /// <summary>
     /// The scene's bar, or one made from the WorldProperties prefab the first time it is asked for.
+    /// A scene's properties make one bar only, so none comes back while the scene is torn down.
     /// </summary>
     public static UINetworkBar Instance
     {
         get
         {
-            if (instance == null && WorldProperties.Instance != null && WorldProperties.Instance.UINetworkBar != null)
+            if (instance == null)
             {
-                UnityEngine.Object.Instantiate(WorldProperties.Instance.UINetworkBar);
+                WorldProperties worldProperties = WorldProperties.Instance;
+                if (worldProperties != null && worldProperties != createdFor && worldProperties.UINetworkBar != null)
+                {
+                    createdFor = worldProperties;
+                    UnityEngine.Object.Instantiate(worldProperties.UINetworkBar);
+                }
             }
             return instance;
         }
@@ -273,15 +282,14 @@ public class UINetworkBar : MonoBehaviour
         activeGuards.Remove(guard);
     }
 
+    /// <summary>
+    /// Shows or hides the bar's own HUD; the screens parented to the UI stay as they are.
+    /// </summary>
     public void SetNetworkBarPanelActive(bool active)
     {
-        if (uiPanel != null)
+        if (barRoot != null)
         {
-            uiPanel.alpha = active ? 1f : 0f;
-        }
-        if (topBar != null)
-        {
-            topBar.SetActive(active && IsTopBarAllowed());
+            barRoot.SetActive(active);
         }
     }
 

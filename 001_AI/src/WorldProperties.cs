@@ -28,6 +28,10 @@ public class WorldProperties : MonoBehaviour
 	public Material mat_CameraFader = null;
 	public Material mat_Predictor = null;
 	public Material mat_widgetLine = null;
+	public Material mat_Iris = null;
+	public Material mat_PortalMode = null;
+	public GameObject BMIMarker = null;
+	[HideInInspector] public Mesh VisionConeMesh = null;
 
 	public Texture2D networkRamp = null;
 	public Texture2D networkFov = null;

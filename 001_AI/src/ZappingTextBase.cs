@@ -33,6 +33,14 @@ public abstract class ZappingTextBase : MonoBehaviour
 
     protected abstract void SetDisplayedText(string text);
 
+    /// <summary>
+    /// The text the effect spells out.
+    /// </summary>
+    protected virtual string GetTextToShow()
+    {
+        return mainText;
+    }
+
     public void Show()
     {
         Show(null);
@@ -43,6 +51,7 @@ public abstract class ZappingTextBase : MonoBehaviour
     /// </summary>
     public void Show(Action onComplete)
     {
+        mainText = GetTextToShow();
         this.onComplete = onComplete;
         elapsed = 0f;
         isZapping = true;

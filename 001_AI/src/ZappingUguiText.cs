@@ -2,28 +2,32 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The zapping text effect on a uGUI text. Its main text is the text it holds when it first shows.
+/// The zapping text effect on a uGUI text: it spells out the text the Text holds when shown.
 /// </summary>
 [RequireComponent(typeof(Text))]
 public class ZappingUguiText : ZappingTextBase
 {
     private Text uiText;
 
-    private void Awake()
+    private Text UiText
     {
-        uiText = GetComponent<Text>();
-        if (string.IsNullOrEmpty(mainText))
+        get
         {
-            mainText = uiText.text;
+            if (uiText == null)
+            {
+                uiText = GetComponent<Text>();
+            }
+            return uiText;
         }
+    }
+
+    protected override string GetTextToShow()
+    {
+        return UiText.text;
     }
 
     protected override void SetDisplayedText(string text)
     {
-        if (uiText == null)
-        {
-            uiText = GetComponent<Text>();
-        }
-        uiText.text = text;
+        UiText.text = text;
     }
 }

@@ -67,6 +67,24 @@ namespace UnityEngine
 			}
 		}
 
+		internal static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>();
+
+		/// A prefab built in code: an inactive object that no scene load unloads; its copies are active.
+		public static GameObject NewPrefab(string name)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.m_Prefab = true;
+			go.m_DontDestroyOnLoad = true;
+			return go;
+		}
+
+		/// An asset built in code that Resources.Load finds under the path, as a Resources folder would hold it.
+		public static void AddResource(string path, Object asset)
+		{
+			s_Resources[path] = asset;
+		}
+
 		/// Destroys every object at once and sets the clock back to zero (between tests).
 		public static void Reset()
 		{
@@ -90,6 +108,7 @@ namespace UnityEngine
 				}
 			}
 			Object.ClearRegistry();
+			s_Resources.Clear();
 			s_Behaviours.Clear();
 			s_StartQueue.Clear();
 			s_Coroutines.Clear();

@@ -12,6 +12,7 @@ namespace UnityEngine
 		internal string m_Tag = "Untagged";
 		internal int m_Layer;
 		internal bool m_DontDestroyOnLoad;
+		internal bool m_Prefab;
 
 		public GameObject() : this("New Game Object")
 		{

@@ -266,6 +266,8 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> clones = new List<Component>();
 			GameObject rootClone = CloneHierarchy(sourceGo, map, clones);
+			if (sourceGo.m_Prefab)
+				rootClone.m_ActiveSelf = true;
 			rootClone.name = sourceGo.name + "(Clone)";
 			foreach (Component c in clones)
 				CopyFields(c, map);

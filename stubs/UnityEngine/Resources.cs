@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: loads text assets from the Resources folder beside the program; other assets (prefabs, textures...) are not written and load as null.
+// Stand-in for UnityEngine.Resources: loads text assets from the Resources folder beside the program; other assets (prefabs, textures...) load as null unless the host has added one (EngineLoop.AddResource).
 using System;
 using System.IO;
 
@@ -16,6 +16,11 @@ namespace UnityEngine
 
 		public static Object Load(string path, Type systemTypeInstance)
 		{
+			Object asset;
+			if (path != null && EngineLoop.s_Resources.TryGetValue(path, out asset) && systemTypeInstance.IsInstanceOfType(asset))
+			{
+				return asset;
+			}
 			if (string.IsNullOrEmpty(path) || !systemTypeInstance.IsAssignableFrom(typeof(TextAsset)))
 			{
 				return null;

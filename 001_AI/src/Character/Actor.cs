@@ -454,7 +454,8 @@ public partial class Actor : MonoBehaviour
             {
                 // Any result other than TRAVERSING means already in place or no path, so the door
                 // is engaged from where the leader stands.
-                if (Context.MoveToDestination(engagementAlignment.transform.position) == TraversalStatus.TRAVERSING)
+                Context.MoveToDestination(engagementAlignment.transform.position);
+                if (Context.traversalStatus == TraversalStatus.TRAVERSING)
                 {
                     State = EscortDoorInterruption.LeaderState.Moving_To_Door;
                 }
@@ -522,7 +523,8 @@ public partial class Actor : MonoBehaviour
         {
             // The follower is told to wait only when the leader actually has to walk back.
             // Otherwise the leader goes straight to calling the captive back.
-            if (Context.MoveToDestination(preInterruptEscortPosition) == TraversalStatus.TRAVERSING)
+            Context.MoveToDestination(preInterruptEscortPosition);
+            if (Context.traversalStatus == TraversalStatus.TRAVERSING)
             {
                 State = EscortDoorInterruption.LeaderState.Getting_Back_In_Line;
                 GetPartnerInterruption().State = FollowerState.Waiting_For_Captor_To_Get_Back_In_Line;
@@ -712,7 +714,8 @@ public partial class Actor : MonoBehaviour
         private void GetBackInLine()
         {
             // Like the leader, a non-TRAVERSING result counts as already back in line.
-            if (Context.MoveToDestination(preInterruptEscortPosition) == TraversalStatus.TRAVERSING)
+            Context.MoveToDestination(preInterruptEscortPosition);
+            if (Context.traversalStatus == TraversalStatus.TRAVERSING)
             {
                 State = EscortDoorInterruption.FollowerState.Getting_Back_In_Line;
             }

@@ -4,4 +4,12 @@ using System;
 public static class LevelLoader
 {
 	public static event Action OnLoadComplete;
+
+	internal static void RaiseLoadComplete()
+	{
+		if (OnLoadComplete != null)
+		{
+			OnLoadComplete();
+		}
+	}
 }

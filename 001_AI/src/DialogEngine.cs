@@ -1,0 +1,114 @@
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the dialog scenes whose subtitles are up: DialogManager starts one for each line it
+/// plays while subtitles are on, and the line's AudioCuePlayer ends it when it stops.
+/// </summary>
+public class DialogEngine : MonoBehaviour
+{
+    public enum SubtitleDisplayOption
+    {
+        Standard
+    }
+
+    /// <summary>
+    /// One spoken line on screen.
+    /// </summary>
+    public class DialogScene
+    {
+        public string CueSheet;
+        public string CueName;
+        public string AudioCueName;
+        public SubtitleDisplayOption DisplayOption;
+    }
+
+    private static DialogEngine instance;
+
+    private readonly List<DialogScene> activeScenes = new List<DialogScene>();
+
+    public static DialogEngine Instance
+    {
+        get { return instance; }
+    }
+
+    /// <summary>
+    /// Where the subtitles are shown.
+    /// </summary>
+    public UISubtitles UISubtitles { get; set; }
+
+    /// <summary>
+    /// The lines on screen, oldest first.
+    /// </summary>
+    public IList<DialogScene> ActiveScenes
+    {
+        get { return activeScenes.AsReadOnly(); }
+    }
+
+    private void Awake()
+    {
+        instance = this;
+    }
+
+    private void OnDestroy()
+    {
+        if (instance == this)
+        {
+            instance = null;
+        }
+    }
+
+    public DialogScene StartDialog(string cueSheet, string cueName, string audioCueName, SubtitleDisplayOption displayOption)
+    {
+        DialogScene scene = new DialogScene
+        {
+            CueSheet = cueSheet,
+            CueName = cueName,
+            AudioCueName = audioCueName,
+            DisplayOption = displayOption
+        };
+        activeScenes.Add(scene);
+        return scene;
+    }
+
+    public void EndDialog(DialogScene scene)
+    {
+        activeScenes.Remove(scene);
+    }
+
+    /// <summary>
+    /// Wraps the text after startIndex at word boundaries so no line is longer than
+    /// maxCharactersPerLine, using at most maxLines lines; what is left after the last break stays
+    /// on the last line.
+    /// </summary>
+    public static string InsertAutomaticLineBreaks(string text, int startIndex, int maxCharactersPerLine, int maxLines)
+    {
+        if (string.IsNullOrEmpty(text) || startIndex >= text.Length)
+        {
+            return text;
+        }
+
+        StringBuilder result = new StringBuilder(text.Substring(0, startIndex));
+        string[] words = text.Substring(startIndex).Split(' ');
+        int lineLength = 0;
+        int lines = 1;
+        for (int i = 0; i < words.Length; ++i)
+        {
+            if (lineLength > 0 && lineLength + 1 + words[i].Length > maxCharactersPerLine && lines < maxLines)
+            {
+                result.Append('\n');
+                lineLength = 0;
+                ++lines;
+            }
+            else if (i > 0)
+            {
+                result.Append(' ');
+                ++lineLength;
+            }
+            result.Append(words[i]);
+            lineLength += words[i].Length;
+        }
+        return result.ToString();
+    }
+}

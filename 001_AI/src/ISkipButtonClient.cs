@@ -1,0 +1,13 @@
+/// <summary>
+/// What a skip button asks of the sequence it can skip.
+/// </summary>
+public interface ISkipButtonClient
+{
+    bool SkipButtonTimesOut();
+
+    bool CanSkip();
+
+    bool CanDisplay();
+
+    void PerformSkip();
+}

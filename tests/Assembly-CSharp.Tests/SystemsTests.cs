@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class SystemsTests
+{
+	public SystemsTests()
+	{
+		EngineLoop.Reset();
+	}
+
+	class CountingEvent : DynamicEvent
+	{
+		public int Starts;
+
+		public override void StartEvent()
+		{
+			Starts++;
+		}
+	}
+
+	[Fact]
+	public void PauseAndSlowRequestsSetTheTimeScalePauseFirst()
+	{
+		SafeRequester slow = new SafeRequester(TimeManager.RequestSlow);
+		SafeRequester pause = new SafeRequester(TimeManager.RequestPause);
+
+		slow.Request();
+		Assert.Equal(TimeScales.SlowMotionTimeScale, Time.timeScale);
+		pause.Request();
+		Assert.Equal(TimeScales.PauseTimeScale, Time.timeScale);
+		Assert.True(TimeManager.IsGamePaused());
+
+		pause.Release();
+		Assert.Equal(TimeScales.SlowMotionTimeScale, Time.timeScale);
+		slow.Release();
+		Assert.Equal(TimeScales.DefaultTimeScale, Time.timeScale);
+	}
+
+	[Fact]
+	public void ScreenFadeEventCallsItsChainedEventOnceWhenTheFadeEnds()
+	{
+		ScreenColorFade.CreateInstance();
+		CountingEvent chained = new GameObject("Chained").AddComponent<CountingEvent>();
+		GameObject go = new GameObject("Fade");
+		ScreenFade fade = go.AddComponent<ScreenFade>();
+		ScreenFadeEvent fadeEvent = go.AddComponent<ScreenFadeEvent>();
+		DynamicEventFunctionSpecifier onComplete = new DynamicEventFunctionSpecifier();
+		TestScene.SetField(onComplete, "dynamicEvent", chained);
+		TestScene.SetField(fadeEvent, "screenFade", fade);
+		TestScene.SetField(fadeEvent, "toCallOnFadeComplete", onComplete);
+
+		fadeEvent.StartEvent();
+		TestScene.Run(0.5f);
+		Assert.True(ScreenColorFade.Instance.FadeActive);
+		Assert.Equal(0, chained.Starts);
+
+		TestScene.Run(0.75f);
+		Assert.Equal(1, chained.Starts);
+		Assert.False(ScreenColorFade.Instance.FadeActive);
+		Assert.Equal(Color.clear, ScreenColorFade.Instance.GetCurrentFadeColor());
+	}
+
+	[Fact]
+	public void RandomOrderDialogNeverRepeatsATakeAndSkipsDisabledOnes()
+	{
+		DialogCueData data = new DialogCueData { Name = "Idle", Order = DialogCueData.DialogsOrder.RandomOrder };
+		foreach (string take in new[] { "VO_Idle01", "VO_Idle02", "VO_Idle03", "VO_Idle04" })
+			data.Varients.Add(new DialogVarientData { AudioCueName = take, Enabled = take != "VO_Idle04" });
+		DialogCue cue = new DialogCue(data);
+
+		HashSet<string> played = new HashSet<string>();
+		string last = null;
+		for (int i = 0; i < 60; i++)
+		{
+			string take = cue.GetNextVarientData().AudioCueName;
+			Assert.NotEqual(last, take);
+			played.Add(take);
+			last = take;
+		}
+		Assert.Equal(new HashSet<string> { "VO_Idle01", "VO_Idle02", "VO_Idle03" }, played);
+	}
+
+	[Fact]
+	public void LoadingPriorityFollowsTheHighestPriorityRequest()
+	{
+		SafeRequester low = new SafeRequester(ThreadPriorityManager.LowPriorityRequest);
+		SafeRequester high = new SafeRequester(ThreadPriorityManager.HighPriorityRequest);
+
+		low.Request();
+		Assert.Equal(UnityEngine.ThreadPriority.Low, Application.backgroundLoadingPriority);
+		high.Request();
+		Assert.Equal(UnityEngine.ThreadPriority.High, Application.backgroundLoadingPriority);
+		high.Release();
+		Assert.Equal(UnityEngine.ThreadPriority.Low, Application.backgroundLoadingPriority);
+		low.Release();
+		Assert.Equal(UnityEngine.ThreadPriority.BelowNormal, Application.backgroundLoadingPriority);
+	}
+
+	[Fact]
+	public void PCDefaultsWithoutSavedQualityPickTheSupportedResolutionClosestTo720p()
+	{
+		TestScene.FreshDataPath();
+		Screen.SetResolution(1920, 1080, true);
+
+		Quality.AutoDetection.LoadPCDefaults();
+
+		Assert.Equal(1280, Screen.width);
+		Assert.Equal(720, Screen.height);
+		Assert.Equal(60, Quality.FPSCap.Effective.Value);
+	}
+
+	[Fact]
+	public void ASceneLightmapFindsItsSlotAgainAfterAnEarlierSlotIsRemoved()
+	{
+		LightmapData[] slots = new LightmapData[3];
+		for (int i = 0; i < slots.Length; i++)
+			slots[i] = new LightmapData { lightmapFar = new Texture2D(4, 4), lightmapNear = new Texture2D(4, 4) };
+		LightmapSettings.lightmaps = slots;
+		SceneLightmap lightmap = new SceneLightmap { LightmapFar = slots[2].lightmapFar, LightmapNear = slots[2].lightmapNear };
+		Assert.Equal(2, lightmap.FindLightmapIndex());
+
+		Assert.True(LightmapSettingsUtil.RemoveAt(0));
+
+		Assert.Equal(1, lightmap.FindLightmapIndex());
+		Assert.False(LightmapSettingsUtil.IsIndexValid(2));
+	}
+}
