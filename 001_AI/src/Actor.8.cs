@@ -621,7 +621,7 @@ public partial class Actor : MonoBehaviour {
 	private bool IsConfiscationEnabled() {
 		// The order matters: the EASY check runs first, so neither VERY HARD nor Chapter 4 can
 		// turn confiscation on at EASY or easier settings.
-		if((DifficultyMask)InGameOptions.Instance.DifficultySetting >= DifficultyMask.EASY)
+		if(InGameOptions.Instance.DifficultySetting.GetIsOnMask(DifficultyMask.EASY))
 		{
 			// No confiscation on EASY/EASIER difficulty.
 			return false;

@@ -124,10 +124,9 @@ public partial class Actor : MonoBehaviour
 
         CancelMovement();
         UnholsterActiveWeapon(false);
-        PlayOneShotAnimationBool(attackInfo.AnimationHash);
+        PlayOneShotAnimationBool(attackInfo.AnimationHash, attackInfo.AnimationHash, 0);
         timeSinceAttackStarted = 0f;
         attackingStatus = AttackingStatus.ACTIVELY_ATTACKING;
-        MarkActionUsedForWeapon(activeWeapon);
     }
 
     public bool UpdateAttacking_Validate()
@@ -199,6 +198,8 @@ public partial class Actor : MonoBehaviour
         attackingStatus = AttackingStatus.NOT_ATTACKING;
         if (attackInfo != null)
         {
+            // An attack animation that never started is not left queued.
+            CancelOneShotAnimation(attackInfo.AnimationHash);
             attackInfo.Clear();
         }
         StopLookAt();
@@ -216,6 +217,7 @@ public partial class Actor : MonoBehaviour
         }
         if (attackInfo != null)
         {
+            CancelOneShotAnimation(attackInfo.AnimationHash);
             animator.SetBool(attackInfo.AnimationHash, false);
         }
         attackingStatus = AttackingStatus.NOT_ATTACKING;
@@ -248,14 +250,6 @@ public partial class Actor : MonoBehaviour
         if (heading.sqrMagnitude > Mathf.Epsilon)
         {
             RotateTowardsHeading(heading.normalized, RotationDirection.Shortest, traversalRotationSpeedMax, deltaTime);
-        }
-    }
-
-    private void MarkActionUsedForWeapon(Weapon weapon)
-    {
-        if (weapon.GetAnimationType() == Weapon.AnimationType.Throw && (int)AI.ActionID.Attack < timeActionsUsed.Length)
-        {
-            timeActionsUsed[(int)AI.ActionID.Attack] = 0f;
         }
     }
     #endregion

@@ -73,8 +73,8 @@ public partial class Actor : MonoBehaviour
         if (isPlayer)
         {
             _playerActor = this;
+            // Not parented: the held camera frame must not turn with the player.
             heldFrameOfReference = new GameObject(name + "FrameOfReference").transform;
-            heldFrameOfReference.parent = _cachedTransform;
         }
 
         TimeManager.RegisterOnPlaySpeedChangedCallback(OnPlaySpeedChanged);
@@ -318,9 +318,12 @@ public partial class Actor : MonoBehaviour
         UpdateNetviewInventoryObject();
     }
 
+    /// <summary>
+    /// Only the player carries money; it is kept by the progression manager.
+    /// </summary>
     public Currency GetCurrency()
     {
-        return ProgressionMgr.Instance != null ? ProgressionMgr.Instance.PlayerCurrency : null;
+        return isPlayer && ProgressionMgr.Instance != null ? ProgressionMgr.Instance.PlayerCurrency : null;
     }
 
     public WeaponItem GetEquippedWeaponItem()

@@ -359,7 +359,9 @@ public partial class Actor : MonoBehaviour
     private float nextTimeToReconsiderCapture;
     private NonInventoryLoadout nonInventoryLoadout = new NonInventoryLoadout();
     [SerializeField] private CombatEffect.EffectType unarmedDamageType = CombatEffect.EffectType.NoEffect;
-    [SerializeField] private float maxTimeToEquipWeapon = 3.0f;
+    // Also the ceiling on path length when choosing the closest alignment, and the distance a
+    // collision sensor reports when it hits nothing.
+    [SerializeField] private float maxTimeToEquipWeapon = 10.0f;
     [SerializeField] private float timeToConsiderGrenadeThrowOnCapture = 3.0f;
     [SerializeField] private float minTimeBetweenThrows = 10.0f;
     [SerializeField] private bool shouldAttackIfCommanded = true;

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml.Serialization;
-using UnityEngine;
 
 /// <summary>
-/// The costumes, read once from the Resources file xml/Costumes. A costume is unlocked once its
+/// The costumes, read once from the item database's costume file. A costume is unlocked once its
 /// unlock progression event has triggered; the default costume is always available.
 /// </summary>
 public class CostumeDatabase
 {
-	public const string CostumesPath = "xml/Costumes";
 	public const string DefaultCostumeID = "Default";
 
 	public class CostumeData
@@ -58,16 +55,10 @@ public class CostumeDatabase
 
 	private CostumeDatabase()
 	{
-		TextAsset asset = Resources.Load(CostumesPath) as TextAsset;
-		if (asset == null)
+		CostumeDataList list = LocalizationSerializationUtil.LoadLocalizedXMLSerializedObject<CostumeDataList>(ItemDatabase._costumeDatabaseXML);
+		if (list == null)
 		{
 			return;
-		}
-		var serializer = new XmlSerializer(typeof(CostumeDataList));
-		CostumeDataList list;
-		using (var reader = new StringReader(asset.text))
-		{
-			list = (CostumeDataList)serializer.Deserialize(reader);
 		}
 		for (int i = 0; i < list.Costumes.Count; i++)
 		{

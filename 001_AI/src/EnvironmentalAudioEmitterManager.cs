@@ -58,6 +58,10 @@ public class EnvironmentalAudioEmitterManager : MonoBehaviour
 	/// </summary>
 	public void SelectActiveEmitters()
 	{
+		if (emitters == null)
+		{
+			return;
+		}
 		if (BioCamManager.Instance == null || BioCamManager.Instance.ActiveIBioCam == null)
 		{
 			DeactivateAllEmitters();

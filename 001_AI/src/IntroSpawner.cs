@@ -45,10 +45,13 @@ public class IntroSpawner : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by AudioInitializer once the audio is initialized.
+	/// Called by AudioInitializer once the audio is initialized: the saved volumes, dropped while
+	/// the audio was down, are applied now.
 	/// </summary>
 	public void ContinueStart()
 	{
+		UserVolumeControl.SyncAll();
+
 		if (Singleton<UIMainMenu>.Instance == null && _mainMenuPrefab != null)
 		{
 			Instantiate(_mainMenuPrefab);

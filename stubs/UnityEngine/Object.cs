@@ -205,7 +205,10 @@ namespace UnityEngine
 				if (o.m_Registered && type.IsInstanceOfType(o) && IsFindable(o))
 					result.Add(o);
 			}
-			return result.ToArray();
+			// As in Unity, the array's element type is the type asked for, so callers may cast it.
+			Object[] found = (Object[])Array.CreateInstance(type, result.Count);
+			result.CopyTo(found);
+			return found;
 		}
 
 		public static T[] FindObjectsOfType<T>() where T : Object

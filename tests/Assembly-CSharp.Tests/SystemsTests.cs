@@ -125,4 +125,26 @@ public class SystemsTests
 		Assert.Equal(1, lightmap.FindLightmapIndex());
 		Assert.False(LightmapSettingsUtil.IsIndexValid(2));
 	}
+
+	[Fact]
+	public void AStimulusRaisesTheGlobalThreatWhichFallsBackAStepAMinuteUnlessReconfirmed()
+	{
+		GlobalThreatLevelManager threat = new GameObject("Threat").AddComponent<GlobalThreatLevelManager>();
+		SuspicionStimuliEvent stimulus = new GameObject("Stimulus").AddComponent<SuspicionStimuliEvent>();
+		TestScene.SetField(stimulus, "threatLevelRaiseAmount", 2);
+
+		stimulus.StartEvent();
+		Assert.Equal(GlobalThreatLevel.HIGH, threat.CurrentThreatLevel);
+
+		TestScene.Run(45f, 0.25f);
+		threat.ReconfirmThreat();
+		TestScene.Run(45f, 0.25f);
+		Assert.Equal(GlobalThreatLevel.HIGH, threat.CurrentThreatLevel);
+
+		TestScene.Run(20f, 0.25f);
+		Assert.Equal(GlobalThreatLevel.ELEVATED, threat.CurrentThreatLevel);
+		TestScene.Run(60f, 0.25f);
+		Assert.Equal(GlobalThreatLevel.GUARDED, threat.CurrentThreatLevel);
+		Assert.False(threat.CurrentThreatLevelIsAboveMinimum());
+	}
 }

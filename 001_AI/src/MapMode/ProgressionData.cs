@@ -23,7 +23,8 @@ namespace MapMode
         }
 
         /// <summary>
-        /// Reads the selected slot's map progression; nothing is read when there is none.
+        /// Reads the selected slot's map progression; nothing is read without a selected slot or
+        /// stored data.
         /// </summary>
         public static void Initialize(ES2Reader reader)
         {
@@ -35,7 +36,9 @@ namespace MapMode
                     stored = reader.Read<string>(SAVE_TAG);
                 }
             }
-            else if (ES2.Exists(GetCurrentSaveFilePath()))
+            else if (GlobalSingletonWrapper<SaveLoadMgr>.Instance != null
+                && GlobalSingletonWrapper<SaveLoadMgr>.Instance.IsUserSlotSelected()
+                && ES2.Exists(GetCurrentSaveFilePath()))
             {
                 stored = ES2.Load<string>(GetCurrentSaveFilePath());
             }
