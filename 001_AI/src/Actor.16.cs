@@ -711,24 +711,24 @@ public partial class Actor : MonoBehaviour
         // Slots 0 to 4 are Left, ForwardLeft, Forward, ForwardRight and Right. searchHits is only
         // OR-ed, so callers must pass it in as 0.
         if (Physics.Raycast(kneelocation, forwardLeft, out results[1], distance, layerMask))
-            searchHits |= (int)CollisionSensor.ForwardLeft;
+            searchHits |= (int)CollisionSensorHit.ForwardLeft;
 
         // The side rays reach just past the capsule, so they only catch walls directly beside it.
         if (Physics.Raycast(kneelocation, -Transform.right, out results[0],
             (IsGamepadCrouched ? gamepadCapsuleRadius : colliderData.GetRadius()) + lookAheadHorizOffsets, layerMask))
-            searchHits |= (int)CollisionSensor.Left;
+            searchHits |= (int)CollisionSensorHit.Left;
 
         if (Physics.Raycast(kneelocation, forwardRight, out results[3],
             distance, layerMask))
-            searchHits |= (int)CollisionSensor.ForwardRight;
+            searchHits |= (int)CollisionSensorHit.ForwardRight;
 
         if (Physics.Raycast(kneelocation, Transform.right, out results[4],
             (IsGamepadCrouched ? gamepadCapsuleRadius : colliderData.GetRadius()) + lookAheadHorizOffsets, layerMask))
-            searchHits |= (int)CollisionSensor.Right;
+            searchHits |= (int)CollisionSensorHit.Right;
 
         if (Physics.Raycast(kneelocation, Transform.forward, out results[2],
             distance, layerMask))
-            searchHits |= (int)CollisionSensor.Forward;
+            searchHits |= (int)CollisionSensorHit.Forward;
     }
 
     private bool FoundFalseCornerCoverEntry(out NavMeshHit result)

@@ -3,8 +3,9 @@ using System.Text;
 using UnityEngine;
 
 /// <summary>
-/// Keeps the dialog scenes whose subtitles are up: DialogManager starts one for each line it
-/// plays while subtitles are on, and the line's AudioCuePlayer ends it when it stops.
+/// Shows the subtitles of the dialog lines playing: DialogManager starts a scene for each line
+/// with a subtitle while subtitles are on; the scene ends when its subtitle's time is up, or
+/// earlier when the line's AudioCuePlayer is stopped.
 /// </summary>
 public class DialogEngine : MonoBehaviour
 {
@@ -20,8 +21,9 @@ public class DialogEngine : MonoBehaviour
     {
         public string CueSheet;
         public string CueName;
-        public string AudioCueName;
+        public Subtitle Subtitle;
         public SubtitleDisplayOption DisplayOption;
+        public float TimeRemaining;
     }
 
     private static DialogEngine instance;
@@ -59,14 +61,15 @@ public class DialogEngine : MonoBehaviour
         }
     }
 
-    public DialogScene StartDialog(string cueSheet, string cueName, string audioCueName, SubtitleDisplayOption displayOption)
+    public DialogScene StartDialog(string cueSheet, string cueName, Subtitle subtitle, SubtitleDisplayOption displayOption)
     {
         DialogScene scene = new DialogScene
         {
             CueSheet = cueSheet,
             CueName = cueName,
-            AudioCueName = audioCueName,
-            DisplayOption = displayOption
+            Subtitle = subtitle,
+            DisplayOption = displayOption,
+            TimeRemaining = subtitle.TimeDisplayed
         };
         activeScenes.Add(scene);
         return scene;
@@ -75,6 +78,21 @@ public class DialogEngine : MonoBehaviour
     public void EndDialog(DialogScene scene)
     {
         activeScenes.Remove(scene);
+    }
+
+    /// <summary>
+    /// Subtitles run on real time, so they leave the screen during a pause too.
+    /// </summary>
+    private void Update()
+    {
+        for (int i = activeScenes.Count - 1; i >= 0; --i)
+        {
+            activeScenes[i].TimeRemaining -= TimeManager.RealtimeDeltaTime;
+            if (activeScenes[i].TimeRemaining <= 0f)
+            {
+                activeScenes.RemoveAt(i);
+            }
+        }
     }
 
     /// <summary>

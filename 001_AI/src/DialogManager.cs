@@ -97,8 +97,9 @@ public static class DialogManager
 
     /// <summary>
     /// Plays the cue's next take at the position; null when the sheet is not loaded, the cue is
-    /// unknown or no player is free. While subtitles are on, the line gets a dialog scene, which
-    /// the player ends when it stops. onCueFinished is called when the take ends.
+    /// unknown or no player is free. While subtitles are on, a take with a subtitle gets a dialog
+    /// scene, which the player ends if it is stopped first. onCueFinished is called when the take
+    /// ends.
     /// </summary>
     public static AudioCuePlayer PlayDialog(string cueSheet, string cueName, Vector3 position, AudioCuePlayer.PlaySpeedMatch playSpeedMatch, DialogEngine.SubtitleDisplayOption subtitleDisplayOption, Action onCueFinished)
     {
@@ -118,9 +119,9 @@ public static class DialogManager
         AudioCuePlayer cuePlayer = AudioCuePlayer.PlayAudioCue(cueSheet, varient.AudioCueName, position, playSpeedMatch);
         if (cuePlayer != null)
         {
-            if (DialogEngine.Instance != null && AreSubtitlesOn())
+            if (DialogEngine.Instance != null && varient.Subtitle != null && AreSubtitlesOn())
             {
-                cuePlayer.OwnedDialogScene = DialogEngine.Instance.StartDialog(cueSheet, cueName, varient.AudioCueName, subtitleDisplayOption);
+                cuePlayer.OwnedDialogScene = DialogEngine.Instance.StartDialog(cueSheet, cueName, varient.Subtitle, subtitleDisplayOption);
             }
             if (onCueFinished != null)
             {

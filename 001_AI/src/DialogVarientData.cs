@@ -1,7 +1,7 @@
 using System.Xml.Serialization;
 
 /// <summary>
-/// One recorded take of a dialog cue: the audio cue that plays it.
+/// One recorded take of a dialog cue: the audio cue that plays it and its subtitle, if it has one.
 /// </summary>
 public class DialogVarientData
 {
@@ -10,4 +10,6 @@ public class DialogVarientData
 
     [XmlAttribute]
     public string AudioCueName;
+
+    public Subtitle Subtitle;
 }

@@ -9,7 +9,7 @@ public class IntroSpawner : MonoBehaviour
 {
 	private static IntroSpawner instance;
 
-	[SerializeField] private GameObject _mainMenuPrefab;
+	[SerializeField] private GameObject _mainMenuPrefab = null;
 
 	private UIMainMenu _mainMenu;
 

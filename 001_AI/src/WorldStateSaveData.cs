@@ -251,7 +251,7 @@ public static class WorldStateSaveData
 
     private static void OnSceneLoaded(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
     {
-        if (mode != UnityEngine.SceneManagement.LoadSceneMode.Single || roomToRestore == null)
+        if (mode != UnityEngine.SceneManagement.LoadSceneMode.Single || scene.name != roomToRestore)
         {
             return;
         }

@@ -291,6 +291,28 @@ public class AISupportTests
 		Assert.True(nemesis == null);
 	}
 
+	[Fact]
+	public void ATimedMineGasesTheGuardsWithinItsBlast()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		PersonalRadio radio;
+		Actor near = MakeActor("Near", false, out radio);
+		Actor far = MakeActor("Far", false, out radio);
+		Actor hope = MakeActor("Hope", true, out _);
+		far.transform.position = new Vector3(20f, 0f, 0f);
+		hope.transform.position = new Vector3(-20f, 0f, 0f);
+		TestScene.Run(0.05f);
+
+		GameObject mine = new GameObject("SleepGasMine");
+		mine.AddComponent<Explosive>().Owner = hope;
+		mine.AddComponent<Weapons.TimedFuze>();
+		TestScene.Run(4f);
+
+		Assert.True(mine == null);
+		Assert.True(near.IsUnconscious());
+		Assert.False(far.IsUnconscious());
+	}
+
 	static StruggleAnimationSO.PartnerAnimation Partner(string stateName)
 	{
 		StruggleAnimationSO.PartnerAnimation partner = new StruggleAnimationSO.PartnerAnimation();

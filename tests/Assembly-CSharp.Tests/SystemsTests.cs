@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -146,5 +147,41 @@ public class SystemsTests
 		TestScene.Run(60f, 0.25f);
 		Assert.Equal(GlobalThreatLevel.GUARDED, threat.CurrentThreatLevel);
 		Assert.False(threat.CurrentThreatLevelIsAboveMinimum());
+	}
+
+	[Fact]
+	public void AVoiceLineShowsItsSubtitleForTheSubtitlesTimeWhileItsSheetIsRequested()
+	{
+		// The dialog cue sheet a scene's requester would load, as the game ships it.
+		string folder = Path.Combine(System.AppContext.BaseDirectory, "Resources", "Dialog");
+		Directory.CreateDirectory(folder);
+		string sheetFile = Path.Combine(folder, "TestVoice.xml");
+		File.WriteAllText(sheetFile,
+			"<DialogCueSheet><DialogCueData Name=\"Greeting\" Order=\"SequentialLoop\"><Varients>" +
+			"<DialogVarientData AudioCueName=\"VO_Greeting01\"><Subtitle><Text>Hello.</Text><TimeDisplayed>2</TimeDisplayed></Subtitle></DialogVarientData>" +
+			"</Varients></DialogCueData></DialogCueSheet>");
+		try
+		{
+			new GameObject("CriWare").AddComponent<CriWareInitializer>();
+			AudioCuePlayer.InitializePool(true);
+			DialogEngine engine = new GameObject("Dialog").AddComponent<DialogEngine>();
+			Voice voice = new GameObject("Hope").AddComponent<Voice>();
+			DialogCueSheetRequester requester = new DialogCueSheetRequester("TestVoice", true);
+
+			Assert.NotNull(voice.PlayDialog("TestVoice", "Greeting", true));
+			Assert.Equal("Hello.", Assert.Single(engine.ActiveScenes).Subtitle.Text);
+			TestScene.Run(1.5f);
+			Assert.Single(engine.ActiveScenes);
+			TestScene.Run(1f);
+			Assert.Empty(engine.ActiveScenes);
+
+			requester.Dispose();
+			Assert.False(DialogManager.DoesCueExist("TestVoice", "Greeting"));
+			Assert.Null(voice.PlayDialog("TestVoice", "Greeting", true));
+		}
+		finally
+		{
+			File.Delete(sheetFile);
+		}
 	}
 }
