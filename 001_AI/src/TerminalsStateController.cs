@@ -60,7 +60,17 @@ public class TerminalsStateController : MonoBehaviour
         this.getHackerLevel = getHackerLevel;
         TerminalsStateController.getRealtimeDeltaTime = getRealtimeDeltaTime;
         this.onCreateOrDestroy = onCreateOrDestroy;
-        onCreateOrDestroy(gameObject, true);
+    }
+
+    /// <summary>
+    /// The screen is told once the terminal has been filled, the frame after it was made.
+    /// </summary>
+    void Start()
+    {
+        if (onCreateOrDestroy != null)
+        {
+            onCreateOrDestroy(gameObject, true);
+        }
     }
 
     void Update()
