@@ -7,6 +7,7 @@ using UnityEngine;
 
 public static class MainMenuScene
 {
+	public const float FrameTime = 1f / 30f;
 	public static readonly string[] LogoCards = { "Logo_Darkwind", "Headphones", "Logo_NISAmerica", "Logo_Republique" };
 	public const int SaveSlots = 3;
 
@@ -35,6 +36,34 @@ public static class MainMenuScene
 		Set(audio, "_criWareInitializerPrefab", criWareInitializer);
 		Set(audio, "_criAtomPrefab", criAtom);
 		audioInitializer.SetActive(true);
+	}
+
+	/// The main menu shows its title page once the intro logos are over.
+	public static bool MainMenuShown
+	{
+		get
+		{
+			return UIMainMenu.Instance != null && UIMainMenu.Instance.currentContent == UIMainMenu.Content.Index
+				&& UIMainMenu.Instance.GetComponentInChildren<UIMainMenuIndex>() != null;
+		}
+	}
+
+	/// A click as the NGUI camera sends it to the object under the pointer.
+	public static void Click(Component target)
+	{
+		target.SendMessage("OnClick");
+	}
+
+	/// Runs frames until the condition holds or the time is up.
+	public static bool RunUntil(Func<bool> done, float seconds)
+	{
+		for (float t = 0f; t < seconds; t += FrameTime)
+		{
+			EngineLoop.RunFrame(FrameTime);
+			if (done())
+				return true;
+		}
+		return done();
 	}
 
 	static GameObject BuildMainMenuPrefab()

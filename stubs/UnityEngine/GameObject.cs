@@ -192,6 +192,15 @@ namespace UnityEngine
 					ReplaceTransform((Transform)Activator.CreateInstance(componentType, true));
 				return m_Transform;
 			}
+			// Unity adds the components that [RequireComponent] names first.
+			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type required in rc.m_Types)
+				{
+					if (required != null && GetComponent(required) == null)
+						AddComponent(required);
+				}
+			}
 			Component c = (Component)Activator.CreateInstance(componentType, true);
 			c.m_GameObject = this;
 			m_Components.Add(c);
