@@ -1,10 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// The player's input controller in a gameplay scene: it hands input to Hope unless a request
-/// blocks it, keeps the other input blocks (camera, Find Hope button, OMNI toggle), and every
-/// TimeToPlayHopeIdleVO seconds of Hope's input being open tells her she is idle (she speaks an
-/// idle line unless she is moving).
+/// The player's input controller: hands input to Hope unless a request blocks it, and tells her
+/// when she has been idle for TimeToPlayHopeIdleVO seconds.
 /// </summary>
 public class AbcController : MonoBehaviour
 {

@@ -24,9 +24,6 @@ public class CinematicReader : MonoBehaviour
 	[SerializeField]
 	private CineBlock[] cineBlocks;
 
-	[SerializeField]
-	private bool playOnStart = true;
-
 	private static CinematicReader playing;
 	private static SkipCineBlockHandler skipHandlers;
 
@@ -100,13 +97,10 @@ public class CinematicReader : MonoBehaviour
 
 	private void Start()
 	{
-		if (playOnStart)
-		{
-			Play();
-		}
+		Play();
 	}
 
-	public void Play()
+	private void Play()
 	{
 		if (cineBlocks == null || cineBlocks.Length == 0)
 		{

@@ -138,11 +138,8 @@ public class CoverDetector : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Looks along direction for the end of the wall that lies towards aroundDirection: a step of
-	/// outDistance that is not blocked, after which the wall is no longer within aroundDistance,
-	/// is an outside corner. distance is how far along direction the wall ends, found by probing
-	/// back for returnDistance. A door in the way is reported in doorCollider, and ends the
-	/// search unless doors are ignored.
+	/// Looks along direction for the outside corner where the wall towards aroundDirection ends;
+	/// distance is how far along it the wall ends.
 	/// </summary>
 	public static bool GetDistanceToNearestOutsideCorner(Vector3 origin, Vector3 direction, float outDistance, float returnDistance,
 	                                                     Vector3 aroundDirection, float aroundDistance, float width, int layerMask,

@@ -16,10 +16,6 @@ public class DefaultFog : MonoBehaviour
 	{
 		instance = this;
 		FogSettings = GetComponent<FogSettings>();
-		if (FogSettings == null)
-		{
-			FogSettings = gameObject.AddComponent<FogSettings>();
-		}
 	}
 
 	private void OnDestroy()

@@ -19,10 +19,7 @@ public class DialogEngine : MonoBehaviour
     /// </summary>
     public class DialogScene
     {
-        public string CueSheet;
-        public string CueName;
         public Subtitle Subtitle;
-        public SubtitleDisplayOption DisplayOption;
         public float TimeRemaining;
     }
 
@@ -61,23 +58,35 @@ public class DialogEngine : MonoBehaviour
         }
     }
 
-    public DialogScene StartDialog(string cueSheet, string cueName, Subtitle subtitle, SubtitleDisplayOption displayOption)
+    public DialogScene StartDialog(Subtitle subtitle)
     {
         DialogScene scene = new DialogScene
         {
-            CueSheet = cueSheet,
-            CueName = cueName,
             Subtitle = subtitle,
-            DisplayOption = displayOption,
             TimeRemaining = subtitle.TimeDisplayed
         };
         activeScenes.Add(scene);
+        RefreshSubtitles();
         return scene;
     }
 
     public void EndDialog(DialogScene scene)
     {
-        activeScenes.Remove(scene);
+        if (activeScenes.Remove(scene))
+        {
+            RefreshSubtitles();
+        }
+    }
+
+    /// <summary>
+    /// The label shows the newest line on screen.
+    /// </summary>
+    private void RefreshSubtitles()
+    {
+        if (UISubtitles != null && UISubtitles.Label != null)
+        {
+            UISubtitles.Label.text = activeScenes.Count > 0 ? activeScenes[activeScenes.Count - 1].Subtitle.Text : string.Empty;
+        }
     }
 
     /// <summary>
@@ -91,6 +100,7 @@ public class DialogEngine : MonoBehaviour
             if (activeScenes[i].TimeRemaining <= 0f)
             {
                 activeScenes.RemoveAt(i);
+                RefreshSubtitles();
             }
         }
     }

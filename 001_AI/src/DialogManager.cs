@@ -5,10 +5,8 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 /// <summary>
-/// Plays dialog lines. A dialog cue sheet is the text asset "Dialog/&lt;sheet&gt;", a
-/// DialogCueSheet element holding DialogCueData elements, together with the audio cue sheet of the
-/// same name. Sheets are loaded by reference count: each successful RequestCueSheet needs a
-/// ReleaseCueSheet.
+/// Plays dialog lines from the cue sheets in Resources/Dialog, loaded by reference count with
+/// their audio cue sheets.
 /// </summary>
 public static class DialogManager
 {
@@ -96,10 +94,8 @@ public static class DialogManager
     }
 
     /// <summary>
-    /// Plays the cue's next take at the position; null when the sheet is not loaded, the cue is
-    /// unknown or no player is free. While subtitles are on, a take with a subtitle gets a dialog
-    /// scene, which the player ends if it is stopped first. onCueFinished is called when the take
-    /// ends.
+    /// Plays the cue's next take at the position, with its subtitle while subtitles are on; null
+    /// when the cue is not loaded or no player is free.
     /// </summary>
     public static AudioCuePlayer PlayDialog(string cueSheet, string cueName, Vector3 position, AudioCuePlayer.PlaySpeedMatch playSpeedMatch, DialogEngine.SubtitleDisplayOption subtitleDisplayOption, Action onCueFinished)
     {
@@ -121,7 +117,7 @@ public static class DialogManager
         {
             if (DialogEngine.Instance != null && varient.Subtitle != null && AreSubtitlesOn())
             {
-                cuePlayer.OwnedDialogScene = DialogEngine.Instance.StartDialog(cueSheet, cueName, varient.Subtitle, subtitleDisplayOption);
+                cuePlayer.OwnedDialogScene = DialogEngine.Instance.StartDialog(varient.Subtitle);
             }
             if (onCueFinished != null)
             {

@@ -5,7 +5,7 @@ using UnityEngine;
 /// The level's ambient sound sources. Only those within reach of the active view play: they are
 /// chosen again after each camera switch, or every frame while UpdateAutomatically is set.
 /// </summary>
-public class EnvironmentalAudioEmitterManager : MonoBehaviour
+public class EnvironmentalAudioEmitterManager : Singleton<EnvironmentalAudioEmitterManager>
 {
 	[Serializable]
 	public class Emitter
@@ -19,10 +19,6 @@ public class EnvironmentalAudioEmitterManager : MonoBehaviour
 		public AudioCuePlayer player;
 	}
 
-	private static EnvironmentalAudioEmitterManager instance;
-
-	public static EnvironmentalAudioEmitterManager Instance { get { return instance; } }
-
 	[SerializeField]
 	private Emitter[] emitters;
 
@@ -31,18 +27,9 @@ public class EnvironmentalAudioEmitterManager : MonoBehaviour
 
 	public bool UpdateAutomatically { get { return updateAutomatically; } }
 
-	private void Awake()
-	{
-		instance = this;
-	}
-
-	private void OnDestroy()
+	protected override void OnDestroyCustom()
 	{
 		DeactivateAllEmitters();
-		if (instance == this)
-		{
-			instance = null;
-		}
 	}
 
 	private void Update()

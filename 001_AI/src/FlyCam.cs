@@ -1,15 +1,12 @@
 using UnityEngine;
 
 /// <summary>
-/// A free-flying debug camera on the main camera. While enabled and in active use it moves the
-/// camera with the movement axes and keeps BioCamManager from placing it.
+/// A free-flying debug camera on the main camera. While enabled and in active use it keeps
+/// BioCamManager from placing the camera.
 /// </summary>
 public class FlyCam : MonoBehaviour
 {
 	public bool enable;
-
-	[SerializeField]
-	private float speed = 10f;
 
 	private bool inActiveUse;
 
@@ -26,14 +23,5 @@ public class FlyCam : MonoBehaviour
 	public void SetInActiveUse(bool inUse)
 	{
 		inActiveUse = inUse;
-	}
-
-	private void Update()
-	{
-		if (enable && inActiveUse)
-		{
-			Vector3 move = new Vector3(Input.GetAxis("Horizontal"), 0f, Input.GetAxis("Vertical"));
-			transform.position += transform.rotation * move * speed * Time.unscaledDeltaTime;
-		}
 	}
 }

@@ -5,12 +5,8 @@ using UnityEngine;
 /// The popup that names each item the player picks up, one after another. While anything holds
 /// RequestHide, the popup is hidden and the items wait.
 /// </summary>
-public class ItemPickUpToast : MonoBehaviour
+public class ItemPickUpToast : Singleton<ItemPickUpToast>
 {
-    private static ItemPickUpToast instance;
-
-    public static ItemPickUpToast Instance { get { return instance; } }
-
     [SerializeField]
     private GameObject toastRoot;
     [SerializeField]
@@ -28,16 +24,7 @@ public class ItemPickUpToast : MonoBehaviour
 
     private void Awake()
     {
-        instance = this;
         ShowToast(null);
-    }
-
-    private void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-        }
     }
 
     public void OnItemPickUp(BaseItem item)

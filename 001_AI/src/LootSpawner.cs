@@ -4,27 +4,10 @@ using UnityEngine;
 /// Drops a loot bag where a guard who is down for good lies, holding that guard's inventory, and
 /// removes bags once they are emptied.
 /// </summary>
-public class LootSpawner : MonoBehaviour
+public class LootSpawner : Singleton<LootSpawner>
 {
-    private static LootSpawner instance;
-
-    public static LootSpawner Instance { get { return instance; } }
-
     [SerializeField]
     private PickUpInventory lootDropPrefab;
-
-    private void Awake()
-    {
-        instance = this;
-    }
-
-    private void OnDestroy()
-    {
-        if (instance == this)
-        {
-            instance = null;
-        }
-    }
 
     public void SpawnLootDrop(CharacterSpawner spawner)
     {

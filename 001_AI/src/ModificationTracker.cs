@@ -14,17 +14,4 @@ public static class ModificationTracker
 			modified.Add(changed);
 		}
 	}
-
-	public static bool IsModified(object obj)
-	{
-		return obj != null && modified.Contains(obj);
-	}
-
-	/// <summary>
-	/// Called once the changes are saved.
-	/// </summary>
-	public static void Clear()
-	{
-		modified.Clear();
-	}
 }

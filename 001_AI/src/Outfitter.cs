@@ -10,6 +10,5 @@ public class Outfitter : MonoBehaviour
     public bool BlocksBreath
     {
         get { return blocksBreath; }
-        set { blocksBreath = value; }
     }
 }

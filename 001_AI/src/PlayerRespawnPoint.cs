@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// A place the player is put back at. The point whose trigger the player entered last is the
-/// current one; OnRespawn tells the listeners (the autosave) that the player was put back.
+/// A place the player is put back at; OnRespawn tells the listeners (the autosave) that the
+/// player was put back.
 /// </summary>
 public class PlayerRespawnPoint : MonoBehaviour
 {
@@ -11,8 +11,6 @@ public class PlayerRespawnPoint : MonoBehaviour
 
     [SerializeField]
     private Transform spawnTransform = null;
-
-    public static PlayerRespawnPoint Current { get; set; }
 
     public Transform SpawnTransform
     {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Makes its respawn point the current one when its RepubliqueTrigger fires.
+/// Hands its RepubliqueTrigger's enter events, with its respawn point, to the subclass.
 /// </summary>
 [RequireComponent(typeof(RepubliqueTrigger))]
 public class PlayerRespawnPointTrigger : MonoBehaviour {
@@ -24,8 +24,5 @@ public class PlayerRespawnPointTrigger : MonoBehaviour {
     }
 
     protected virtual void OnRepubliqueTriggerEnter(Collider other) {
-        if (_respawnPoint != null) {
-            PlayerRespawnPoint.Current = _respawnPoint;
-        }
     }
 }

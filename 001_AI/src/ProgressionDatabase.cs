@@ -54,7 +54,7 @@ public class ProgressionDatabase : GlobalSingletonWrapper<ProgressionDatabase>
             string id = lines[i].Trim();
             if (id.Length > 0 && !_eventIDs.ContainsKey(id))
             {
-                _eventIDs.Add(id, new ProgressionEventID(id));
+                _eventIDs.Add(id, new ProgressionEventID());
             }
         }
     }

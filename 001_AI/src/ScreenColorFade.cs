@@ -30,6 +30,7 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 
 	private Camera fadeCamera;
 	private bool fadeActive;
+	private bool fading;
 	private FadeType activeFadeType = FadeType.NONE;
 	private FadeType currentFadeType = FadeType.NONE;
 	private Fade fadeMode;
@@ -67,14 +68,6 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 	public Camera FadeCamera
 	{
 		get { return fadeCamera; }
-	}
-
-	/// <summary>
-	/// The viewport point a positional fade (STATIC_VPOS) comes from.
-	/// </summary>
-	public Vector3 ViewportPosition
-	{
-		get { return viewportPosition; }
 	}
 
 	protected override string GetInstantiatedObjectName() { return "Screen Color Fade"; }
@@ -187,6 +180,7 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 		elapsed = 0f;
 		currentColor = from;
 		fadeActive = true;
+		fading = true;
 		activeFadeType = fadeType;
 		currentFadeType = fadeType;
 		fadeCamera.cullingMask = coverInterface ? -1 : ~(1 << LayerMask.NameToLayer("UI"));
@@ -199,7 +193,7 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 
 	private void Update()
 	{
-		if (activeFadeType == FadeType.NONE)
+		if (!fading)
 		{
 			return;
 		}
@@ -217,6 +211,7 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 	private void Finish()
 	{
 		currentColor = toColor;
+		fading = false;
 		activeFadeType = FadeType.NONE;
 		if (fadeMode == Fade.CLEAR_AFTER_FADE)
 		{

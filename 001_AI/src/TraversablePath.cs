@@ -10,7 +10,6 @@ public class TraversablePath : ICloneable
 {
 	private List<PathPoint> path = new List<PathPoint>();
 	private List<Door> doors;
-	private float dangerRatio;
 
 	public List<PathPoint> Path
 	{
@@ -25,16 +24,12 @@ public class TraversablePath : ICloneable
 
 	public void SetPath(List<PathPoint> points)
 	{
-		SetPath(points, 0.0f);
+		this.path = points;
 	}
 
-	/// <summary>
-	/// dangerRatio is the danger per unit of distance the search met on the way.
-	/// </summary>
 	public void SetPath(List<PathPoint> points, float dangerRatio)
 	{
-		this.path = points;
-		this.dangerRatio = dangerRatio;
+		SetPath(points);
 	}
 
 	public List<Door> GetDoors()

@@ -41,8 +41,6 @@ public class UIInventory : MonoBehaviour
     private GenericUIClickButtonCallback closeButton = null;
 
     private UICollectManager collectManager;
-    private InventoryStyle inventoryStyle = InventoryStyle.FULL_INVENTORY;
-    private ContentType currentContent = ContentType.Equipment;
     private bool collectManagerInitialized;
 
     public static UIInventory Instance
@@ -58,16 +56,6 @@ public class UIInventory : MonoBehaviour
     public UITexture SelectedItemTexture
     {
         get { return selectedItemTexture; }
-    }
-
-    public InventoryStyle Style
-    {
-        get { return inventoryStyle; }
-    }
-
-    public ContentType CurrentContent
-    {
-        get { return currentContent; }
     }
 
     void Awake()
@@ -98,7 +86,6 @@ public class UIInventory : MonoBehaviour
     /// </summary>
     public void ChangeContent(ContentType contentType, bool immediate, MasterInventory.ItemFilterDelegate filter = null)
     {
-        currentContent = contentType;
         ShowPassport(false, false);
 
         if (!collectManagerInitialized || inventoryList == null)
@@ -121,8 +108,6 @@ public class UIInventory : MonoBehaviour
 
     public void SetInventoryStyle(InventoryStyle style)
     {
-        inventoryStyle = style;
-
         if (sidebar != null)
         {
             sidebar.SetActive(style == InventoryStyle.FULL_INVENTORY);

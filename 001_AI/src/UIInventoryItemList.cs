@@ -23,11 +23,6 @@ public class UIInventoryItemList : MonoBehaviour
         get { return googleClickButton; }
     }
 
-    public List<UIItemTile> Tiles
-    {
-        get { return tiles; }
-    }
-
     public void SetItems(List<UICollectManager.CollectedItem> items)
     {
         GameObject parent = grid != null ? grid.gameObject : gameObject;

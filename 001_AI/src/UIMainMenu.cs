@@ -15,16 +15,11 @@ public class UIMainMenu : Singleton<UIMainMenu>
         Index,
         ProfileSelect,
         ChapterSelect,
-        Store,
         SoundtrackStore,
-        ManifestoStore,
-        MakingMovie,
         SocialMenu,
         GooglePlaySubMenu,
         Options,
-        Credit,
-        SeasonPassUpsell,
-        EndOfGame
+        SeasonPassUpsell
     }
 
     [Serializable]

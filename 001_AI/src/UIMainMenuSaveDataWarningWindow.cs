@@ -9,13 +9,6 @@ public class UIMainMenuSaveDataWarningWindow : MonoBehaviour
     [SerializeField]
     private GenericUIClickButtonCallback closeButton = null;
 
-    private ProgressionDatabase.Episode episode;
-
-    public ProgressionDatabase.Episode Episode
-    {
-        get { return episode; }
-    }
-
     void Start()
     {
         if (closeButton != null)
@@ -26,7 +19,6 @@ public class UIMainMenuSaveDataWarningWindow : MonoBehaviour
 
     public void Show(ProgressionDatabase.Episode episode)
     {
-        this.episode = episode;
         gameObject.SetActive(true);
     }
 

@@ -20,11 +20,6 @@ public class UIMenuManager : MonoBehaviour
         get { return instance; }
     }
 
-    public UIToastMessage CurrentToast
-    {
-        get { return currentToast; }
-    }
-
     void Awake()
     {
         instance = this;

@@ -140,19 +140,6 @@ public class UINetworkBar : MonoBehaviour
         get { return itemAndEventSubwindowLauncher; }
     }
 
-    /// <summary>
-    /// Widget line points gathered this frame, two per line.
-    /// </summary>
-    public List<Vector2> WidgetLinePositions
-    {
-        get { return widgetLinePositions; }
-    }
-
-    public static List<Actor> ActiveGuards
-    {
-        get { return activeGuards; }
-    }
-
     void Awake()
     {
         if (instance == null)

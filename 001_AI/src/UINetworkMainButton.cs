@@ -13,11 +13,6 @@ public class UINetworkMainButton : MonoBehaviour
 
     private bool selected;
 
-    public bool IsSelected
-    {
-        get { return selected; }
-    }
-
     private UIWidget ButtonWidget
     {
         get

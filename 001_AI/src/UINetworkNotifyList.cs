@@ -12,14 +12,6 @@ public static class UINetworkNotifyList
 
     public static event Action OnNotifyChanged;
 
-    public static void Notify(UINetworkNotify.ENotifyType notifyType)
-    {
-        if (pendingNotifies.Add(notifyType))
-        {
-            RaiseChanged();
-        }
-    }
-
     /// <summary>
     /// A new item waits to be looked at; the inventory button points it out.
     /// </summary>

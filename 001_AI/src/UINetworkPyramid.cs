@@ -12,16 +12,8 @@ public class UINetworkPyramid : MonoBehaviour
 
     public float during = 1f;
 
-    private bool isLit = true;
-
-    public bool IsLit
-    {
-        get { return isLit; }
-    }
-
     public void SetInit(bool lit)
     {
-        isLit = lit;
         GetComponent<UISprite>().spriteName = lit ? SPRITE_ON : SPRITE_OFF;
     }
 

@@ -2,11 +2,8 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// The PIN keypad. The player has Timer seconds to key in the code. In Basic mode the keys show 0
-/// to 9; otherwise they show random digits that are shuffled every shuffle delay. Corrupted mode
-/// makes sure the next needed digit shows at least every maxShuffle + 1 shuffles; Impossible mode
-/// never shows it. A full entry that matches succeeds, any other fails; running out of time times
-/// out. The panel closes on any outcome.
+/// The PIN keypad: Basic keys show 0 to 9, the other modes shuffle random digits (Impossible never
+/// shows the next needed one). The panel closes on success, failure or timeout.
 /// </summary>
 public class UIPincodePanel : MonoBehaviour
 {

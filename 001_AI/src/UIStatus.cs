@@ -55,18 +55,6 @@ public class UIStatus : MonoBehaviour
     private ActionIcon[] actionIcons = new ActionIcon[0];
 
     private Actor player;
-    private Action currentAction = Action.NONE;
-    private ActionModifier currentModifier = ActionModifier.NONE;
-
-    public Action CurrentAction
-    {
-        get { return currentAction; }
-    }
-
-    public ActionModifier CurrentModifier
-    {
-        get { return currentModifier; }
-    }
 
     void Update()
     {
@@ -92,9 +80,6 @@ public class UIStatus : MonoBehaviour
 
     private void HandleUpdateStatus(Action action, ActionModifier modifier)
     {
-        currentAction = action;
-        currentModifier = modifier;
-
         if (statusIcon == null)
         {
             return;

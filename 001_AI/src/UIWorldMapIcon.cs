@@ -23,11 +23,6 @@ public class UIWorldMapIcon : MonoBehaviour
         get { return hideAllObjectiveMarkers; }
     }
 
-    public bool IsShown
-    {
-        get { return markerWidget != null && markerWidget.enabled; }
-    }
-
     void OnEnable()
     {
         if (isObjectiveMarker)

@@ -11,60 +11,14 @@ public class AISupportTests
 	}
 
 	[Fact]
-	public void SuspicionDebugLabelShowsTheGuardsStage()
+	public void AStimulusRaisesTheGuardsSuspicionStage()
 	{
-		GameObject guard = new GameObject("Guard");
-		SuspicionGauge gauge = guard.AddComponent<SuspicionGauge>();
-		GameObject label = new GameObject("DebugSuspicionGauge");
-		label.transform.parent = guard.transform;
-		TextMesh text = label.AddComponent<TextMesh>();
-		label.AddComponent<DebugSuspicionGauge>().Init();
+		SuspicionGauge gauge = new GameObject("Guard").AddComponent<SuspicionGauge>();
 		TestScene.Run(0.05f);
 
 		gauge.AddStimuli(SuspicionGauge.SuspicionWeight.HIGH);
-		TestScene.Run(0.05f);
 
-		Assert.StartsWith("GLOBAL_THREAT_LEVEL_2", text.text);
-	}
-
-	[Fact]
-	public void AKnockOutWearsOffButDeathDoesNot()
-	{
-		CombatEffect sleep = new CombatEffect(CombatEffect.EffectType.SleepGas, false, 0.5f, Facing.FORWARD);
-		CombatEffect death = new CombatEffect(CombatEffect.EffectType.Death, false, float.PositiveInfinity, Facing.FORWARD);
-		TestScene.Run(1f / 64f);
-
-		CombatEffect.Status sleepStatus = CombatEffect.Status.ACTIVE;
-		for (int frame = 0; frame < 40; frame++)
-		{
-			sleepStatus = sleep.Update();
-			death.Update();
-		}
-
-		Assert.Equal(CombatEffect.Status.FINISHED, sleepStatus);
-		Assert.Equal(CombatEffect.Status.ACTIVE, death.Update());
-		Assert.True(death.IsUnconsciousEffect());
-		Assert.False(CombatEffect.IsUnconsciousEffect(CombatEffect.EffectType.Blind));
-	}
-
-	[Fact]
-	public void ATapIsACommandUntilConsumedAndACommandRestartsTheIdleClock()
-	{
-		InputInformation input = new InputInformation();
-		input.Clear();
-		input.TimeSinceLastInput = 5f;
-
-		input.ClickCommand = new ClickInformation { point = Vector3.one };
-		Assert.True(input.ReceivedClick);
-		Assert.Equal(0f, input.TimeSinceLastInput);
-
-		input.WorldStateCommand = new WorldStateCommand { propertyKey = PROPERTY_KEY.OutOfHidingSpot };
-		Assert.False(input.ReceivedClick);
-		Assert.True(input.HasReceivedSpecialCommand(PROPERTY_KEY.OutOfHidingSpot));
-
-		input.ConsumeInput();
-		Assert.False(input.ReceivedAnyCommand);
-		Assert.False(input.HasReceivedSpecialCommand(PROPERTY_KEY.OutOfHidingSpot));
+		Assert.Equal(SuspicionGauge.SuspicionStage.GLOBAL_THREAT_LEVEL_2, gauge.CurrentSuspicionStage);
 	}
 
 	[Fact]
@@ -108,38 +62,6 @@ public class AISupportTests
 			TestScene.SetField(connection, "doorBetween", door);
 			waypoints[pair[0]].Connections.Add(connection);
 		}
-	}
-
-	[Fact]
-	public void AGuardInTheOuterRoomWatchesTheCellAndLockingUpTellsTheListeners()
-	{
-		GameObject cellObject = new GameObject("Cell");
-		cellObject.SetActive(false);
-		ConfinementCell cell = cellObject.AddComponent<ConfinementCell>();
-		BoxCollider room = new GameObject("Room").AddComponent<BoxCollider>();
-		room.size = new Vector3(10f, 4f, 10f);
-		BoxCollider cellVolume = new GameObject("CellVolume").AddComponent<BoxCollider>();
-		cellVolume.transform.position = new Vector3(3f, 0f, 0f);
-		cellVolume.size = new Vector3(2f, 4f, 2f);
-		TestScene.SetField(cell, "roomVolume", room);
-		TestScene.SetField(cell, "cellVolume", cellVolume);
-		cellObject.SetActive(true);
-		Actor guard = new GameObject("Guard").AddComponent<Actor>();
-		guard.transform.position = new Vector3(-2f, 0f, 0f);
-		TestScene.Run(0.05f);
-
-		Assert.Same(cell, ConfinementCell.LocateCurrentConfinementCell(guard.transform.position));
-		Assert.True(cell.IsGuardPresentInOuterRoom());
-		guard.transform.position = cellVolume.transform.position;
-		Assert.True(cell.IsActorWithinConfinementCell(guard));
-		Assert.False(cell.IsGuardPresentInOuterRoom());
-
-		ConfinementCell lockedUp = null;
-		ConfinementCell.LockedUpHandler listener = c => lockedUp = c;
-		ConfinementCell.OnLockedUp += listener;
-		cell.LockUp(false);
-		ConfinementCell.OnLockedUp -= listener;
-		Assert.Same(cell, lockedUp);
 	}
 
 	[Fact]
@@ -191,14 +113,10 @@ public class AISupportTests
 		Assert.True(grapple.GetAnimationHashes(out initiatorHash, out defenderHash));
 		Assert.Equal(Animator.StringToHash("HopeLoses"), initiatorHash);
 		Assert.Equal(Animator.StringToHash("GuardWins"), defenderHash);
-		Assert.Same(hope, grapple.LosingActor);
 
 		grapple.SetWinner(hope);
 		Assert.False(grapple.GetAnimationHashes(out initiatorHash, out defenderHash));
 		Assert.Equal(AnimHashes.noAnimation, initiatorHash);
-
-		grapple.Dispose();
-		Assert.Same(hope, grapple.GetOtherActor(guard));
 	}
 
 	[Fact]

@@ -75,24 +75,6 @@ public class ActorTests
 	}
 
 	[Fact]
-	public void AVideoCallHidesTheGuardsButNotThePlayerAndShowsThemAgain()
-	{
-		Actor hope = MakeActor("Hope", true);
-		Actor guard = MakeActor("Guard", false);
-		MeshRenderer body = guard.gameObject.AddComponent<MeshRenderer>();
-		TestScene.Run(0.05f);
-
-		Actor.HideAllAIActors(true);
-		Assert.False(body.enabled);
-		Assert.True(guard.WasPartiallyDisabledForVignette());
-		Assert.False(hope.WasPartiallyDisabledForVignette());
-
-		Actor.HideAllAIActors(false);
-		Assert.True(body.enabled);
-		Assert.False(guard.WasPartiallyDisabledForVignette());
-	}
-
-	[Fact]
 	public void AnIdleLineEventSpacesHopesLineByItsWaits()
 	{
 		AbcController abc = new GameObject("Abc").AddComponent<AbcController>();

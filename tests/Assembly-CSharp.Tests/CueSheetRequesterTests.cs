@@ -1,37 +1,29 @@
+using UnityEngine;
 using Xunit;
 
 public class CueSheetRequesterTests
 {
-	// Loads the sheet into the audio library the way the game's own requesters do.
-	sealed class AtomCueSheetRequester : CueSheetRequester
+	public CueSheetRequesterTests()
 	{
-		public AtomCueSheetRequester(string sheet, bool requestNow) : base(sheet, requestNow) {}
-
-		protected override bool RequestInternal()
-		{
-			CriAtom.AddCueSheet(Sheet, Sheet + ".acb", Sheet + ".awb", null);
-			return true;
-		}
-
-		protected override bool ReleaseInternal()
-		{
-			CriAtom.RemoveCueSheet(Sheet);
-			return true;
-		}
+		EngineLoop.Reset();
 	}
 
 	[Fact]
-	public void ReassignSwapsTheLoadedSheetAndDisposeUnloadsIt()
+	public void ASheetStaysLoadedUntilItsLastRequesterLetsGoAndReassignSwapsIt()
 	{
-		AtomCueSheetRequester requester = new AtomCueSheetRequester("Lobby", true);
+		new GameObject("CriWare").AddComponent<CriWareInitializer>();
+		AudioCueSheetRequester first = new AudioCueSheetRequester("Lobby", true);
+		AudioCueSheetRequester second = new AudioCueSheetRequester("Lobby", true);
+
+		first.Dispose();
 		Assert.NotNull(CriAtom.GetAcb("Lobby"));
 
-		requester.Reassign("Vault");
+		second.Reassign("Vault");
 		Assert.Null(CriAtom.GetAcb("Lobby"));
 		Assert.NotNull(CriAtom.GetAcb("Vault"));
 
-		requester.Dispose();
-		requester.Request();
+		second.Dispose();
+		second.Request();
 		Assert.Null(CriAtom.GetAcb("Vault"));
 	}
 }

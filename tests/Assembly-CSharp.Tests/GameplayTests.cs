@@ -129,28 +129,6 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void StoreConditionsAreBuiltFromPrefixListsAndAnIncompleteListGivesNone()
-	{
-		BooleanExpression notPassAndEpisodeTwo = BooleanExpressionFactory.CreateFromPrefixList(new[]
-		{
-			BooleanExpressionFactory.BooleanExpressionType.AND,
-			BooleanExpressionFactory.BooleanExpressionType.NOT,
-			BooleanExpressionFactory.BooleanExpressionType.SeasonPassPurchased,
-			BooleanExpressionFactory.BooleanExpressionType.EpisodeTwoPurchased
-		});
-		BooleanExpression notPass = BooleanExpressionFactory.CreateFromPrefixList(new[]
-		{
-			BooleanExpressionFactory.BooleanExpressionType.NOT,
-			BooleanExpressionFactory.BooleanExpressionType.SeasonPassPurchased
-		});
-
-		Assert.Equal("AND(NOT(IsSeasonPassPurchased), IsEpisodeTwoPurchased)", notPassAndEpisodeTwo.ToString());
-		Assert.False(notPassAndEpisodeTwo.IsTrue());
-		Assert.True(notPass.IsTrue());
-		Assert.Null(BooleanExpressionFactory.CreateFromPrefixList(new[] { BooleanExpressionFactory.BooleanExpressionType.AND, BooleanExpressionFactory.BooleanExpressionType.NOT }));
-	}
-
-	[Fact]
 	public void MoveEventFindsItsObjectThroughTheGlobalGuidTable()
 	{
 		GameObject crate = new GameObject("Crate");

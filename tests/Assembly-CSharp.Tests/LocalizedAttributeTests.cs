@@ -2,23 +2,18 @@ using Xunit;
 
 public class LocalizedAttributeTests
 {
-	public class Dialog
+	enum Label
 	{
-		[Localized("TestDialog1")] public string title = "unset";
-		[Localized("TestDialog404")] public string missing = "unset";
-		public string plain = "unset";
+		[Localized("TestDialog1")] Title,
+		[Localized("TestDialog404")] Missing,
+		Plain
 	}
 
 	[Fact]
-	public void FillsMarkedStringsFromTheHardcodedStringsDatabase()
+	public void EnumNamesAreLocalizedFromTheHardcodedStringsDatabaseOrKeptAsTheyAre()
 	{
 		LocalizationManager.SetCurrentLanguage(LocalizationManager.Languages.English);
-		Dialog dialog = new Dialog();
 
-		LocalizedAttribute.LocalizeStrings(dialog);
-
-		Assert.Equal("First line\nsecond \"line\"", dialog.title);
-		Assert.Equal("LOCALIZED NOT FOUND", dialog.missing);
-		Assert.Equal("unset", dialog.plain);
+		Assert.Equal(new[] { "First line\nsecond \"line\"", "Missing", "Plain" }, EnumExtensions.GetLocalizedNames(typeof(Label)));
 	}
 }

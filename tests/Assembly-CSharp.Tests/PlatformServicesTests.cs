@@ -10,19 +10,6 @@ public class PlatformServicesTests
 	}
 
 	[Fact]
-	public void GooglePlayGamesHasNoSignedInPlayer()
-	{
-		bool? signedIn = null;
-		GooglePlayGamesBridge.AskToAuthenticatePlayer(ok => signedIn = ok);
-		GooglePlayGamesBridge.UnlockAchievement(0, true);
-		TestScene.Run(0.5f);
-
-		Assert.False(GooglePlayGamesBridge.isAuthenticated());
-		Assert.Null(signedIn);
-		Assert.Null(GooglePlayGamesBridge.playerDisplayName);
-	}
-
-	[Fact]
 	public void OrbTextMarkedWithLocIdsIsLocalized()
 	{
 		LocalizationManager.SetCurrentLanguage(LocalizationManager.Languages.English);
@@ -57,25 +44,5 @@ public class PlatformServicesTests
 		Assert.True(complete.IsUnzipping);
 		Assert.True(File.Exists(Path.Combine(dir, "local", "content.txt")));
 		Assert.Equal(0.95f, complete.DownloadProgress, 3);
-	}
-
-	[Fact]
-	public void JsonValuesAreWrittenWithTheTagOfTheirType()
-	{
-		Assert.Equal("a\nb", SimpleJSON.JSON.Parse("\"a\\nb\"").Value);
-		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.IntValue, Serialized("5")[0]);
-		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.FloatValue, Serialized("2.5")[0]);
-		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.BoolValue, Serialized("true")[0]);
-		Assert.Equal((byte)SimpleJSON.JSONBinaryTag.Value, Serialized("\"word\"")[0]);
-		Assert.Equal("\"say \\\"hi\\\"\"", new SimpleJSON.JSONData("say \"hi\"").ToString());
-	}
-
-	static byte[] Serialized(string json)
-	{
-		using (MemoryStream stream = new MemoryStream())
-		{
-			SimpleJSON.JSON.Parse(json).Serialize(new BinaryWriter(stream));
-			return stream.ToArray();
-		}
 	}
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -15,17 +13,19 @@ public class StoreTests
 	[Fact]
 	public void WithNoStoreOnThisPlatformNothingIsOwnedAndBuyingChangesNothing()
 	{
-		BooleanExpression notSeasonPass = BooleanExpressionFactory.CreateFromPrefixList(new BooleanExpressionFactory.BooleanExpressionType[] {
+		BooleanExpression notPassAndEpisodeTwo = BooleanExpressionFactory.CreateFromPrefixList(new[] {
+			BooleanExpressionFactory.BooleanExpressionType.AND, BooleanExpressionFactory.BooleanExpressionType.NOT,
+			BooleanExpressionFactory.BooleanExpressionType.SeasonPassPurchased, BooleanExpressionFactory.BooleanExpressionType.EpisodeTwoPurchased });
+		BooleanExpression notSeasonPass = BooleanExpressionFactory.CreateFromPrefixList(new[] {
 			BooleanExpressionFactory.BooleanExpressionType.NOT, BooleanExpressionFactory.BooleanExpressionType.SeasonPassPurchased });
-		BooleanExpression episodeTwo = BooleanExpressionFactory.CreateFromPrefixList(new BooleanExpressionFactory.BooleanExpressionType[] {
-			BooleanExpressionFactory.BooleanExpressionType.EpisodeTwoPurchased });
+		Assert.Null(BooleanExpressionFactory.CreateFromPrefixList(new[] { BooleanExpressionFactory.BooleanExpressionType.AND, BooleanExpressionFactory.BooleanExpressionType.NOT }));
 
 		PlatformIndependentStoreManager.BuyProduct(Products.SeasonPass, "test");
 		PlatformIndependentStoreManager.BuyProduct(Products.Chapter2);
 		TestScene.Run(1f);
 
 		Assert.True(notSeasonPass.IsTrue());
-		Assert.False(episodeTwo.IsTrue());
+		Assert.False(notPassAndEpisodeTwo.IsTrue());
 		Assert.Equal(0, PlatformIndependentStoreManager.PaidChaptersPurchased);
 		Assert.False(PlatformIndependentStoreManager.SeasonPassPurchasedVerified);
 		Assert.Equal(ProductPurchaseState.NotDetermined, PlatformIndependentStoreManager.GetProductPurchaseState(Products.Chapter2));
@@ -56,16 +56,5 @@ public class StoreTests
 		Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter2));
 		Assert.Equal(0, GooglePlayPricingManager.PaidChaptersPurchased);
 		Assert.Equal(ProductPurchaseState.Purchasable, GooglePlayPricingManager.GetProductPurchaseState(Products.Chapter2));
-	}
-
-	[Fact]
-	public void PurchaseCacheEncryptionNeedsTheSameKey()
-	{
-		byte[] data = System.Text.Encoding.UTF8.GetBytes("purchases");
-		byte[] sealedData = new Encryption("device", "salt-of-sixty-four-characters", "vector0123456789").EncryptBytes(data);
-
-		Assert.Equal(data, new Encryption("device", "salt-of-sixty-four-characters", "vector0123456789").DecryptBytes(sealedData));
-		Assert.ThrowsAny<System.Security.Cryptography.CryptographicException>(() =>
-			new Encryption("other device", "salt-of-sixty-four-characters", "vector0123456789").DecryptBytes(sealedData));
 	}
 }

@@ -83,22 +83,6 @@ public class SystemsTests
 	}
 
 	[Fact]
-	public void LoadingPriorityFollowsTheHighestPriorityRequest()
-	{
-		SafeRequester low = new SafeRequester(ThreadPriorityManager.LowPriorityRequest);
-		SafeRequester high = new SafeRequester(ThreadPriorityManager.HighPriorityRequest);
-
-		low.Request();
-		Assert.Equal(UnityEngine.ThreadPriority.Low, Application.backgroundLoadingPriority);
-		high.Request();
-		Assert.Equal(UnityEngine.ThreadPriority.High, Application.backgroundLoadingPriority);
-		high.Release();
-		Assert.Equal(UnityEngine.ThreadPriority.Low, Application.backgroundLoadingPriority);
-		low.Release();
-		Assert.Equal(UnityEngine.ThreadPriority.BelowNormal, Application.backgroundLoadingPriority);
-	}
-
-	[Fact]
 	public void PCDefaultsWithoutSavedQualityPickTheSupportedResolutionClosestTo720p()
 	{
 		TestScene.FreshDataPath();

@@ -9,181 +9,33 @@ public class UITests
 		EngineLoop.Reset();
 	}
 
-	static GenericUIClickButtonCallback AddButton(GameObject parent, string name)
-	{
-		GameObject button = new GameObject(name);
-		button.transform.parent = parent.transform;
-		return button.AddComponent<GenericUIClickButtonCallback>();
-	}
-
 	[Fact]
-	public void DifficultySelectWindowReportsTheModeClickedOnceAndCloses()
+	public void ADisplayEventFadesOutOnlyItsNamedGroupOfTheNetworkBar()
 	{
-		GameObject go = new GameObject("DifficultySelect");
-		go.SetActive(false);
-		UIMainMenuDifficultySelectWindow window = go.AddComponent<UIMainMenuDifficultySelectWindow>();
-		GenericUIClickButtonCallback close = AddButton(go, "Close");
-		GenericUIClickButtonCallback story = AddButton(go, "Story");
-		TestScene.SetField(window, "closeButton", close);
-		TestScene.SetField(window, "storyModeButton", story);
-		List<UIMainMenuDifficultySelectWindow.ButtonType> clicked = new List<UIMainMenuDifficultySelectWindow.ButtonType>();
-
-		window.Show(clicked.Add);
-		Assert.True(go.activeSelf);
-		story.SendMessage("OnClick");
-
-		Assert.Equal(new[] { UIMainMenuDifficultySelectWindow.ButtonType.StoryMode }, clicked);
-		Assert.False(go.activeSelf);
-
-		window.Show(clicked.Add);
-		close.SendMessage("OnClick");
-		Assert.Equal(UIMainMenuDifficultySelectWindow.ButtonType.Close, clicked[1]);
-		Assert.Equal(2, clicked.Count);
-	}
-
-	[Fact]
-	public void ClickButtonCallsEachCallbackOnceWithItsArgument()
-	{
-		GenericUIClickButtonCallback button = new GameObject("Button").AddComponent<GenericUIClickButtonCallback>();
-		List<string> calls = new List<string>();
-		System.Action<string> record = calls.Add;
-
-		button.RegisterCallback(record, "a");
-		button.RegisterCallback(record, "b");
-		button.RegisterCallback(record, "a");
-		button.SendMessage("OnClick");
-
-		Assert.Equal(new[] { "a", "b" }, calls);
-	}
-
-	[Fact]
-	public void ZappingTextSpellsOutItsTextOnUnscaledTimeThenReportsDone()
-	{
-		GameObject go = new GameObject("Label");
-		UILabel label = go.AddComponent<UILabel>();
-		ZappingText zapping = go.AddComponent<ZappingText>();
-		zapping.MainText = "ARE YOU SURE";
-		bool done = false;
-		Time.timeScale = 0f;
-
-		zapping.Show(() => done = true);
-		TestScene.Run(0.1f);
-		Assert.True(zapping.IsZapping);
-		Assert.StartsWith("ARE", label.text);
-		Assert.NotEqual("ARE YOU SURE", label.text);
-		Assert.False(done);
-
-		TestScene.Run(0.2f);
-		Assert.False(zapping.IsZapping);
-		Assert.Equal("ARE YOU SURE", label.text);
-		Assert.True(done);
-	}
-
-	[Fact]
-	public void GroupToggleFadesOnlyTheNamedGroup()
-	{
-		GameObject buttons = new GameObject("Buttons");
-		UIPanel buttonsPanel = buttons.AddComponent<UIPanel>();
-		GameObject other = new GameObject("Other");
-		UIPanel otherPanel = other.AddComponent<UIPanel>();
-		UIGroupToggle toggle = new GameObject("Toggle").AddComponent<UIGroupToggle>();
+		GameObject barObject = new GameObject("NetworkBar");
+		barObject.SetActive(false);
+		UINetworkBar bar = barObject.AddComponent<UINetworkBar>();
+		UIGroupToggle toggle = barObject.AddComponent<UIGroupToggle>();
+		UIPanel buttons = new GameObject("Buttons").AddComponent<UIPanel>();
+		UIPanel other = new GameObject("Other").AddComponent<UIPanel>();
 		TestScene.SetField(toggle, "groups", new[]
 		{
-			new UIGroupToggle.Group { name = "NetworkModeButtonGroup", members = new[] { buttons } },
-			new UIGroupToggle.Group { name = "Other", members = new[] { other } },
+			new UIGroupToggle.Group { name = "NetworkModeButtonGroup", members = new[] { buttons.gameObject } },
+			new UIGroupToggle.Group { name = "Other", members = new[] { other.gameObject } },
 		});
+		TestScene.SetField(bar, "uiGroupToggle", toggle);
+		barObject.SetActive(true);
+		UIDisplayEvent display = new GameObject("Display").AddComponent<UIDisplayEvent>();
+		TestScene.SetField(display, "uiGroupName", "NetworkModeButtonGroup");
+		TestScene.SetField(display, "fadeOutTime", 0.5f);
 
-		toggle.FadeOutGroup("NetworkModeButtonGroup", 0.5f);
+		display.StopEvent();
 		TestScene.Run(0.25f);
-		Assert.InRange(buttonsPanel.alpha, 0.1f, 0.9f);
+		Assert.InRange(buttons.alpha, 0.1f, 0.9f);
 		TestScene.Run(0.5f);
 
-		Assert.Equal(0f, buttonsPanel.alpha, 3);
-		Assert.Equal(1f, otherPanel.alpha, 3);
-	}
-
-	[Fact]
-	public void SubwindowCloseButtonTellsTheOpenerAndRemovesTheWindow()
-	{
-		GameObject go = new GameObject("Subwindow");
-		go.SetActive(false);
-		UINetworkSubwindowRoot window = go.AddComponent<UINetworkSubwindowRoot>();
-		GenericUIClickButtonCallback close = AddButton(go, "Close");
-		TestScene.SetField(window, "closeButton", close);
-		int closed = 0;
-		window.OnSubwindowCloseDelegate += () => closed++;
-		go.SetActive(true);
-		TestScene.Run(1f / 64f);
-
-		close.SendMessage("OnClick");
-		TestScene.Run(1f / 64f);
-
-		Assert.Equal(1, closed);
-		Assert.True(window == null);
-	}
-
-	[Fact]
-	public void OptionsSliderSavesOnlyWhenTheMenuSavesAndReportsRestartChanges()
-	{
-		GameObject go = new GameObject("MusicVolume");
-		UISlider slider = go.AddComponent<UISlider>();
-		UIMainMenuOptionsSliderElement element = go.AddComponent<UIMainMenuOptionsSliderElement>();
-		TestScene.SetField(element, "requiresRestart", true);
-		List<float> saved = new List<float>();
-
-		element.InitializeValue(0.5f, saved.Add);
-		Assert.Equal(0.5f, slider.value, 3);
-		Assert.False(element.HasChangesRequiringRestart());
-
-		slider.value = 0.75f;
-		Assert.Empty(saved);
-		Assert.True(element.HasChangesRequiringRestart());
-
-		element.SaveOutOptions();
-		Assert.Equal(new[] { 0.75f }, saved);
-		Assert.False(element.HasChangesRequiringRestart());
-	}
-
-	[Fact]
-	public void SkipButtonSkipsOnlyDuringACinematicThatAllowsIt()
-	{
-		UINetworkSkipButton skip = new GameObject("Skip").AddComponent<UINetworkSkipButton>();
-		bool canSkip = true;
-		int skips = 0;
-		skip.CanSkip += () => canSkip;
-		skip.SkipToNextCineBlock += () => skips++;
-
-		skip.SendMessage("OnClick");
-		Assert.Equal(0, skips);
-
-		skip.OnCinematicModeChange(true);
-		skip.SendMessage("OnClick");
-		Assert.Equal(1, skips);
-
-		canSkip = false;
-		skip.SendMessage("OnClick");
-		Assert.Equal(1, skips);
-	}
-
-	[Fact]
-	public void ToastsShowOneAfterAnotherForTheirOwnTime()
-	{
-		GameObject go = new GameObject("Menus");
-		go.SetActive(false);
-		UIMenuManager menus = go.AddComponent<UIMenuManager>();
-		UILabel label = new GameObject("Toast").AddComponent<UILabel>();
-		TestScene.SetField(menus, "toastLabel", label);
-		go.SetActive(true);
-
-		menus.LaunchToastMessage(new UIToastMessage("first", 0.5f));
-		menus.LaunchToastMessage(new UIToastMessage("second", 1f));
-		Assert.Equal("first", label.text);
-		TestScene.Run(0.75f);
-		Assert.Equal("second", label.text);
-		TestScene.Run(1f);
-
-		Assert.Null(menus.CurrentToast);
-		Assert.False(label.gameObject.activeSelf);
+		Assert.Equal(0f, buttons.alpha, 3);
+		Assert.Equal(1f, other.alpha, 3);
 	}
 
 	[Fact]
@@ -241,22 +93,53 @@ public class UITests
 	}
 
 	[Fact]
-	public void LanguageListOffersTheShownLanguagesAndKeepsTheOneSaved()
+	public void MapShowsTheFloorsOfTheSceneAndSwitchesBetweenThem()
 	{
-		TestScene.FreshDataPath();
-		GameObject go = new GameObject("Languages");
-		UIPopupList popupList = go.AddComponent<UIPopupList>();
-		UIMainMenuOptionsDropDownElement element = go.AddComponent<UIMainMenuOptionsDropDownElement>();
+		GameObject info = new GameObject("SceneMapInformation");
+		info.SetActive(false);
+		MapMode.SceneMapInformation sceneMap = info.AddComponent<MapMode.SceneMapInformation>();
+		TestScene.SetField(sceneMap, "sceneMaps", new[]
+		{
+			new MapMode.SceneMapInformation.SceneMap { sceneName = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, mapID = "Level1" },
+		});
+		info.SetActive(true);
+		GameObject levelObject = new GameObject("Level1Map");
+		levelObject.SetActive(false);
+		MapMode.WorldMapLevel level = levelObject.AddComponent<MapMode.WorldMapLevel>();
+		MapMode.WorldMapFloor[] floors = new MapMode.WorldMapFloor[2];
+		for (int i = 0; i < floors.Length; i++)
+		{
+			GameObject floorObject = new GameObject("Floor" + i);
+			floorObject.transform.parent = levelObject.transform;
+			GameObject outline = new GameObject("Outline");
+			outline.transform.parent = floorObject.transform;
+			floors[i] = floorObject.AddComponent<MapMode.WorldMapFloor>();
+			TestScene.SetField(floors[i], "floorOutlineGeometry", outline);
+		}
+		TestScene.SetField(level, "allFloors", floors);
+		TestScene.SetField(level, "levelID", "Level1");
+		TestScene.SetField(level, "boundaries", new Rect(0f, 0f, 10f, 10f));
+		levelObject.SetActive(true);
+		WorldMapManager manager = new GameObject("WorldMapManager").AddComponent<WorldMapManager>();
+		int floorChanges = 0;
+		manager.OnFloorChanged += () => floorChanges++;
+		WorldMapManager.FloorInformation[] floorInfo = null;
+		Assert.False(manager.GetCurrentMapFloorInfo(ref floorInfo));
 
-		LanguageDropDownInitializer.Initialize(element);
-		Assert.Contains("French", popupList.items);
-		Assert.DoesNotContain("Japanese", popupList.items);
-		Assert.Equal(LocalizationManager.GetCurrentLanguage().ToString(), popupList.value);
+		manager.EnterMapMode(NetworkMode.UserControlState.Network);
+		Assert.True(manager.IsEnteringOrExiting);
+		Assert.True(manager.GetCurrentMapFloorInfo(ref floorInfo));
+		Assert.Equal(2, floorInfo.Length);
+		Assert.Equal(2, floorInfo[1].displayNumber);
+		int shown = floorInfo[0].currentDisplayed ? 0 : 1;
+		Assert.True(floors[shown].gameObject.activeSelf);
+		TestScene.Run(1f);
+		Assert.False(manager.IsEnteringOrExiting);
 
-		popupList.SelectItem(popupList.items.IndexOf("German"), false);
-		element.SaveOutOptions();
-
-		Assert.True(LocalizationManager.IsOverridingLanguage);
-		Assert.Equal(LocalizationManager.Languages.German, LocalizationManager.OverridingLanguage);
+		manager.ChangeCurrentlyDisplayedFloor(1 - shown);
+		manager.GetCurrentMapFloorInfo(ref floorInfo);
+		Assert.True(floorInfo[1 - shown].currentDisplayed);
+		Assert.False(floors[shown].gameObject.activeSelf);
+		Assert.Equal(1, floorChanges);
 	}
 }

@@ -3,12 +3,8 @@ using System.Collections.Generic;
 namespace AI
 {
     /// <summary>
-    /// The A* search of the planner. It searches backwards from a goal: the start node's goal
-    /// state is the goal's satisfaction properties and nothing is yet true of them. Each step
-    /// takes an action whose effects meet an unsatisfied key, marks its effect keys as met and
-    /// adds its preconditions to the goal state; a key the goal state gains unmet. Costs come
-    /// from Action.GetCost, the estimate is the number of unsatisfied keys, and the search ends
-    /// at the first node with none left.
+    /// The planner's A* search, backwards from a goal's satisfaction properties; the estimate is
+    /// the number of unsatisfied keys.
     /// </summary>
     public class AStarMachine
     {

@@ -15,11 +15,6 @@ namespace MireillePathUI
 
         private bool scanning;
 
-        public bool IsScanning
-        {
-            get { return scanning; }
-        }
-
         /// <summary>
         /// False while another field is being scanned.
         /// </summary>
