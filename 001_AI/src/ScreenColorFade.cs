@@ -50,7 +50,7 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 	}
 
 	/// <summary>
-	/// The type of the fade in progress; NONE when no fade is running.
+	/// The type of the overlay that is up, fading or held; NONE when there is none.
 	/// </summary>
 	public FadeType ActiveFadeType
 	{
@@ -212,9 +212,9 @@ public class ScreenColorFade : GlobalSingletonWrapper<ScreenColorFade>
 	{
 		currentColor = toColor;
 		fading = false;
-		activeFadeType = FadeType.NONE;
 		if (fadeMode == Fade.CLEAR_AFTER_FADE)
 		{
+			activeFadeType = FadeType.NONE;
 			currentColor = Color.clear;
 			fadeActive = false;
 			fadeCamera.enabled = false;

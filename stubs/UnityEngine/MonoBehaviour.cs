@@ -92,6 +92,27 @@ namespace UnityEngine
 			m_Live = false;
 			m_Started = false;
 			m_Coroutines = new List<Coroutine>();
+			ResetUnserializedFields();
+		}
+
+		/// A copy is a new script that gets only the serialized values (public or [SerializeField]); every other
+		/// field keeps the value a freshly made script starts with, not the original's.
+		void ResetUnserializedFields()
+		{
+			object fresh = null;
+			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly
+						&& !typeof(Delegate).IsAssignableFrom(f.FieldType);
+					if (serialized)
+						continue;
+					if (fresh == null)
+						fresh = Activator.CreateInstance(GetType(), true);
+					f.SetValue(this, f.GetValue(fresh));
+				}
+			}
 		}
 
 		public static void print(object message)

@@ -1,6 +1,4 @@
 // Stand-in for UnityEngine.Time: frame clock advanced by the engine loop stand-in.
-using System.Diagnostics;
-
 namespace UnityEngine
 {
 	public static class Time
@@ -17,7 +15,6 @@ namespace UnityEngine
 		private static float s_FixedDeltaTime = StartFixedDeltaTime;
 		private static float s_MaximumDeltaTime = StartMaximumDeltaTime;
 		private static int s_FrameCount;
-		private static Stopwatch s_Clock = Stopwatch.StartNew();
 
 		// While true (set by the loop around FixedUpdate), time and deltaTime report the fixed step.
 		internal static bool inFixedTimeStep { get; set; }
@@ -27,7 +24,8 @@ namespace UnityEngine
 		public static float unscaledTime { get { return s_UnscaledTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float realtimeSinceStartup { get { return (float)s_Clock.Elapsed.TotalSeconds; } }
+		// The loop's frames are real time: the clock that the game reads for real time runs with them.
+		public static float realtimeSinceStartup { get { return s_UnscaledTime; } }
 
 		public static float timeScale
 		{
@@ -74,7 +72,6 @@ namespace UnityEngine
 			s_MaximumDeltaTime = StartMaximumDeltaTime;
 			s_FrameCount = 0;
 			inFixedTimeStep = false;
-			s_Clock.Restart();
 		}
 	}
 }

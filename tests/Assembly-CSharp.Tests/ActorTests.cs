@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using AI;
 using UnityEngine;
 using Xunit;
 
@@ -17,6 +19,10 @@ public class ActorTests
 		go.AddComponent<CapsuleCollider>();
 		go.AddComponent<Character.ColliderData>();
 		go.AddComponent<Influencer>();
+		if (!player)
+		{
+			go.AddComponent<AwarenessMgr>();
+		}
 		GameObject eyes = new GameObject("Sensors");
 		eyes.transform.parent = go.transform;
 		eyes.AddComponent<Sensors>();
@@ -40,6 +46,35 @@ public class ActorTests
 		TestScene.Run(0.05f);
 		Assert.Null(Actor.GetPlayer());
 		Assert.DoesNotContain(hope, Actor.allActors);
+	}
+
+	[Fact]
+	public void AGuardGrowsAwareOfHopeInFrontOfItLevelByLevelButNotBehindIt()
+	{
+		Actor guard = MakeActor("Guard", false);
+		Actor hope = MakeActor("Hope", true);
+		hope.transform.position = new Vector3(0f, 0f, -3f);
+		TestScene.Run(0.05f);
+		// Hope's hull enters the guard's sensor sphere, as the physics engine reports it.
+		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+
+		TestScene.Run(1f);
+		Assert.Equal(AwarenessLevel.None, guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject));
+		Assert.Null(guard.GetCurrentPerception().target);
+
+		hope.transform.position = new Vector3(0f, 0f, 3f);
+		List<AwarenessLevel> levels = new List<AwarenessLevel> { AwarenessLevel.None };
+		for (int frame = 0; frame < 192; frame++)
+		{
+			TestScene.Run(1f / 64f);
+			AwarenessLevel level = guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject);
+			if (level != levels[levels.Count - 1])
+			{
+				levels.Add(level);
+			}
+		}
+		Assert.Equal(new[] { AwarenessLevel.None, AwarenessLevel.Low, AwarenessLevel.Med, AwarenessLevel.High }, levels);
+		Assert.Same(hope.gameObject, guard.GetCurrentPerception().target);
 	}
 
 	[Fact]
@@ -141,5 +176,58 @@ public class ActorTests
 
 		guard.EndAttacking();
 		Assert.Equal(AttackingStatus.NOT_ATTACKING, guard.GetAttackingStatus());
+	}
+
+	[Fact]
+	public void AKnockedOutGuardDespawnedWithHisZoneComesBackDownWhereHeFell()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		new GameObject("GlobalThreatLevelManager").AddComponent<GlobalThreatLevelManager>();
+		Actor prefab = MakeActor("GuardPrefab", false);
+		prefab.transform.position = new Vector3(0f, 0f, 500f);
+		Actor hope = MakeActor("Hope", true);
+		GameObject helper = new GameObject("Helper");
+		helper.transform.parent = hope.transform;
+		SphereCollider hopesHelper = helper.AddComponent<SphereCollider>();
+		hope.transform.position = new Vector3(100f, 0f, 0f);
+		GameObject spawnerObject = new GameObject("Spawner");
+		spawnerObject.SetActive(false);
+		CharacterSpawner spawner = spawnerObject.AddComponent<CharacterSpawner>();
+		TestScene.SetField(spawner, "prefab", prefab.gameObject);
+		TestScene.SetField(spawner.GetComponent<InventoryLoadoutMgr>(), "_inventoryItems", new List<string>());
+		spawnerObject.SetActive(true);
+		GuardPriorityTrigger guardsZone = Zone("GuardsZone", spawner);
+		GuardPriorityTrigger emptyZone = Zone("EmptyZone");
+		TestScene.Run(0.05f);
+
+		// Hope walks into the guard's zone, out to another, and back.
+		guardsZone.SendMessage("OnTriggerEnter", hopesHelper);
+		TestScene.Run(0.05f);
+		Actor guard = spawner.SpawnedActor;
+		Assert.NotNull(guard);
+		guard.ReceiveDamage(CombatEffect.EffectType.SleepGas, 600f);
+		guard.transform.position = new Vector3(3f, 0f, 4f);
+
+		emptyZone.SendMessage("OnTriggerEnter", hopesHelper);
+		TestScene.Run(0.05f);
+		Assert.Null(spawner.SpawnedActor);
+		Assert.True(guard == null);
+
+		guardsZone.SendMessage("OnTriggerEnter", hopesHelper);
+		TestScene.Run(0.05f);
+		Actor restored = spawner.SpawnedActor;
+		Assert.NotNull(restored);
+		Assert.True(restored.IsUnconscious());
+		Assert.Equal(new Vector3(3f, 0f, 4f), restored.transform.position);
+	}
+
+	static GuardPriorityTrigger Zone(string name, params CharacterSpawner[] guards)
+	{
+		GameObject zoneObject = new GameObject(name);
+		zoneObject.SetActive(false);
+		GuardPriorityTrigger zone = zoneObject.AddComponent<GuardPriorityTrigger>();
+		TestScene.SetField(zone, "prioritizedGuards", new List<CharacterSpawner>(guards));
+		zoneObject.SetActive(true);
+		return zone;
 	}
 }

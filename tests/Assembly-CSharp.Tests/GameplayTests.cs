@@ -231,4 +231,294 @@ public class GameplayTests
 		Assert.Equal(1, firstStep.Starts);
 		Assert.Equal(1, allSteps.Starts);
 	}
+
+	// What every level scene holds: the audio library and the world properties with the HUD prefabs.
+	static void NewLevel()
+	{
+		new GameObject("CRIWARE").AddComponent<CriWareInitializer>();
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		GameObject world = new GameObject("WorldProperties");
+		world.SetActive(false);
+		WorldProperties properties = world.AddComponent<WorldProperties>();
+		GameObject bar = EngineLoop.NewPrefab("UINetworkBar");
+		bar.AddComponent<UINetworkBar>().uiCamera = bar.AddComponent<Camera>();
+		GameObject widget = Prefab<UIHackWidget>();
+		foreach (string sprite in new[] { "progressSprite", "iconSprite", "iconBatteryCost", "iconBatteryFrame", "iconReticle" })
+			Wire<UISprite>(widget.GetComponent<UIHackWidget>(), sprite);
+		foreach (string label in new[] { "progressLabel", "upperLabel", "lowerLabel", "levelLabel" })
+			Wire<UILabel>(widget.GetComponent<UIHackWidget>(), label);
+		Wire<UIWidget>(widget.GetComponent<UIHackWidget>(), "widgetButton");
+		Wire<UIHackRestrictionPopup>(widget.GetComponent<UIHackWidget>(), "failedHackPopup");
+		TestScene.SetField(bar.GetComponent<UINetworkBar>(), "hackWidgetPrefab", widget);
+		TestScene.SetField(properties, "uiNetworkBar", bar);
+		TestScene.SetField(properties, "uiPhoneCall", Prefab<UIPhoneCall>());
+		TestScene.SetField(properties, "uiNetworkMode", Prefab<UINetwork>());
+		TestScene.SetField(properties, "uiStatus", EngineLoop.NewPrefab("Status"));
+		TestScene.SetField(properties, "uiPCPauseMenu", EngineLoop.NewPrefab("PauseMenu"));
+		world.SetActive(true);
+	}
+
+	static GameObject Prefab<T>() where T : Component
+	{
+		GameObject prefab = EngineLoop.NewPrefab(typeof(T).Name);
+		prefab.AddComponent<T>();
+		return prefab;
+	}
+
+	static void Wire<T>(Component owner, string field) where T : Component
+	{
+		GameObject child = new GameObject(field);
+		child.transform.SetParent(owner.transform, false);
+		TestScene.SetField(owner, field, child.AddComponent<T>());
+	}
+
+	// The player character as its prefab holds it: hull and animator on the root, sensors below.
+	static Actor NewHope()
+	{
+		GameObject hope = new GameObject("Hope");
+		hope.SetActive(false);
+		hope.AddComponent<Animator>();
+		hope.AddComponent<CapsuleCollider>();
+		hope.AddComponent<Character.ColliderData>();
+		GameObject sensors = new GameObject("Sensors");
+		sensors.transform.parent = hope.transform;
+		sensors.AddComponent<SphereCollider>();
+		sensors.AddComponent<Sensors>();
+		Actor actor = hope.AddComponent<Actor>();
+		TestScene.SetField(actor, "isPlayer", true);
+		hope.SetActive(true);
+		return actor;
+	}
+
+	// A security camera as a level holds it: the BioCam with its pivot, waking once its fields are set.
+	static BioCam NewBioCam(string name, Vector3 position, System.Action<GameObject> fit = null)
+	{
+		GameObject go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.position = position;
+		GameObject pivot = new GameObject(name + " Pivot");
+		pivot.transform.SetParent(go.transform, false);
+		BioCam cam = go.AddComponent<BioCam>();
+		TestScene.SetField(cam, "pivot", pivot.transform);
+		TestScene.SetField(cam, "assignedCamera", pivot.AddComponent<Camera>());
+		if (fit != null)
+			fit(go);
+		go.SetActive(true);
+		return cam;
+	}
+
+	[Fact]
+	public void TheLevelStartsOnTheSelectorsCameraAndFadesIn()
+	{
+		NewLevel();
+		BioCam first = NewBioCam("First", new Vector3(0f, 3f, 0f));
+		BioCam chosen = NewBioCam("Chosen", new Vector3(10f, 3f, 5f));
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", chosen);
+		List<BioCam> switches = new List<BioCam>();
+		BioCamManager.OnCameraSwitchEventHandler onSwitch = (previous, active) => switches.Add(active);
+		BioCamManager.OnCameraSwitch += onSwitch;
+		try
+		{
+			TestScene.Run(1f);
+		}
+		finally
+		{
+			BioCamManager.OnCameraSwitch -= onSwitch;
+		}
+
+		Assert.Same(chosen, BioCamManager.Instance.ActiveBioCam);
+		Assert.Equal(new List<BioCam> { chosen }, switches);
+		Assert.Equal(chosen.transform.position, BioCamManager.Instance.MainCamera.transform.position);
+		Assert.False(BioCamManager.Instance.IsSwitching);
+		Assert.False(GlobalSingletonWrapper<ScreenColorFade>.Instance.FadeActive);
+	}
+
+	[Fact]
+	public void HackingACameraSeenFromTheActiveOneJumpsToIt()
+	{
+		NewLevel();
+		BioCam hall = NewBioCam("Hall", new Vector3(0f, 3f, 0f));
+		BioCam office = NewBioCam("Office", new Vector3(8f, 3f, 0f));
+		office.gameObject.SetActive(false);
+		CameraHack hack = office.gameObject.AddComponent<CameraHack>();
+		TestScene.SetField(hack, "batteryRate", BioHack.BatteryRate.FREE);
+		TestScene.SetField(office.gameObject.AddComponent<GUID>(), "guid", new[] { 7, 0, 0, 1 });
+		SerializableGUID officeLink = new SerializableGUID();
+		TestScene.SetField(officeLink, "guid", new[] { 7, 0, 0, 1 });
+		TestScene.SetField(hall, "_visibleBioObjectGuids", new List<SerializableGUID> { officeLink });
+		office.gameObject.SetActive(true);
+		TestScene.Run(1f);
+		Assert.Same(hall, BioCamManager.Instance.ActiveBioCam);
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+		TestScene.Run(0.1f);
+		List<BioCam> switches = new List<BioCam>();
+		BioCamManager.OnCameraSwitchEventHandler onSwitch = (previous, active) => switches.Add(previous);
+		BioCamManager.OnCameraSwitch += onSwitch;
+		try
+		{
+			hack.Clicked();
+			TestScene.Run(1f);
+		}
+		finally
+		{
+			BioCamManager.OnCameraSwitch -= onSwitch;
+		}
+
+		Assert.Same(office, BioCamManager.Instance.ActiveBioCam);
+		Assert.Equal(new List<BioCam> { hall }, switches);
+		Assert.Equal(office.transform.position, BioCamManager.Instance.MainCamera.transform.position);
+	}
+
+	[Fact]
+	public void HackingALockedDoorAtTheRightHackerLevelUnlocksItForGood()
+	{
+		NewLevel();
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 0f)));
+		NewHope();
+		GameObject doorObject = new GameObject("Door");
+		doorObject.SetActive(false);
+		TestScene.SetField(doorObject.AddComponent<UsageRestrictions>(), "_hackerLevelRequired", 1);
+		Door door = doorObject.AddComponent<Door>();
+		Animation slide = doorObject.AddComponent<Animation>();
+		AnimationClip clip = new AnimationClip();
+		clip.name = "Slide";
+		slide.clip = clip;
+		TestScene.SetField(door, "_doorModelAnimation", slide);
+		GameObject panel = new GameObject("DoorHack");
+		panel.transform.SetParent(doorObject.transform, false);
+		panel.AddComponent<BioObject>();
+		DoorHack hack = panel.AddComponent<DoorHack>();
+		doorObject.SetActive(true);
+		TestScene.Run(1f);
+		Assert.True(door.IsLocked);
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+
+		hack.Clicked();
+		TestScene.Run(1f);
+		Assert.True(door.IsLocked);
+
+		NetworkMode.Instance.HackerLevelUp();
+		hack.Clicked();
+		TestScene.Run(1f);
+		Assert.False(door.IsLocked);
+		Assert.True(door.PermanentUnlocked);
+	}
+
+	[Fact]
+	public void ThePlayerWalkingIntoACamerasVolumeSwitchesToItWithoutAClick()
+	{
+		NewLevel();
+		BioCam hall = NewBioCam("Hall", new Vector3(0f, 3f, 0f));
+		BioCam office = NewBioCam("Office", new Vector3(8f, 3f, 0f));
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", hall);
+		Actor hope = NewHope();
+		BioCamAutoSwitch volume = new GameObject("OfficeVolume").AddComponent<BioCamAutoSwitch>();
+		TestScene.SetField(volume, "biocams", new[] { office });
+		InGameOptions.Instance.AutoswitchEnabled = true;
+		try
+		{
+			TestScene.Run(1f);
+			Assert.Same(hall, BioCamManager.Instance.ActiveBioCam);
+
+			volume.SendMessage("OnTriggerEnter", hope.GetComponentInChildren<SphereCollider>());
+			TestScene.Run(1f);
+		}
+		finally
+		{
+			InGameOptions.Instance.AutoswitchEnabled = false;
+		}
+
+		Assert.Same(office, BioCamManager.Instance.ActiveBioCam);
+	}
+
+	[Fact]
+	public void AnEvilCameraThatKeepsThePlayerInViewRaisesTheThreatAndLocksItself()
+	{
+		NewLevel();
+		GlobalThreatLevelManager threat = new GameObject("Threat").AddComponent<GlobalThreatLevelManager>();
+		BioCamSystem.BioCamAI ai = null;
+		BioCam evil = NewBioCam("Evil", new Vector3(0f, 1.5f, 0f), go =>
+		{
+			ai = go.AddComponent<BioCamSystem.BioCamAI>();
+			BioCamSystem.BioCamThreatDetector detector = new BioCamSystem.BioCamThreatDetector();
+			TestScene.SetField(detector, "viewport", go.GetComponentInChildren<Camera>(true));
+			TestScene.SetField(ai, "detector", detector);
+			BioCamSystem.AutoSearchConfig search = new BioCamSystem.AutoSearchConfig();
+			TestScene.SetField(search, "searchTargets", new[] { new GameObject("Watch").transform });
+			TestScene.SetField(ai, "autoSearchConfig", search);
+			TestScene.SetField(ai, "uiPrefab", Prefab<BioCamSystem.EvilCameraUI>().GetComponent<BioCamSystem.EvilCameraUI>());
+		});
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 20f)));
+		Actor hope = NewHope();
+		hope.transform.position = new Vector3(0f, 1f, 5f);
+		TestScene.SetField(hope, "headTransform", hope.transform);
+		TestScene.Run(0.5f);
+		ai.EnableCounter.Request();
+
+		TestScene.Run(4f);
+
+		Assert.Equal(1, threat.CompareCurrentThreatLevelToDefault());
+		Assert.True(ai.Locked);
+	}
+
+	[Fact]
+	public void AHackThatCostsBatteryRunsOnlyWhileHeldThenLapsesIntoCooldown()
+	{
+		NewLevel();
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 0f)));
+		CountingEvent lights = new GameObject("Lights").AddComponent<CountingEvent>();
+		GameObject terminal = new GameObject("Terminal");
+		terminal.SetActive(false);
+		terminal.AddComponent<BioObject>();
+		DynamicEventHack hack = terminal.AddComponent<DynamicEventHack>();
+		TestScene.SetField(hack, "dynamicEvent", lights);
+		TestScene.SetField(hack, "hackLifetime", 2f);
+		TestScene.SetField(hack, "activateOnDeactivateHack", new DynamicEvent[] { lights });
+		terminal.SetActive(true);
+		TestScene.Run(1f);
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+		TestScene.Run(0.1f);
+		float battery = NetworkMode.Instance.Battery;
+
+		hack.Pressed(true);
+		TestScene.Run(0.25f);
+		hack.Pressed(false);
+		TestScene.Run(0.5f);
+		Assert.Equal(0, lights.Starts);
+		Assert.Equal(battery, NetworkMode.Instance.Battery);
+
+		hack.Pressed(true);
+		TestScene.Run(0.75f);
+		hack.Pressed(false);
+		Assert.True(hack.IsActivated());
+		Assert.Equal(1, lights.Starts);
+		Assert.Equal(battery - hack.StartupBatteryCost, NetworkMode.Instance.Battery, 3);
+
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Gameplay);
+		TestScene.Run(1.5f);
+		Assert.True(hack.IsActivated());
+		TestScene.Run(1f);
+		Assert.False(hack.IsActivated());
+		Assert.Equal(2, lights.Starts);
+	}
+
+	[Fact]
+	public void ACinematicTurnSwingsTheCameraOntoItsTargetWithinItsLimits()
+	{
+		NewLevel();
+		BioCam hall = NewBioCam("Hall", Vector3.zero);
+		TestScene.Run(1f);
+		Transform pivot = hall.pivot;
+
+		hall.BeginCinematicRotation(new Vector3(3f, 0f, 5f));
+		TestScene.Run(0.1f);
+		float partWay = Vector3.Angle(pivot.forward, Vector3.forward);
+		TestScene.Run(2f);
+		Assert.InRange(partWay, 1f, 25f);
+		Assert.Equal(31f, Vector3.Angle(pivot.forward, Vector3.forward), 0);
+
+		hall.BeginCinematicRotation(new Vector3(-10f, 0f, 1f));
+		TestScene.Run(3f);
+		Assert.Equal(-0.707f, pivot.forward.x, 2);
+	}
 }

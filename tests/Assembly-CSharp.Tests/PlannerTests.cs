@@ -10,18 +10,26 @@ public class PlannerTests
 		EngineLoop.Reset();
 	}
 
-	// A guard as its prefab holds it: hull, animator and a sensors child.
-	static Actor NewGuard()
+	// A guard (or Hope) as its prefab holds it: hull, animator, a sensors child and the given parts.
+	static Actor NewGuard(bool player = false, params System.Type[] parts)
 	{
-		GameObject go = new GameObject("Guard");
+		GameObject go = new GameObject(player ? "Hope" : "Guard");
+		go.SetActive(false);
 		go.AddComponent<CharacterController>();
 		go.AddComponent<Animator>();
 		go.AddComponent<Character.ColliderData>();
 		GameObject sensors = new GameObject("Sensors");
 		sensors.transform.parent = go.transform;
-		sensors.AddComponent<SphereCollider>();
+		sensors.AddComponent<SphereCollider>().radius = 15f;
 		sensors.AddComponent<Sensors>();
-		return go.AddComponent<Actor>();
+		foreach (System.Type part in parts)
+		{
+			go.AddComponent(part);
+		}
+		Actor actor = go.AddComponent<Actor>();
+		TestScene.SetField(actor, "isPlayer", player);
+		go.SetActive(true);
+		return actor;
 	}
 
 	static GameObject NewCamera()
@@ -74,5 +82,52 @@ public class PlannerTests
 		guard.SetInvestigationTarget(NewCamera());
 		TestScene.Run(1f / 64f);
 		Assert.IsType<InvestigateCameraGoal>(ai.CurrentGoal);
+	}
+
+	[Fact]
+	public void AGuardKeepsIdlingUntilHeIsHighlyAwareOfHopeThenGoesToCaptureHer()
+	{
+		new GameObject("GlobalThreatLevelManager").AddComponent<GlobalThreatLevelManager>();
+		// A corridor of waypoints ahead of the guard; Hope stands at its far end.
+		List<Waypoint> corridor = new List<Waypoint>();
+		for (int i = 0; i < 3; i++)
+		{
+			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
+			waypoint.transform.position = new Vector3(0f, 0f, 2f * i);
+			TestScene.SetField(waypoint, "index", i);
+			TestScene.SetField(waypoint, "connections", new List<Connection>());
+			corridor.Add(waypoint);
+			if (i > 0)
+			{
+				corridor[i - 1].Connections.Add(new Connection { fromNodeIndex = i - 1, endNodeIndex = i });
+				waypoint.Connections.Add(new Connection { fromNodeIndex = i, endNodeIndex = i - 1 });
+			}
+		}
+		GameObject mapObject = new GameObject("InfluenceMap");
+		mapObject.SetActive(false);
+		TestScene.SetField(mapObject.AddComponent<InfluenceMap>(), "allWaypoints", corridor);
+		mapObject.SetActive(true);
+
+		Actor guard = NewGuard(false, typeof(AwarenessMgr), System.Type.GetType("PathfindAStar, Assembly-CSharp"));
+		AICharacter ai = guard.gameObject.AddComponent<AICharacter>();
+		TestScene.SetField(ai, "goalNames", new[] { "IdleGoal", "CaptureTargetGoal" });
+		TestScene.SetField(ai, "actionNames", new[] { "IdleAction", "GotoTargetAction", "PursuitAction", "CaptureAction" });
+		Actor hope = NewGuard(true, typeof(AINode));
+		hope.transform.position = corridor[2].transform.position;
+		TestScene.Run(1f / 16f);
+		// Hope's hull enters the guard's sensor sphere, as the physics engine reports it.
+		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CharacterController>());
+
+		AwarenessLevel awareness = AwarenessLevel.None;
+		for (int frame = 0; frame < 192 && !(ai.CurrentGoal is CaptureTargetGoal); frame++)
+		{
+			Assert.IsType<IdleGoal>(ai.CurrentGoal);
+			TestScene.Run(1f / 64f);
+			awareness = guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject);
+		}
+		Assert.IsType<CaptureTargetGoal>(ai.CurrentGoal);
+		Assert.Equal(AwarenessLevel.High, awareness);
+		TestScene.Run(1f / 16f);
+		Assert.Equal(TraversalStatus.TRAVERSING, guard.GetTraversalStatus());
 	}
 }

@@ -45,4 +45,26 @@ public class PlatformServicesTests
 		Assert.True(File.Exists(Path.Combine(dir, "local", "content.txt")));
 		Assert.Equal(0.95f, complete.DownloadProgress, 3);
 	}
+
+	[Fact]
+	public void ASaveInSlotZeroIsMirroredToTheCloudSnapshotWhichRestoresIntoAnotherSlot()
+	{
+		TestScene.FreshDataPath();
+		new GameObject("Intro").AddComponent<IntroSpawner>();
+		AbilityManager.CreateInstance();
+		NetworkMode.CreateInstance();
+		SaveLoadMgr saveLoad = SaveLoadMgr.Instance;
+		saveLoad.CreateNewUserSaveData(0);
+		saveLoad.SelectUserSlot(0);
+		saveLoad.SetSnapshotName("Hope's escape");
+		ProgressionMgr.Instance.SetEventIDToTriggered("Hope_Tased");
+		File.Delete(SnapshotsUtils.SNAPSHOT_INTERMEDIATE_FILE);
+
+		saveLoad.SaveGameData(true);
+
+		Assert.Equal("Hope's escape", File.ReadAllLines(SnapshotsUtils.METADATA_INTERMEDIATE_FILE)[0]);
+		Assert.False(SaveLoadMgr.HasExistingProfileData(2));
+		Assert.True(saveLoad.SaveSnapshotAsSlot(2, SnapshotsUtils.SNAPSHOT_INTERMEDIATE_FILE));
+		Assert.Contains("Hope_Tased", SaveLoadMgr.DeserializePlayerSaveData(2).EventIDsTriggered);
+	}
 }

@@ -92,6 +92,143 @@ public class SaveLoadTests : System.IDisposable
 		Assert.Equal(0.25f, GlobalAppController.Instance.CachedGameOptionsSaveData.MusicVolume);
 	}
 
+	// Hope as her prefab holds her: the hull on the root and the helper sphere below it that triggers see.
+	static Collider BuildHope()
+	{
+		GameObject go = new GameObject("Hope");
+		go.SetActive(false);
+		go.AddComponent<Animator>();
+		go.AddComponent<CapsuleCollider>();
+		go.AddComponent<Character.ColliderData>();
+		go.AddComponent<Influencer>();
+		GameObject eyes = new GameObject("Sensors");
+		eyes.transform.parent = go.transform;
+		eyes.AddComponent<Sensors>();
+		GameObject helper = new GameObject("Helper");
+		helper.transform.parent = go.transform;
+		TestScene.SetField(go.AddComponent<Actor>(), "isPlayer", true);
+		go.SetActive(true);
+		return helper.AddComponent<SphereCollider>();
+	}
+
+	// The room's UI: the network bar with its camera label, and the world's saving-toast prefab.
+	static void BuildSaveToastUI()
+	{
+		GameObject bar = new GameObject("NetworkBar");
+		bar.SetActive(false);
+		TestScene.SetField(bar.AddComponent<UINetworkBar>(), "cameraNameLabel", new GameObject("CameraName").AddComponent<UILabel>());
+		bar.SetActive(true);
+		GameObject toast = new GameObject("SaveToast");
+		toast.SetActive(false);
+		SavingCircle circle = new GameObject("Circle").AddComponent<SavingCircle>();
+		circle.transform.parent = toast.transform;
+		TestScene.SetField(circle, "circleBody", new GameObject("Body").AddComponent<UISprite>());
+		TestScene.SetField(circle, "savingText", new GameObject("Text").AddComponent<UILabel>());
+		TestScene.SetField(toast.AddComponent<SavingRoot>(), "savingCircle", circle);
+		GameObject world = new GameObject("WorldProperties");
+		world.SetActive(false);
+		TestScene.SetField(world.AddComponent<WorldProperties>(), "uiSaveTriggeredToast", toast);
+		world.SetActive(true);
+	}
+
+	static PlayerSpawnLink BuildCheckpointLink(string id)
+	{
+		GameObject go = new GameObject(id);
+		go.SetActive(false);
+		PlayerSpawnLink link = go.AddComponent<PlayerSpawnLink>();
+		TestScene.SetField(link, "linkID", id);
+		TestScene.SetField(link, "isCheckpointSave", true);
+		go.SetActive(true);
+		return link;
+	}
+
+	static string StoredSpawnLink(uint slot)
+	{
+		return SaveLoadMgr.DeserializePlayerSaveData(slot).PlayerSpawnSaveData.PlayerSpawnLinkID;
+	}
+
+	[Fact]
+	public void WalkingThroughACheckpointSavesThereButNotAgainWithinNineSecondsOfPlay()
+	{
+		TestScene.FreshDataPath();
+		new GameObject("Intro").AddComponent<IntroSpawner>();
+		SaveLoadMgr.Instance.CreateNewUserSaveData(1, Difficulty.Easy);
+		SaveLoadMgr.Instance.SelectUserSlot(1);
+		AbilityManager.CreateInstance();
+		NetworkMode.CreateInstance();
+		BuildSaveToastUI();
+		Collider hope = BuildHope();
+		PlayerSpawnLink lobby = BuildCheckpointLink("Lobby");
+		PlayerSpawnLink vault = BuildCheckpointLink("Vault");
+		TestScene.Run(0.1f);
+
+		lobby.SendMessage("OnTriggerEnter", hope);
+		Assert.Equal("Lobby", StoredSpawnLink(1));
+
+		TestScene.Run(5f);
+		vault.SendMessage("OnTriggerEnter", hope);
+		Assert.Equal("Lobby", StoredSpawnLink(1));
+
+		TestScene.Run(5f);
+		vault.SendMessage("OnTriggerEnter", hope);
+		Assert.Equal("Vault", StoredSpawnLink(1));
+	}
+
+	[Fact]
+	public void ACopiedSlotKeepsItsCheckpointWhenTheSourceIsDeletedAndNeverOverwritesAProfile()
+	{
+		TestScene.FreshDataPath();
+		new GameObject("Intro").AddComponent<IntroSpawner>();
+		AbilityManager.CreateInstance();
+		NetworkMode.CreateInstance();
+		SaveLoadMgr.Instance.CreateNewUserSaveData(2, Difficulty.Hard);
+		SaveLoadMgr.Instance.CreateNewUserSaveData(1);
+		SaveLoadMgr.Instance.SelectUserSlot(1);
+		ProgressionMgr.Instance.SetEventIDToTriggered("Hope_Tased");
+		SaveLoadMgr.Instance.SaveGameData(true);
+
+		SaveLoadMgr.CopyUserSlot(1, 0);
+		SaveLoadMgr.CopyUserSlot(1, 2);
+		SaveLoadMgr.DeleteUserSlotSaveData(1);
+
+		Assert.False(SaveLoadMgr.HasExistingProfileData(1));
+		Assert.Contains("Hope_Tased", SaveLoadMgr.DeserializePlayerSaveData(0).EventIDsTriggered);
+		Assert.Equal(Difficulty.Hard, SaveLoadMgr.DeserializePlayerSaveData(2).Difficulty);
+	}
+
+	[Fact]
+	public void ASceneExitLoadsTheNextRoomAndSavesTheCheckpointAtItsSpawnLinkThere()
+	{
+		TestScene.FreshDataPath();
+		new GameObject("Intro").AddComponent<IntroSpawner>();
+		AbilityManager.CreateInstance();
+		NetworkMode.CreateInstance();
+		SaveLoadMgr.Instance.CreateNewUserSaveData(1);
+		SaveLoadMgr.Instance.SelectUserSlot(1);
+		GameObject exitObject = new GameObject("Exit");
+		exitObject.SetActive(false);
+		SceneLoadEvent exit = exitObject.AddComponent<SceneLoadEvent>();
+		TestScene.SetField(exit, "_levelToLoad", "m20_vault");
+		TestScene.SetField(exit, "_spawnLink", "VaultEntrance");
+		exitObject.SetActive(true);
+
+		UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> roomBuilder = (scene, mode) => BuildSaveToastUI();
+		UnityEngine.SceneManagement.SceneManager.sceneLoaded += roomBuilder;
+		try
+		{
+			exit.StartEvent();
+			Assert.Null(SaveLoadMgr.DeserializePlayerSaveData(1).PlayerSpawnSaveData);
+			TestScene.Run(4f);
+		}
+		finally
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= roomBuilder;
+		}
+
+		Assert.Equal("m20_vault", Application.loadedLevelName);
+		Assert.Equal("VaultEntrance", StoredSpawnLink(1));
+	}
+
 	[Fact]
 	public void SurvivalDifficultyTurnsAutosavingOff()
 	{

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -36,11 +37,7 @@ public class StoreTests
 	[Fact]
 	public void GooglePlayKeepsAnUnboughtChapterClosed()
 	{
-		TestScene.FreshDataPath();
-		GooglePlayIABDataHolder holder = new GameObject("GooglePlayIABDataHolder").AddComponent<GooglePlayIABDataHolder>();
-		foreach (GooglePlayIABDataHolder.Identifiers identifier in Enum.GetValues(typeof(GooglePlayIABDataHolder.Identifiers)))
-			holder.identifiers.Add("sku." + identifier);
-		typeof(GooglePlayIABDataHolder).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, holder);
+		BuildGooglePlayStore();
 		Products? purchased = null;
 		GooglePlayPricingManager.PurchasedProductEvent += p => purchased = p;
 
@@ -56,5 +53,54 @@ public class StoreTests
 		Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter2));
 		Assert.Equal(0, GooglePlayPricingManager.PaidChaptersPurchased);
 		Assert.Equal(ProductPurchaseState.Purchasable, GooglePlayPricingManager.GetProductPurchaseState(Products.Chapter2));
+	}
+
+	static void BuildGooglePlayStore()
+	{
+		TestScene.FreshDataPath();
+		GooglePlayIABDataHolder holder = new GameObject("GooglePlayIABDataHolder").AddComponent<GooglePlayIABDataHolder>();
+		foreach (GooglePlayIABDataHolder.Identifiers identifier in Enum.GetValues(typeof(GooglePlayIABDataHolder.Identifiers)))
+			holder.identifiers.Add("sku." + identifier);
+		typeof(GooglePlayIABDataHolder).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, holder);
+	}
+
+	// Google Play reporting that the player paid for a product: this test's own call, never the stand-in's.
+	static void BillingReportsPaid(string sku)
+	{
+		Action<GooglePurchase> succeeded = (Action<GooglePurchase>)typeof(GoogleIABManager)
+			.GetField("purchaseSucceededEvent", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		succeeded(new GooglePurchase(new System.Collections.Generic.Dictionary<string, object> { { "productId", sku }, { "orderId", "GPA.test" } }));
+	}
+
+	[Fact]
+	public void APaidChapterIsOwnedAndKeptEncryptedUntilTheStoresInventoryNoLongerHoldsIt()
+	{
+		BuildGooglePlayStore();
+		System.Collections.Generic.List<Products> purchased = new System.Collections.Generic.List<Products>();
+		Action<Products> onPurchased = p => purchased.Add(p);
+		GooglePlayPricingManager.PurchasedProductEvent += onPurchased;
+		try
+		{
+			GooglePlayPricingManager.Init();
+			GooglePlayPricingManager.BuyProduct(Products.Chapter3);
+			Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter3));
+
+			BillingReportsPaid("sku.Chapter3");
+
+			Assert.Equal(new[] { Products.Chapter3 }, purchased);
+			Assert.True(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter3));
+			Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter2));
+			Assert.Equal(ProductPurchaseState.Downloadable, GooglePlayPricingManager.GetProductPurchaseState(Products.Chapter3));
+			string cache = File.ReadAllText(Path.Combine(Application.persistentDataPath, "prefs.bytes"));
+			Assert.DoesNotContain("sku.Chapter3", cache);
+
+			GooglePlayPricingManager.Init();
+			Assert.False(GooglePlayPricingManager.GetIsProductPurchased(Products.Chapter3));
+			Assert.Equal(0, GooglePlayPricingManager.PaidChaptersPurchased);
+		}
+		finally
+		{
+			GooglePlayPricingManager.PurchasedProductEvent -= onPurchased;
+		}
 	}
 }

@@ -83,6 +83,53 @@ public class SystemsTests
 	}
 
 	[Fact]
+	public void AStoryGatedEventRunsOnlyOnceItsEventIsSetAndThenLocksItselfOut()
+	{
+		CountingEvent door = new GameObject("GardenDoor").AddComponent<CountingEvent>();
+		GameObject gateObject = new GameObject("Gate");
+		gateObject.SetActive(false);
+		ProgressionRestrictedEvent gate = gateObject.AddComponent<ProgressionRestrictedEvent>();
+		ProgressionRestrictions restrictions = gateObject.GetComponent<ProgressionRestrictions>();
+		TestScene.SetField(restrictions, "_eventIDsRequiredToBeSet", new List<string> { "Hope_Tased" });
+		TestScene.SetField(restrictions, "_eventIDsRequiredToBeNotSet", new List<string> { "CH4_GARDEN_DOOR_UNLOCKED" });
+		TestScene.SetField(restrictions, "_onSatisfiedSetTheseEventIDs", new List<string> { "CH4_GARDEN_DOOR_UNLOCKED" });
+		TestScene.SetField(gate, "_dynamicEvent", door);
+		gateObject.SetActive(true);
+		ProgressionModifierEvent tased = new GameObject("Taser").AddComponent<ProgressionModifierEvent>();
+		TestScene.SetField(tased, "_EventIDs", new List<string> { "Hope_Tased" });
+		ProgressionMgr.CreateInstance();
+
+		gate.StartEvent();
+		Assert.Equal(0, door.Starts);
+		tased.StartEvent();
+		gate.StartEvent();
+		gate.StartEvent();
+
+		Assert.Equal(1, door.Starts);
+		Assert.True(ProgressionMgr.Instance.HasEventIDTriggered("CH4_GARDEN_DOOR_UNLOCKED"));
+	}
+
+	[Fact]
+	public void QualityChosenInTheOptionsIsSavedAndAppliedAgainOnTheNextStart()
+	{
+		TestScene.FreshDataPath();
+		GlobalAppController.CreateInstance();
+		Quality.Shadows.EValue = Quality.EShadows.Low;
+		Quality.FPSCap.Effective.Value = 30;
+		GlobalAppController.Instance.SaveGameOptions(true);
+
+		// A new run of the program, where the categories start elsewhere.
+		EngineLoop.Reset();
+		Quality.Shadows.EValue = Quality.EShadows.High;
+		Quality.FPSCap.Effective.Value = 60;
+		Application.targetFrameRate = 60;
+		GlobalAppController.CreateInstance();
+
+		Assert.Equal(Quality.EShadows.Low, Quality.Shadows.EValue);
+		Assert.Equal(30, Application.targetFrameRate);
+	}
+
+	[Fact]
 	public void PCDefaultsWithoutSavedQualityPickTheSupportedResolutionClosestTo720p()
 	{
 		TestScene.FreshDataPath();

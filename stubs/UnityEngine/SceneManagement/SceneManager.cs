@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SceneManagement.SceneManager: loads on a later frame; a single load destroys all but DontDestroyOnLoad objects. Creates no objects.
+// Stand-in for UnityEngine.SceneManagement.SceneManager: loads on a later frame; a single load destroys all but DontDestroyOnLoad and DontSave objects. Creates no objects.
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
@@ -61,7 +61,7 @@ namespace UnityEngine.SceneManagement
 				foreach (Object o in Object.LiveObjects())
 				{
 					GameObject go = o as GameObject;
-					if (!ReferenceEquals(go, null) && !go.m_Destroyed && ReferenceEquals(go.m_Transform.m_Parent, null) && !go.m_DontDestroyOnLoad)
+					if (!ReferenceEquals(go, null) && !go.m_Destroyed && ReferenceEquals(go.m_Transform.m_Parent, null) && !go.m_DontDestroyOnLoad && (go.hideFlags & HideFlags.DontSave) != HideFlags.DontSave)
 					{
 						go.DestroyNow();
 					}
