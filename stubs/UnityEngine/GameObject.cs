@@ -125,7 +125,8 @@ namespace UnityEngine
 			}
 		}
 
-		/// OnDisable for the enabled behaviours of this object and its active children, and stops their coroutines.
+		/// OnDisable for the enabled behaviours of this object and its children, and stops their coroutines. A child
+		/// that an OnDisable above it has just set inactive still gets its own.
 		internal void DeactivateTree()
 		{
 			foreach (Component c in m_Components.ToArray())
@@ -136,8 +137,7 @@ namespace UnityEngine
 			}
 			foreach (Transform child in m_Transform.m_Children.ToArray())
 			{
-				if (child.m_GameObject.m_ActiveSelf)
-					child.m_GameObject.DeactivateTree();
+				child.m_GameObject.DeactivateTree();
 			}
 		}
 

@@ -92,21 +92,22 @@ namespace UnityEngine
 			m_Live = false;
 			m_Started = false;
 			m_Coroutines = new List<Coroutine>();
-			ResetUnserializedFields();
+			RenewUnserializedObjects();
 		}
 
-		/// A copy is a new script that gets only the serialized values (public or [SerializeField]); every other
-		/// field keeps the value a freshly made script starts with, not the original's.
-		void ResetUnserializedFields()
+		/// A copy shares no plain object with its original: a field that is not serialized (neither public nor
+		/// [SerializeField]) and holds one gets the value a freshly made script starts with.
+		void RenewUnserializedObjects()
 		{
 			object fresh = null;
 			for (Type t = GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly
-						&& !typeof(Delegate).IsAssignableFrom(f.FieldType);
-					if (serialized)
+					Type ft = f.FieldType;
+					if (ft.IsValueType || ft == typeof(string) || typeof(Object).IsAssignableFrom(ft) || typeof(Delegate).IsAssignableFrom(ft))
+						continue;
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsNotSerialized && !f.IsInitOnly)
 						continue;
 					if (fresh == null)
 						fresh = Activator.CreateInstance(GetType(), true);

@@ -78,6 +78,39 @@ public class ActorTests
 	}
 
 	[Fact]
+	public void AGuardWithinAnOverloadsNoiseRadiusPerceivesItButOneFarOffDoesNot()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		Actor near = MakeActor("Near", false);
+		Actor far = MakeActor("Far", false);
+		far.transform.position = new Vector3(30f, 0f, 0f);
+		List<Actor> heard = new List<Actor>();
+		near.OnNewDistractionPerceived += d => heard.Add(near);
+		far.OnNewDistractionPerceived += d => heard.Add(far);
+		GameObject television = new GameObject("Television");
+		television.SetActive(false);
+		television.transform.position = new Vector3(0f, 0f, 3f);
+		SphereCollider screen = television.AddComponent<SphereCollider>();
+		OverloadHack overload = television.AddComponent<OverloadHack>();
+		OverloadHack.OverloadLevel loud = new OverloadHack.OverloadLevel();
+		TestScene.SetField(loud, "noiseRadius", 6f);
+		TestScene.SetField(loud, "Objects", new GameObject[0]);
+		TestScene.SetField(loud, "triggers", new List<CharacterDetectionTrigger>());
+		TestScene.SetField(overload, "levels", new List<OverloadHack.OverloadLevel> { loud });
+		television.SetActive(true);
+		TestScene.Run(0.05f);
+		// The television is in both guards' sensor spheres, as the physics engine reports it.
+		near.Sensors.SendMessage("OnTriggerEnter", screen);
+		far.Sensors.SendMessage("OnTriggerEnter", screen);
+
+		overload.PlayOverloadEffect(loud);
+		TestScene.Run(0.5f);
+
+		Assert.Equal(new List<Actor> { near }, heard);
+		Assert.Contains(overload.GetSpawnedDistraction(), near.GetCurrentPerception().distractions);
+	}
+
+	[Fact]
 	public void TheGuardsSightTuningReachesItsSensorsAndTheVisionConeHearsOfChanges()
 	{
 		Actor guard = MakeActor("Guard", false);

@@ -290,6 +290,23 @@ public class GameplayTests
 		return actor;
 	}
 
+	// What makes a camera one the player can jump to: its hack, and the scene GUID that other
+	// cameras list it by.
+	static CameraHack Hackable(GameObject camera, int id)
+	{
+		CameraHack hack = camera.AddComponent<CameraHack>();
+		TestScene.SetField(hack, "batteryRate", BioHack.BatteryRate.FREE);
+		TestScene.SetField(camera.AddComponent<GUID>(), "guid", new[] { id, 0, 0, 1 });
+		return hack;
+	}
+
+	static SerializableGUID Link(int id)
+	{
+		SerializableGUID link = new SerializableGUID();
+		TestScene.SetField(link, "guid", new[] { id, 0, 0, 1 });
+		return link;
+	}
+
 	// A security camera as a level holds it: the BioCam with its pivot, waking once its fields are set.
 	static BioCam NewBioCam(string name, Vector3 position, System.Action<GameObject> fit = null)
 	{
@@ -311,7 +328,7 @@ public class GameplayTests
 	public void TheLevelStartsOnTheSelectorsCameraAndFadesIn()
 	{
 		NewLevel();
-		BioCam first = NewBioCam("First", new Vector3(0f, 3f, 0f));
+		NewBioCam("First", new Vector3(0f, 3f, 0f));
 		BioCam chosen = NewBioCam("Chosen", new Vector3(10f, 3f, 5f));
 		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", chosen);
 		List<BioCam> switches = new List<BioCam>();
@@ -338,15 +355,11 @@ public class GameplayTests
 	{
 		NewLevel();
 		BioCam hall = NewBioCam("Hall", new Vector3(0f, 3f, 0f));
-		BioCam office = NewBioCam("Office", new Vector3(8f, 3f, 0f));
-		office.gameObject.SetActive(false);
-		CameraHack hack = office.gameObject.AddComponent<CameraHack>();
-		TestScene.SetField(hack, "batteryRate", BioHack.BatteryRate.FREE);
-		TestScene.SetField(office.gameObject.AddComponent<GUID>(), "guid", new[] { 7, 0, 0, 1 });
-		SerializableGUID officeLink = new SerializableGUID();
-		TestScene.SetField(officeLink, "guid", new[] { 7, 0, 0, 1 });
-		TestScene.SetField(hall, "_visibleBioObjectGuids", new List<SerializableGUID> { officeLink });
-		office.gameObject.SetActive(true);
+		CameraHack officeHack = null;
+		CameraHack vaultHack = null;
+		BioCam office = NewBioCam("Office", new Vector3(8f, 3f, 0f), go => officeHack = Hackable(go, 7));
+		NewBioCam("Vault", new Vector3(-8f, 3f, 0f), go => vaultHack = Hackable(go, 8));
+		TestScene.SetField(hall, "_visibleBioObjectGuids", new List<SerializableGUID> { Link(7) });
 		TestScene.Run(1f);
 		Assert.Same(hall, BioCamManager.Instance.ActiveBioCam);
 		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
@@ -356,7 +369,10 @@ public class GameplayTests
 		BioCamManager.OnCameraSwitch += onSwitch;
 		try
 		{
-			hack.Clicked();
+			vaultHack.Clicked();
+			TestScene.Run(1f);
+			Assert.Same(hall, BioCamManager.Instance.ActiveBioCam);
+			officeHack.Clicked();
 			TestScene.Run(1f);
 		}
 		finally
@@ -437,8 +453,10 @@ public class GameplayTests
 		NewLevel();
 		GlobalThreatLevelManager threat = new GameObject("Threat").AddComponent<GlobalThreatLevelManager>();
 		BioCamSystem.BioCamAI ai = null;
+		CameraHack evilHack = null;
 		BioCam evil = NewBioCam("Evil", new Vector3(0f, 1.5f, 0f), go =>
 		{
+			evilHack = Hackable(go, 9);
 			ai = go.AddComponent<BioCamSystem.BioCamAI>();
 			BioCamSystem.BioCamThreatDetector detector = new BioCamSystem.BioCamThreatDetector();
 			TestScene.SetField(detector, "viewport", go.GetComponentInChildren<Camera>(true));
@@ -448,7 +466,9 @@ public class GameplayTests
 			TestScene.SetField(ai, "autoSearchConfig", search);
 			TestScene.SetField(ai, "uiPrefab", Prefab<BioCamSystem.EvilCameraUI>().GetComponent<BioCamSystem.EvilCameraUI>());
 		});
-		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 20f)));
+		BioCam hall = NewBioCam("Hall", new Vector3(0f, 3f, 20f));
+		TestScene.SetField(hall, "_visibleBioObjectGuids", new List<SerializableGUID> { Link(9) });
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", hall);
 		Actor hope = NewHope();
 		hope.transform.position = new Vector3(0f, 1f, 5f);
 		TestScene.SetField(hope, "headTransform", hope.transform);
@@ -459,6 +479,10 @@ public class GameplayTests
 
 		Assert.Equal(1, threat.CompareCurrentThreatLevelToDefault());
 		Assert.True(ai.Locked);
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+		evilHack.Clicked();
+		TestScene.Run(1f);
+		Assert.Same(hall, BioCamManager.Instance.ActiveBioCam);
 	}
 
 	[Fact]
@@ -520,5 +544,57 @@ public class GameplayTests
 		hall.BeginCinematicRotation(new Vector3(-10f, 0f, 1f));
 		TestScene.Run(3f);
 		Assert.Equal(-0.707f, pivot.forward.x, 2);
+	}
+
+	[Fact]
+	public void TheDroneSelectsTheNearestCentredDataPointInRangeAndDropsItWhenItLeavesView()
+	{
+		Transform mainCamera = MainCameraInstantiator.Instantiate().Camera.transform;
+		new GameObject("FarPoster").AddComponent<Drone.DroneDataPoint>().transform.position = new Vector3(0f, 0f, 30f);
+		Drone.DroneDataPoint poster = new GameObject("Poster").AddComponent<Drone.DroneDataPoint>();
+		poster.transform.position = new Vector3(0f, 0f, 10f);
+		new GameObject("SidePoster").AddComponent<Drone.DroneDataPoint>().transform.position = new Vector3(4f, 0f, 10f);
+		Drone.DroneDataPointSelector selector = new GameObject("Drone").AddComponent<Drone.DroneDataPointSelector>();
+		List<Drone.IDroneDataPoint> selections = new List<Drone.IDroneDataPoint>();
+		selector.OnNewFaceSelected += face => selections.Add(face);
+
+		TestScene.Run(0.1f);
+		mainCamera.rotation = Quaternion.Euler(0f, 90f, 0f);
+		TestScene.Run(0.1f);
+
+		Assert.Equal(new List<Drone.IDroneDataPoint> { poster, null }, selections);
+	}
+
+	[Fact]
+	public void AScriptedNetworkEventTurnsItsHacksOffAndBackOnAndOpensTheNetworkView()
+	{
+		NewLevel();
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 0f)));
+		CountingEvent lights = new GameObject("Lights").AddComponent<CountingEvent>();
+		GameObject terminal = new GameObject("Terminal");
+		terminal.SetActive(false);
+		terminal.AddComponent<BioObject>();
+		DynamicEventHack hack = terminal.AddComponent<DynamicEventHack>();
+		TestScene.SetField(hack, "dynamicEvent", lights);
+		TestScene.SetField(hack, "batteryRate", BioHack.BatteryRate.FREE);
+		terminal.SetActive(true);
+		NetworkModeEvent script = new GameObject("Script").AddComponent<NetworkModeEvent>();
+		TestScene.SetField(script, "_affectNetworkMode", true);
+		TestScene.SetField(script, "_isPermaShutdown", false);
+		TestScene.SetField(script, "_bioHacks", new BioHack[] { hack });
+		TestScene.Run(1f);
+
+		script.StopEvent();
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+		hack.Clicked();
+		TestScene.Run(1f);
+		Assert.Equal(0, lights.Starts);
+
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Gameplay);
+		script.StartEvent();
+		Assert.Equal(NetworkMode.UserControlState.Network, NetworkMode.Instance.ControlState);
+		hack.Clicked();
+		TestScene.Run(1f);
+		Assert.Equal(1, lights.Starts);
 	}
 }

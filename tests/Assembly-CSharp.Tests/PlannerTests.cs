@@ -24,7 +24,14 @@ public class PlannerTests
 		sensors.AddComponent<Sensors>();
 		foreach (System.Type part in parts)
 		{
-			go.AddComponent(part);
+			// The radio hangs on the belt: a child of its own.
+			GameObject holder = go;
+			if (typeof(Radio).IsAssignableFrom(part))
+			{
+				holder = new GameObject(part.Name);
+				holder.transform.parent = go.transform;
+			}
+			holder.AddComponent(part);
 		}
 		Actor actor = go.AddComponent<Actor>();
 		TestScene.SetField(actor, "isPlayer", player);
@@ -129,5 +136,27 @@ public class PlannerTests
 		Assert.Equal(AwarenessLevel.High, awareness);
 		TestScene.Run(1f / 16f);
 		Assert.Equal(TraversalStatus.TRAVERSING, guard.GetTraversalStatus());
+	}
+
+	[Fact]
+	public void AGuardWhoseRadioIsJammedStopsToFixItAndIdlesAgainOnceItWorks()
+	{
+		Actor guard = NewGuard(false, typeof(PersonalRadio));
+		AICharacter ai = guard.gameObject.AddComponent<AICharacter>();
+		TestScene.SetField(ai, "goalNames", new[] { "IdleGoal", "FixRadioGoal" });
+		TestScene.SetField(ai, "actionNames", new[] { "IdleAction", "FixRadioAction" });
+		PersonalRadio radio = guard.GetComponentInChildren<PersonalRadio>();
+		TestScene.Run(0.25f);
+		Assert.IsType<IdleGoal>(ai.CurrentGoal);
+
+		radio.Jam();
+		TestScene.Run(1f / 16f);
+		Assert.IsType<FixRadioGoal>(ai.CurrentGoal);
+		Assert.True(guard.GetAnimator().GetBool(AnimHashes.radioIdle));
+
+		radio.Fix();
+		TestScene.Run(1f / 16f);
+		Assert.IsType<IdleGoal>(ai.CurrentGoal);
+		Assert.False(guard.GetAnimator().GetBool(AnimHashes.radioIdle));
 	}
 }

@@ -118,8 +118,7 @@ public class SaveLoadTests : System.IDisposable
 		bar.SetActive(false);
 		TestScene.SetField(bar.AddComponent<UINetworkBar>(), "cameraNameLabel", new GameObject("CameraName").AddComponent<UILabel>());
 		bar.SetActive(true);
-		GameObject toast = new GameObject("SaveToast");
-		toast.SetActive(false);
+		GameObject toast = EngineLoop.NewPrefab("SaveToast");
 		SavingCircle circle = new GameObject("Circle").AddComponent<SavingCircle>();
 		circle.transform.parent = toast.transform;
 		TestScene.SetField(circle, "circleBody", new GameObject("Body").AddComponent<UISprite>());
@@ -197,7 +196,7 @@ public class SaveLoadTests : System.IDisposable
 	}
 
 	[Fact]
-	public void ASceneExitLoadsTheNextRoomAndSavesTheCheckpointAtItsSpawnLinkThere()
+	public void ASceneExitPutsHopeAtItsSpawnLinkInTheNextRoomAndSavesThereAsSaveEventsDo()
 	{
 		TestScene.FreshDataPath();
 		new GameObject("Intro").AddComponent<IntroSpawner>();
@@ -212,7 +211,13 @@ public class SaveLoadTests : System.IDisposable
 		TestScene.SetField(exit, "_spawnLink", "VaultEntrance");
 		exitObject.SetActive(true);
 
-		UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> roomBuilder = (scene, mode) => BuildSaveToastUI();
+		Collider hope = null;
+		UnityAction<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> roomBuilder = (scene, mode) =>
+		{
+			BuildSaveToastUI();
+			hope = BuildHope();
+			BuildCheckpointLink("VaultEntrance").transform.position = new Vector3(5f, 0f, 3f);
+		};
 		UnityEngine.SceneManagement.SceneManager.sceneLoaded += roomBuilder;
 		try
 		{
@@ -227,6 +232,12 @@ public class SaveLoadTests : System.IDisposable
 
 		Assert.Equal("m20_vault", Application.loadedLevelName);
 		Assert.Equal("VaultEntrance", StoredSpawnLink(1));
+		Assert.Equal(new Vector3(5f, 0f, 3f), hope.transform.root.position);
+
+		// A save event in the new room keeps what happened there.
+		ProgressionMgr.Instance.SetEventIDToTriggered("Hope_Tased");
+		new GameObject("SaveEvent").AddComponent<SaveEvent>().StartEvent();
+		Assert.Contains("Hope_Tased", SaveLoadMgr.DeserializePlayerSaveData(1).EventIDsTriggered);
 	}
 
 	[Fact]

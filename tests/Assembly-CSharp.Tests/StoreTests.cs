@@ -103,4 +103,37 @@ public class StoreTests
 			GooglePlayPricingManager.PurchasedProductEvent -= onPurchased;
 		}
 	}
+
+	// The App Store bridge buys through its own purchase simulation, started here by the test's own call.
+	[Fact]
+	public void AnAppStorePurchaseOwnsOnlyThatProductAndDownloadsItUntilReady()
+	{
+		TestScene.FreshDataPath();
+		InAppPurchaseDataHolder.Identifiers chapter = InAppPurchaseDataHolder.Identifiers.Chapter2;
+		bool? bought = null;
+		InAppPurchaseDataHolder.Identifiers? ready = null;
+		Action<InAppPurchaseDataHolder.Identifiers, string, bool> onReady = (id, path, ok) => ready = id;
+		StorekitBridge.DLCDownloadedAndReady += onReady;
+		try
+		{
+			StorekitBridge.PurchaseProduct(chapter, ok => bought = ok);
+			Assert.Equal(ProductPurchaseState.Purchasing, StorekitBridge.GetProductPurchaseState(chapter));
+			Assert.False(StorekitBridge.IsProductPurchased(chapter));
+
+			TestScene.Run(0.6f);
+			Assert.True(bought);
+			Assert.True(StorekitBridge.IsProductPurchased(chapter));
+			Assert.Equal(ProductPurchaseState.Downloading, StorekitBridge.GetProductPurchaseState(chapter));
+
+			TestScene.Run(2f);
+			Assert.Equal(chapter, ready);
+			Assert.Equal(1f, StorekitBridge.GetDownloadProgress(chapter));
+			Assert.Equal(ProductPurchaseState.Ready, StorekitBridge.GetProductPurchaseState(chapter));
+			Assert.False(StorekitBridge.IsProductPurchased(InAppPurchaseDataHolder.Identifiers.Chapter3));
+		}
+		finally
+		{
+			StorekitBridge.DLCDownloadedAndReady -= onReady;
+		}
+	}
 }

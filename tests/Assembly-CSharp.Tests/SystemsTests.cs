@@ -130,6 +130,44 @@ public class SystemsTests
 	}
 
 	[Fact]
+	public void WithCommentaryIconsTurnedOffTheRoomsDevCommentaryIsRemovedAtStart()
+	{
+		TestScene.FreshDataPath();
+		GlobalAppController.CreateInstance();
+		GlobalAppController.Instance.LoadGameOptions().IsDevCommentaryIconsOn = false;
+		GameObject commentary = new GameObject("DevCommentary");
+		TestScene.SetField(commentary.AddComponent<OptionsExecutor>(), "_isDevCommentary", true);
+		GameObject poster = new GameObject("Poster");
+		poster.AddComponent<OptionsExecutor>();
+
+		TestScene.Run(0.05f);
+
+		Assert.True(commentary == null);
+		Assert.False(poster == null);
+	}
+
+	[Fact]
+	public void TheSavedVolumesReachTheAudioCategoriesAndAnOptionsChangeFollowsClamped()
+	{
+		TestScene.FreshDataPath();
+		new GameObject("CriWare").AddComponent<CriWareInitializer>();
+		GlobalAppController.CreateInstance();
+		GameOptionsSaveData options = GlobalAppController.Instance.LoadGameOptions();
+		options.SfxVolume = 0.3f;
+		options.MusicVolume = 0.5f;
+
+		UserVolumeControl.SyncAll();
+		options.MusicVolume = 1.5f;
+
+		// What the audio library was told, per category.
+		Dictionary<string, float> volumes = (Dictionary<string, float>)typeof(CriAtom)
+			.GetField("s_CategoryVolumes", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+		Assert.Equal(0.3f, volumes["User_SFX"]);
+		Assert.Equal(options.VoiceVolume, volumes["User_VO"]);
+		Assert.Equal(1f, volumes["User_Music"]);
+	}
+
+	[Fact]
 	public void PCDefaultsWithoutSavedQualityPickTheSupportedResolutionClosestTo720p()
 	{
 		TestScene.FreshDataPath();

@@ -203,6 +203,13 @@ public class UITests : System.IDisposable
 		TestScene.SetField(uiNetwork, "data", Child(network, "Data").transform);
 		TestScene.SetField(uiNetwork, "exit", Child(network, "Exit").transform);
 		TestScene.SetField(uiNetwork, "home", Child(network, "Home").transform);
+		UINetworkDataButton dataButton = Child(network.transform.Find("Home").gameObject, "Button Data").AddComponent<UINetworkDataButton>();
+		TestScene.SetField(dataButton, "home", network.transform.Find("Home"));
+		TestScene.SetField(dataButton, "next", network.transform.Find("Data"));
+		UINetworkCloseButton closeData = Child(network.transform.Find("Data").gameObject, "Button Close").AddComponent<UINetworkCloseButton>();
+		TestScene.SetField(closeData, "home", network.transform.Find("Home"));
+		TestScene.SetField(closeData, "current", network.transform.Find("Data"));
+		TestScene.SetField(uiNetwork, "closeButtons", new[] { closeData });
 
 		GameObject phone = EngineLoop.NewPrefab("UIPhoneCall");
 		UIPhoneCall phoneCall = phone.AddComponent<UIPhoneCall>();
@@ -305,6 +312,7 @@ public class UITests : System.IDisposable
 	{
 		UIMainMenuLoadButton slot = BootToASavedSlot();
 		Assert.Equal(UIMainMenu.Content.ProfileSelect, UIMainMenu.Instance.currentContent);
+		// As on a later run, where the menu starts with no slot selected.
 		LevelSerializer.PlayerName = string.Empty;
 
 		MainMenuScene.Click(slot);
@@ -610,5 +618,96 @@ public class UITests : System.IDisposable
 		new GameObject("Intro").AddComponent<IntroSpawner>();
 		Assert.Equal(0.3f, GlobalAppController.Instance.CachedGameOptionsSaveData.MusicVolume, 3);
 		Assert.Equal(!invertY, GlobalAppController.Instance.CachedGameOptionsSaveData.IsYAxisInvertOn);
+	}
+
+	// A gameplay room seen through one security camera, with an event that switches to the network view.
+	static NetworkModeEvent BuildRoomWithACamera()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		BuildHud();
+		GameObject cam = new GameObject("Camera");
+		cam.SetActive(false);
+		BioCam bioCam = cam.AddComponent<BioCam>();
+		GameObject pivot = Child(cam, "Pivot");
+		TestScene.SetField(bioCam, "pivot", pivot.transform);
+		TestScene.SetField(bioCam, "assignedCamera", pivot.AddComponent<Camera>());
+		cam.SetActive(true);
+		NetworkModeEvent modeEvent = new GameObject("Event").AddComponent<NetworkModeEvent>();
+		TestScene.SetField(modeEvent, "_affectNetworkMode", true);
+		TestScene.Run(1f);
+		Assert.Same(bioCam, BioCamManager.Instance.ActiveBioCam);
+		return modeEvent;
+	}
+
+	[Fact]
+	public void ANetworkModeEventOpensTheNetworkViewAndPausesUntilItStops()
+	{
+		NetworkModeEvent modeEvent = BuildRoomWithACamera();
+		UINetwork network = UINetworkBar.Instance.GetComponentInChildren<UINetwork>(true);
+		Assert.False(network.gameObject.activeSelf);
+
+		modeEvent.StartEvent();
+		TestScene.Run(0.1f);
+		Assert.True(network.gameObject.activeSelf);
+		Assert.True(TimeManager.IsGamePaused());
+
+		modeEvent.StopEvent();
+		TestScene.Run(0.1f);
+		Assert.Equal(NetworkMode.UserControlState.Gameplay, NetworkMode.Instance.ControlState);
+		Assert.False(network.gameObject.activeSelf);
+		Assert.False(TimeManager.IsGamePaused());
+	}
+
+	[Fact]
+	public void TheNetworkViewsDataPageHoldsTheMenuStateUntilClosedBackHome()
+	{
+		BuildRoomWithACamera().StartEvent();
+		TestScene.Run(0.1f);
+		Transform network = UINetworkBar.Instance.GetComponentInChildren<UINetwork>().transform;
+		Assert.Equal(NetworkMode.State.IDLE, NetworkMode.Instance.state);
+
+		network.Find("Home/Button Data").SendMessage("OnClick");
+		Assert.False(network.Find("Home").gameObject.activeSelf);
+		Assert.True(network.Find("Data").gameObject.activeSelf);
+		Assert.Equal(NetworkMode.State.MENU, NetworkMode.Instance.state);
+
+		network.Find("Data/Button Close").SendMessage("OnClick");
+		Assert.True(network.Find("Home").gameObject.activeSelf);
+		Assert.False(network.Find("Data").gameObject.activeSelf);
+		Assert.Equal(NetworkMode.State.IDLE, NetworkMode.Instance.state);
+	}
+
+	[Fact]
+	public void SkippingTheStandaloneCreditsFadesThemOutAndReturnsToTheMainMenu()
+	{
+		TestScene.FreshDataPath();
+		GameObject creditsPrefab = EngineLoop.NewPrefab("CreditRoot");
+		CreditRoot creditRoot = creditsPrefab.AddComponent<CreditRoot>();
+		GameObject cameraObject = Child(creditsPrefab, "Camera");
+		UIMainMenuCreditCameraMotion motion = cameraObject.AddComponent<UIMainMenuCreditCameraMotion>();
+		TestScene.SetField(motion, "uiRoot", creditsPrefab.AddComponent<UIRoot>());
+		UIPanel panel = Child(creditsPrefab, "Panel").AddComponent<UIPanel>();
+		TestScene.SetField(motion, "uiPanel", panel);
+		TestScene.SetField(creditRoot, "cameraMotion", motion);
+		GameObject skipPrefab = EngineLoop.NewPrefab("SkipRoot");
+		UICinematicSkipRoot skipRoot = skipPrefab.AddComponent<UICinematicSkipRoot>();
+		TestScene.SetField(skipRoot, "skipButton", Child(skipPrefab, "Skip").AddComponent<UICinematicSkipButton>());
+		GameObject scene = new GameObject("CreditsStandalone");
+		scene.SetActive(false);
+		CreditsStandalone credits = scene.AddComponent<CreditsStandalone>();
+		TestScene.SetField(credits, "creditRootPrefab", creditRoot);
+		TestScene.SetField(credits, "skipRootPrefab", skipPrefab);
+		scene.SetActive(true);
+		TestScene.Run(0.5f);
+		UICinematicSkipButton skip = Object.FindObjectOfType<UICinematicSkipButton>();
+		UIPanel shownPanel = Object.FindObjectOfType<CreditRoot>().transform.Find("Panel").GetComponent<UIPanel>();
+		Assert.Equal(1f, shownPanel.alpha);
+
+		skip.SendMessage("OnClick");
+		TestScene.Run(1f);
+		Assert.InRange(shownPanel.alpha, 0.2f, 0.8f);
+		Assert.NotEqual("MainMenu", Application.loadedLevelName);
+		TestScene.Run(1.5f);
+		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 }
