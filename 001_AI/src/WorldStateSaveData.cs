@@ -135,31 +135,12 @@ public static class WorldStateSaveData
 
     public static void Delete(uint slotIndex, ES2Writer writer)
     {
-        if (writer != null)
-        {
-            writer.Delete(SAVE_TAG);
-        }
-        else if (ES2.Exists(GetCurrentSaveFilePath(slotIndex)))
-        {
-            ES2.Delete(GetCurrentSaveFilePath(slotIndex));
-        }
+        SaveLoadUtils.DeleteSave(GetCurrentSaveFilePath(slotIndex), SAVE_TAG, writer);
     }
 
-    /// <summary>
-    /// Copies the stored file as it is; a source slot without one leaves the target without one.
-    /// </summary>
     public static void Copy(uint srcSlot, uint dstSlot)
     {
-        string fromFilePath = GetCurrentSaveFilePath(srcSlot);
-        string toFilePath = GetCurrentSaveFilePath(dstSlot);
-        if (ES2.Exists(toFilePath))
-        {
-            ES2.Delete(toFilePath);
-        }
-        if (ES2.Exists(fromFilePath))
-        {
-            ES2.SaveRaw(ES2.LoadRaw(fromFilePath), toFilePath);
-        }
+        SaveLoadUtils.CopySaveFile(GetCurrentSaveFilePath(srcSlot), GetCurrentSaveFilePath(dstSlot));
     }
 
     public static string GetCurrentSaveFilePath()
