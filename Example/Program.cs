@@ -1,11 +1,17 @@
 // The start: the host's part and no more. It builds the "MainMenu" scene, runs the engine's frames until the main menu
 // shows, and with --new-game N clicks Play and then save slot N, as a player would, and runs the frames that follow.
+// Then it ends the process, as quitting the player does, whatever threads the game has started.
 using System;
 using UnityEngine;
 
 static class Program
 {
-	static int Main(string[] args)
+	static void Main(string[] args)
+	{
+		Environment.Exit(Start(args));
+	}
+
+	static int Start(string[] args)
 	{
 		MainMenuScene.Build();
 		if (!MainMenuScene.RunUntil(() => MainMenuScene.MainMenuShown, 60f))

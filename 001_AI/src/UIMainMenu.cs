@@ -94,7 +94,7 @@ public class UIMainMenu : Singleton<UIMainMenu>
         UIMainMenuContentManager current = GetPage(currentContent);
         if (current != null && current.gameObject.activeSelf)
         {
-            current.Hide();
+            current.SendMessage("Hide");
         }
 
         if (content != currentContent && GetBackContent(currentContent) != content)

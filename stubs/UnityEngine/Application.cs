@@ -67,8 +67,10 @@ namespace UnityEngine
 			quitRequested = true;
 		}
 
+		// No browser here: the URL goes to the log.
 		public static void OpenURL(string url)
 		{
+			Debug.Log("OpenURL " + url);
 		}
 
 		// Level loading (LoadLevel*, loadedLevel*, isLoadingLevel) goes in a second part, Application.2.cs.

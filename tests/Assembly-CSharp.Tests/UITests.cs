@@ -308,6 +308,46 @@ public class UITests : System.IDisposable
 	}
 
 	[Fact]
+	public void TheSocialPageVisitedTwiceOpensALinkOncePerClickAndFadesOutWhenLeft()
+	{
+		MainMenuScene.Build();
+		Assert.True(MainMenuScene.RunUntil(() => MainMenuScene.MainMenuShown, 60f));
+		UIMainMenu menu = UIMainMenu.Instance;
+		GameObject page = new GameObject("Social");
+		page.transform.parent = menu.transform;
+		page.SetActive(false);
+		page.AddComponent<UIPanel>();
+		UIMainMenuSocialRoot social = page.AddComponent<UIMainMenuSocialRoot>();
+		foreach (string sprite in new[] { "gameCenterButtonSprite", "amazonGameCircleSprite", "googlePlayGamesSprite", "steamCommunitySprite" })
+			TestScene.SetField(social, sprite, new GameObject(sprite).AddComponent<UI2DSprite>());
+		foreach (string button in new[] { "twitterButton", "facebookButton", "instagramButton", "gameCenterButton" })
+			TestScene.SetField(social, button, new GameObject(button).AddComponent<UIGenericClickButton>());
+		TestScene.SetField(social, "podcastButton", new GameObject("podcast").AddComponent<GenericUIClickButtonCallback>());
+		UIMainMenu.ContentPage socialPage = new UIMainMenu.ContentPage();
+		socialPage.content = UIMainMenu.Content.SocialMenu;
+		socialPage.manager = social;
+		UIMainMenu.ContentPage[] pages = (UIMainMenu.ContentPage[])typeof(UIMainMenu).GetField("pages", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(menu);
+		TestScene.SetField(menu, "pages", new List<UIMainMenu.ContentPage>(pages) { socialPage }.ToArray());
+		GameObject back = new GameObject("Button Back");
+		back.AddComponent<UIMainMenuBackButton>();
+
+		menu.ChangeContent(UIMainMenu.Content.SocialMenu);
+		MainMenuScene.Click(back.GetComponent<UIMainMenuBackButton>());
+		Assert.Equal(UIMainMenu.Content.Index, menu.currentContent);
+		Assert.True(page.activeSelf, "the page fades out");
+		MainMenuScene.RunUntil(() => false, 1.5f);
+		Assert.False(page.activeSelf);
+		menu.ChangeContent(UIMainMenu.Content.SocialMenu);
+
+		List<string> opened = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (text.StartsWith("OpenURL")) opened.Add(text); };
+		Application.logMessageReceived += log;
+		MainMenuScene.Click(social.twitterButton);
+		Application.logMessageReceived -= log;
+		Assert.Single(opened);
+	}
+
+	[Fact]
 	public void ASavedSlotOpensTheChapterSelectForThatSlot()
 	{
 		UIMainMenuLoadButton slot = BootToASavedSlot();
