@@ -115,6 +115,7 @@ public class ProgressionMgr : GlobalSingletonWrapper<ProgressionMgr>
         {
             ProgressionDatabase.CreateInstance();
         }
+        AbilityManager.CreateInstance();
 
         _eventIDsTriggered = new Dictionary<string, ProgressionEventID>();
         _itemDistributionTracker = new ItemDistributionTracker();

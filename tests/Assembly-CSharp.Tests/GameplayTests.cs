@@ -597,4 +597,64 @@ public class GameplayTests
 		TestScene.Run(1f);
 		Assert.Equal(1, lights.Starts);
 	}
+
+	[Fact]
+	public void ATerminalSellsTheAbilityZoomedOnForMoneyAndRefusesItWhenShort()
+	{
+		NewLevel();
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 0f)));
+		NewHope();
+		GameObject prefab = EngineLoop.NewPrefab("UITerminals");
+		prefab.AddComponent<ScannedItemsList>();
+		EngineLoop.AddResource("Prefabs/UI/UITerminals", prefab);
+		GameObject terminal = new GameObject("Terminal");
+		terminal.SetActive(false);
+		terminal.AddComponent<BioObject>();
+		SecurityScreens screens = terminal.AddComponent<SecurityScreens>();
+		TestScene.SetField(screens, "_abilities", new[] { AbilityType.Scan, AbilityType.Silence });
+		TestScene.SetField(screens, "_abilityCosts", new[] { 100, 100 });
+		TestScene.SetField(screens, "_abilityUnlockLevels", new[] { 0, 0 });
+		TerminalHack hack = terminal.AddComponent<TerminalHack>();
+		TestScene.SetField(hack, "batteryRate", BioHack.BatteryRate.FREE);
+		terminal.SetActive(true);
+		TestScene.Run(1f);
+		AbilityManager.Instance.LockAllAbilities();
+		ProgressionMgr.Instance.PlayerCurrency.AddCurrency(150, false);
+		NetworkMode.Instance.SwitchToMode(NetworkMode.UserControlState.Network);
+		hack.Clicked();
+		TestScene.Run(1f);
+		TerminalsStateController shop = TerminalsStateController.Instance;
+
+		shop.ChangeToZoomView(0);
+		Assert.True(shop.TryBuyCurrentAbility());
+		shop.ChangeToZoomView(1);
+		Assert.False(shop.TryBuyCurrentAbility());
+
+		Assert.Equal(50, ProgressionMgr.Instance.PlayerCurrency.GetQuantitySigned());
+		Assert.True(AbilityManager.IsAbilityUnlocked(AbilityType.Scan));
+		Assert.False(AbilityManager.IsAbilityUnlocked(AbilityType.Silence));
+		AbilityManager.Instance.LockAllAbilities();
+	}
+
+	[Fact]
+	public void AChangingRoomDressesThePlayerInACostumeOnlyOnceItsEventHasUnlockedIt()
+	{
+		NewLevel();
+		new GameObject("Input").AddComponent<AbcController>();
+		Actor hope = NewHope();
+		ChangingRoom room = new GameObject("ChangingRoom").AddComponent<ChangingRoom>();
+		TestScene.Run(0.1f);
+		ICostume athlete = CostumeDatabase.Instance.Get("Athlete");
+		Assert.DoesNotContain(athlete, CostumeDatabase.Instance.GetUnlockedCostumes(true));
+
+		ProgressionMgr.Instance.SetEventIDToTriggered("CH5_COMPLETED");
+		Assert.Contains(athlete, CostumeDatabase.Instance.GetUnlockedCostumes(true));
+		room.EnterRoom(hope);
+		room.BeginCostumeChange(athlete);
+		TestScene.Run(3f);
+
+		Assert.Same(athlete, ProgressionMgr.Instance.CostumeWearer.CurrentCostume);
+		Assert.True(hope.MoveSpeedModMod);
+		Assert.False(room.ChangingInProgress);
+	}
 }

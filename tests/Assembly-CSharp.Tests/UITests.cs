@@ -620,6 +620,44 @@ public class UITests : System.IDisposable
 		Assert.Equal(!invertY, GlobalAppController.Instance.CachedGameOptionsSaveData.IsYAxisInvertOn);
 	}
 
+	[Fact]
+	public void ThePauseMenusOptionsPanelAppliesAChangedSettingAndSavesIt()
+	{
+		GameObject bar = BuildHud();
+		UIPCPauseMenu pauseMenu = bar.GetComponentInChildren<UIPCPauseMenu>(true);
+		GameObject panel = pauseMenu.transform.Find("_panelOptions").gameObject;
+		UILabel[] labels = new UILabel[9];
+		UISprite[] rows = new UISprite[9];
+		for (int i = 0; i < 9; i++)
+		{
+			GameObject row = i == 2 || i == 3 || i >= 6 ? Child(panel, "Option" + i) : OptionRow<UIMainMenuOptionsToggleElement>(panel, "Option" + i).gameObject;
+			if (row.GetComponent<UIMainMenuOptionsElement>() == null)
+			{
+				row.AddComponent<UIMainMenuOptionsSliderElement>();
+				row.AddComponent<UISlider>();
+			}
+			rows[i] = row.AddComponent<UISprite>();
+			labels[i] = Child(row, "Label").AddComponent<UILabel>();
+		}
+		UIInGameOptionsMenu options = panel.AddComponent<UIInGameOptionsMenu>();
+		TestScene.SetField(options, "allLabels", labels);
+		TestScene.SetField(options, "allOptions", rows);
+		NetworkMode.Instance.DisplayPCPauseMenuUI(true);
+		TestScene.Run(0.1f);
+
+		pauseMenu.transform.Find("_buttonOptionsOpen").SendMessage("OnClick");
+		TestScene.Run(0.1f);
+		rows[6].GetComponent<UISlider>().value = 0.3f;
+		pauseMenu.transform.Find("_buttonOptionsClose").SendMessage("OnClick");
+		options.HandleOptionsChanges();
+		Assert.Equal(0.3f, GlobalAppController.Instance.CachedGameOptionsSaveData.MusicVolume, 3);
+
+		// A new run of the program reads the options back from disk.
+		EngineLoop.Reset();
+		new GameObject("Intro").AddComponent<IntroSpawner>();
+		Assert.Equal(0.3f, GlobalAppController.Instance.CachedGameOptionsSaveData.MusicVolume, 3);
+	}
+
 	// A gameplay room seen through one security camera, with an event that switches to the network view.
 	static NetworkModeEvent BuildRoomWithACamera()
 	{
