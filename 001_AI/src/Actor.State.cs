@@ -405,7 +405,7 @@ public partial class Actor : MonoBehaviour
     private float _lastTimeStoleFrome = float.NegativeInfinity;
     private bool _forcedUnequipForSteal;
     private string _passportName;
-    private string _passportXmlName;
+    private string _passportXmlName = UILoadPassportXML.hopePassportXmlName;
     private List<PickUpItem> pickupsInRange = new List<PickUpItem>();
     private PickUpItem nearestPickupInteraction;
     private bool nearPickup;

@@ -354,7 +354,7 @@ public class VideoCall : MonoBehaviour
 
 	public bool CanStop()
 	{
-		return _state == State.Active;
+		return IsConfigured;
 	}
 
 

@@ -58,20 +58,20 @@ public class VideoCallManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the call; one that has not started playing yet is dropped.
+    /// Ends the call; one not set up yet is dropped, and with none launched the end is told at once.
     /// </summary>
     public void EndCall()
     {
-        if (currentCall == null)
+        if (currentCall != null && currentCall.End())
         {
             return;
         }
 
-        if (!currentCall.End())
+        if (currentCall != null)
         {
             Destroy(currentCall.gameObject);
-            HandleCallEnded();
         }
+        HandleCallEnded();
     }
 
     /// <summary>

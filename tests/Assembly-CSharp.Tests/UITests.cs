@@ -453,6 +453,105 @@ public class UITests : System.IDisposable
 	}
 
 	[Fact]
+	public void TheInventoryScreenShowsThePlayersPassportFromTheCharactersFile()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		GameObject inventory = EngineLoop.NewPrefab("Inventory");
+		GameObject passport = Child(inventory, "Passport");
+		UIPassportPanel panel = passport.AddComponent<UIPassportPanel>();
+		foreach (string label in new[] { "nameField", "profileHeightLabel", "profileHeightValueLabel", "profileWeightLabel",
+			"profileWeightValueLabel", "profileEyeLabel", "profileEyeValueLabel", "profileIDLabel", "profileIDValueLabel",
+			"profileAliasesLabel", "profileAliasesValueLabel", "profileMedicalLabel", "profileMedicalValueLabel",
+			"profileChargesLabel", "profileChargesValueLabel" })
+		{
+			TestScene.SetField(panel, label, Child(passport, label).AddComponent<UILabel>());
+		}
+		foreach (string texture in new[] { "photo", "flag", "specialstamp", "recalibration", "guardtype" })
+		{
+			TestScene.SetField(panel, texture, Child(passport, texture).AddComponent<UITexture>());
+		}
+		TestScene.SetField(inventory.AddComponent<UIInventory>(), "passportPanel", panel);
+		TestScene.SetField(inventory.AddComponent<UILoadPassportXML>(), "passportPanel", panel);
+		EngineLoop.AddResource("Prefabs/UI/Inventory", inventory);
+		TestScene.SetField(new GameObject("WorldProperties").AddComponent<WorldProperties>(), "uiInventory", "Inventory");
+		MakePlayer();
+
+		new GameObject("Inventory Button").AddComponent<UINetworkOpenInventoryButton>().SendMessage("OnClick");
+		UIPassportPanel shown = UIInventory.Instance.GetComponentInChildren<UIPassportPanel>(true);
+		Assert.Equal("[b]Hope[/b]", shown.transform.Find("nameField").GetComponent<UILabel>().text);
+		foreach (UILabel label in shown.GetComponentsInChildren<UILabel>(true))
+		{
+			Assert.DoesNotContain("ERROR", label.text);
+		}
+	}
+
+	[Fact]
+	public void AVideoCallConnectsAndHangingUpWhileItWaitsToPlayGivesThePhoneBackToHope()
+	{
+		GameObject phone = BuildVideoCall();
+		GameObject hope = phone.transform.parent.gameObject;
+		int ends = 0;
+		VideoCallManager.Instance.OnEnd += () => ends++;
+		for (int frame = 0; frame < 400 && !VideoCallManager.CallActive; frame++)
+			TestScene.Run(1f / 64f);
+		Assert.True(VideoCallManager.CallActive);
+		// A camera jump holds the call before it plays.
+		NetworkMode.Instance.state = NetworkMode.State.CAMERA_JUMP;
+		TestScene.Run(0.1f);
+		Assert.Equal("HopeBioPhoneHand", phone.transform.parent.name);
+
+		Object.FindObjectOfType<UIAmazonMaydayVideoCall>().transform.Find("Close").SendMessage("OnClick");
+		TestScene.Run(0.1f);
+		Assert.Equal(1, ends);
+		Assert.Null(Object.FindObjectOfType<UIAmazonMaydayVideoCall>());
+		Assert.Same(hope.transform, phone.transform.parent);
+		Assert.Null(GameObject.Find("Caller(Clone)"));
+	}
+
+	[Fact]
+	public void ClosingTheVideoCallWhileItConnectsEndsTheScreenAndLaunchesNoCall()
+	{
+		BuildVideoCall();
+		TestScene.Run(1f);
+
+		Object.FindObjectOfType<UIAmazonMaydayVideoCall>().transform.Find("Close").SendMessage("OnClick");
+		TestScene.Run(3f);
+		Assert.Null(Object.FindObjectOfType<UIAmazonMaydayVideoCall>());
+		Assert.False(VideoCallManager.CallActive);
+	}
+
+	// Hope with her phone, the level's video call manager and its call, and the call screen; returns the phone.
+	static GameObject BuildVideoCall()
+	{
+		GameObject phone = Child(new GameObject("Hope"), "Phone");
+		phone.tag = "Phone";
+		phone.AddComponent<BioPhone>();
+		new GameObject("BioCamManager").AddComponent<BioCamManager>();
+		GameObject caller = EngineLoop.NewPrefab("Caller");
+		caller.AddComponent<NodeFinder>();
+		Child(caller, "HopeBioPhoneHand");
+		Child(caller, "Head1_M");
+		VideoCall call = EngineLoop.NewPrefab("VideoCall").AddComponent<VideoCall>();
+		TestScene.SetField(call, "_characterPrefab", caller);
+		TestScene.SetField(call, "_audioData", new AnimationClipAudioData[0]);
+		TestScene.SetField(new GameObject("VideoCallManager").AddComponent<VideoCallManager>(), "videoCallPrefab", call);
+
+		GameObject screenObject = new GameObject("UIAmazonMaydayVideoCall");
+		screenObject.SetActive(false);
+		UIAmazonMaydayVideoCall screen = screenObject.AddComponent<UIAmazonMaydayVideoCall>();
+		GameObject label = Child(screenObject, "Connecting");
+		label.AddComponent<UILabel>();
+		TestScene.SetField(screen, "_connectingLabel", label.AddComponent<UIMainMenuZappingText>());
+		TestScene.SetField(screen, "_connectingAnimation", Child(screenObject, "Animation"));
+		GenericUIClickButtonCallback close = Button(screenObject, "Close");
+		TestScene.SetField(screen, "_closeButton", close);
+		TestScene.SetField(screen, "_closeButtonLabel", close.gameObject.AddComponent<UILabel>());
+		TestScene.SetField(screen, "_gamepadGroup", Child(screenObject, "Gamepad"));
+		screenObject.SetActive(true);
+		return phone;
+	}
+
+	[Fact]
 	public void TheMapScreenLabelsAFloorButtonPerFloorAndAClickShowsThatFloor()
 	{
 		MapMode.WorldMapFloor[] floors = BuildMap();
