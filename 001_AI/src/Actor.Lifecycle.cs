@@ -304,7 +304,13 @@ public partial class Actor : MonoBehaviour
     {
         if (isPlayer && ProgressionMgr.Instance != null)
         {
-            return ProgressionMgr.Instance.PlayerInventory;
+            // The progression manager keeps it, but what goes into it belongs to the player.
+            MasterInventory playerInventory = ProgressionMgr.Instance.PlayerInventory;
+            if (playerInventory.Owner != this)
+            {
+                playerInventory.SetOwner(this);
+            }
+            return playerInventory;
         }
         return _nonPlayerInventory;
     }

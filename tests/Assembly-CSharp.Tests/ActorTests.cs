@@ -11,7 +11,7 @@ public class ActorTests
 	}
 
 	// A character as its prefab holds it: animator, hull and influence on the root, sensors below.
-	static Actor MakeActor(string name, bool player)
+	internal static Actor MakeActor(string name, bool player)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);

@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// The player's items, from the shipped Resources/XML/Inventory database.
+public class PlayerItemsTests
+{
+	public PlayerItemsTests()
+	{
+		EngineLoop.Reset();
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		if (ItemDatabase.Instance == null)
+			ItemDatabase.CreateInstance();
+		new GameObject("ItemPickUpToast").AddComponent<ItemPickUpToast>();
+	}
+
+	[Fact]
+	public void WalkingOverACrateOfTwoBatteriesGivesBothAndSpendsTheCrate()
+	{
+		Actor hope = ActorTests.MakeActor("Hope", true);
+		PickUpItem crate = new GameObject("Crate").AddComponent<PickUpItem>();
+		TestScene.SetField(crate, "_itemID", ItemDatabase.CellphoneBatteryId);
+		TestScene.SetField(crate, "_initialQuantity", 2);
+		TestScene.Run(0.05f);
+		BaseItem battery = ItemDatabase.Instance.GetBaseItem(ItemDatabase.CellphoneBatteryId);
+
+		// Hope's hull enters the crate's trigger, as the physics engine reports it.
+		crate.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		Assert.Equal(2, hope.GetInventory().GetItemQuantity(battery));
+		Assert.True(crate.Spent);
+
+		TestScene.Run(2f);
+		crate.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		Assert.Equal(2, hope.GetInventory().GetItemQuantity(battery));
+	}
+
+	[Fact]
+	public void LootingAKnockedOutGuardMakesHisItemsThePlayersOnce()
+	{
+		Actor hope = ActorTests.MakeActor("Hope", true);
+		Actor guard = ActorTests.MakeActor("Guard", false);
+		InventoryLoadoutMgr loadout = guard.gameObject.AddComponent<InventoryLoadoutMgr>();
+		TestScene.SetField(loadout, "_inventoryItems", new List<string> { ItemDatabase.SupervisorKeyCardId, ItemDatabase.CellphoneBatteryId });
+		loadout.SetupActorLoadout(guard);
+		TestScene.Run(0.05f);
+		guard.ReceiveDamage(CombatEffect.EffectType.SleepGas, 600f);
+
+		Assert.True(hope.AddInventory(guard.GetInventory()));
+		Assert.Empty(guard.GetInventory().Items);
+		BaseItemInstance key = hope.GetInventory().GetItemInstanceIfExists(ItemDatabase.SupervisorKeyCardId);
+		BaseItemInstance battery = hope.GetInventory().GetItemInstanceIfExists(ItemDatabase.CellphoneBatteryId);
+		Assert.Same(hope, key.Owner);
+		Assert.Same(hope, battery.Owner);
+		Assert.False(hope.AddInventory(guard.GetInventory()));
+
+		battery.AdjustQuantity(-battery.Quantity);
+		Assert.Null(hope.GetInventory().GetItemInstanceIfExists(ItemDatabase.CellphoneBatteryId));
+	}
+
+	[Fact]
+	public void APepperSprayWithTwoShotsFiresTwiceThenThePlayerHasNoWeapon()
+	{
+		GameObject sprayPrefab = EngineLoop.NewPrefab("PepperSpray");
+		SprayWeapon spray = sprayPrefab.AddComponent<SprayWeapon>();
+		TestScene.SetField(spray, "range", 3f);
+		TestScene.SetField(spray, "model", sprayPrefab.AddComponent<MeshRenderer>());
+		EngineLoop.AddResource(Weapon.PREFAB_DIRECTORY + ItemDatabase.PepperSprayId, sprayPrefab);
+		Actor hope = ActorTests.MakeActor("Hope", true);
+		Actor guard = ActorTests.MakeActor("Guard", false);
+		guard.transform.position = new Vector3(1f, 0f, 0f);
+		InventoryLoadoutMgr.SetupActorLoadout(guard, null);
+		TestScene.Run(0.05f);
+		BaseItemInstance sprayItem;
+		ItemDatabase.Instance.ConstructBaseItemInstance(null, ItemDatabase.PepperSprayId, out sprayItem);
+		sprayItem.SetQuantity(2);
+		Assert.True(hope.AddItem(sprayItem));
+		hope.GetInventory().EquipItemByID(ItemDatabase.PepperSprayId);
+
+		for (int shot = 0; shot < 2; shot++)
+		{
+			hope.BeginAttacking(guard.gameObject, true);
+			for (int frame = 0; frame < 60 && hope.GetAttackingStatus() == AttackingStatus.ACTIVELY_ATTACKING; frame++)
+			{
+				TestScene.Run(1f / 64f);
+				hope.UpdateAttacking();
+			}
+			Assert.Equal(AttackingStatus.COMPLETED_ATTACKING, hope.GetAttackingStatus());
+			hope.EndAttacking();
+		}
+
+		Assert.False(hope.GetInventory().HasItem(ItemDatabase.PepperSprayId));
+		hope.BeginAttacking(guard.gameObject, true);
+		Assert.Equal(AttackingStatus.NO_WEAPON, hope.GetAttackingStatus());
+	}
+}
