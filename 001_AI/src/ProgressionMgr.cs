@@ -116,6 +116,10 @@ public class ProgressionMgr : GlobalSingletonWrapper<ProgressionMgr>
             ProgressionDatabase.CreateInstance();
         }
         AbilityManager.CreateInstance();
+        if (ItemDatabase.Instance == null)
+        {
+            ItemDatabase.CreateInstance();
+        }
 
         _eventIDsTriggered = new Dictionary<string, ProgressionEventID>();
         _itemDistributionTracker = new ItemDistributionTracker();

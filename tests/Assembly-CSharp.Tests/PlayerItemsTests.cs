@@ -9,8 +9,6 @@ public class PlayerItemsTests
 	{
 		EngineLoop.Reset();
 		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
-		if (ItemDatabase.Instance == null)
-			ItemDatabase.CreateInstance();
 		new GameObject("ItemPickUpToast").AddComponent<ItemPickUpToast>();
 	}
 
