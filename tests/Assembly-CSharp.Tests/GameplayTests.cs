@@ -9,7 +9,7 @@ public class GameplayTests
 		EngineLoop.Reset();
 	}
 
-	class CountingEvent : DynamicEvent
+	internal class CountingEvent : DynamicEvent
 	{
 		public int Starts;
 		public int Stops;
@@ -233,7 +233,7 @@ public class GameplayTests
 	}
 
 	// What every level scene holds: the audio library and the world properties with the HUD prefabs.
-	static void NewLevel()
+	internal static void NewLevel()
 	{
 		new GameObject("CRIWARE").AddComponent<CriWareInitializer>();
 		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
