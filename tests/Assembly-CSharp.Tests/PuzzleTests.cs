@@ -205,7 +205,7 @@ public class PuzzleTests
 				slot.Find("_itemImage").gameObject.AddComponent<UISprite>();
 			}
 		}
-		JournalismPuzzleHack hack = Hack<JournalismPuzzleHack>(ui, "Prefabs/UI/JournalismPuzzle", "GuardCase", string.Empty);
+		JournalismPuzzleHack hack = Hack<JournalismPuzzleHack>(ui, "Prefabs/UI/JournalismPuzzle", "Sample", string.Empty);
 		ProgressionMgr progression = GlobalSingletonWrapper<ProgressionMgr>.Instance;
 		TestScene.Run(1f);
 
@@ -214,7 +214,7 @@ public class PuzzleTests
 		Click("textBox/_openShelfButton");
 		Click("currentShelfItems1/_downloadButton");
 		Assert.Null(GameObject.Find("publishButton"));
-		Assert.False(progression.HasEventIDTriggered("CH3_OBJ_JournalismPuzzle_GuardCase_Published"));
+		Assert.False(progression.HasEventIDTriggered("JournalismPuzzle_Sample_Completed"));
 		Assert.False(progression.HasEventIDTriggered("CH3_OBJ_JournalismPuzzle_HasCompleted"));
 
 		Click("imageBox/_openShelfButton");
@@ -223,7 +223,7 @@ public class PuzzleTests
 		Click("currentShelfItems0/_downloadButton");
 		Click("publishButton");
 
-		Assert.True(progression.HasEventIDTriggered("CH3_OBJ_JournalismPuzzle_GuardCase_Published"));
+		Assert.True(progression.HasEventIDTriggered("JournalismPuzzle_Sample_Completed"));
 		Assert.True(progression.HasEventIDTriggered("CH3_OBJ_JournalismPuzzle_HasCompleted"));
 		Assert.False(hack.gameObject.activeSelf);
 		Assert.Null(Object.FindObjectOfType<JournalismPuzzle>());
@@ -238,13 +238,13 @@ public class PuzzleTests
 		TestScene.SetField(trivia, "answersDisplay", Enumerable.Range(0, 4).Select(i => Child(ui.transform, "answerLabel" + i).AddComponent<UILabel>()).ToArray());
 		TestScene.SetField(trivia, "correctBoxes", Enumerable.Range(0, 3).Select(i => Child(ui.transform, "correctBox" + i).AddComponent<UISprite>()).ToArray());
 		Wire(trivia, ui.transform);
-		TriviaHack hack = Hack<TriviaHack>(ui, "Prefabs/UI/TriviaPuzzle", "PinCodeRecovery", "CH2_OBJ_TriviaPuzzle_PinCodeRecovered");
+		TriviaHack hack = Hack<TriviaHack>(ui, "Prefabs/UI/TriviaPuzzle", "Sample", "TriviaPuzzle_Sample_Completed");
 		TestScene.Run(2f);
 		Click("introductionContinueButton");
 		for (int i = 0; i < 3; i++)
 			Answer(false);
 		Assert.Null(Object.FindObjectOfType<TriviaPuzzleManager>());
-		Assert.False(GlobalSingletonWrapper<ProgressionMgr>.Instance.HasEventIDTriggered("CH2_OBJ_TriviaPuzzle_PinCodeRecovered"));
+		Assert.False(GlobalSingletonWrapper<ProgressionMgr>.Instance.HasEventIDTriggered("TriviaPuzzle_Sample_Completed"));
 		Assert.True(hack.gameObject.activeSelf);
 
 		hack.GetComponent<PuzzleEvent>().StartEvent();
@@ -253,7 +253,7 @@ public class PuzzleTests
 			Answer(true);
 
 		Assert.Null(Object.FindObjectOfType<TriviaPuzzleManager>());
-		Assert.True(GlobalSingletonWrapper<ProgressionMgr>.Instance.HasEventIDTriggered("CH2_OBJ_TriviaPuzzle_PinCodeRecovered"));
+		Assert.True(GlobalSingletonWrapper<ProgressionMgr>.Instance.HasEventIDTriggered("TriviaPuzzle_Sample_Completed"));
 		Assert.False(hack.gameObject.activeSelf);
 
 		void Answer(bool right)
