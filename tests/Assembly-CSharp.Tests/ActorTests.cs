@@ -11,7 +11,7 @@ public class ActorTests
 	}
 
 	// A character as its prefab holds it: animator, hull and influence on the root, sensors below.
-	static Actor MakeActor(string name, bool player)
+	static Actor MakeActor(string name, bool player, params System.Type[] parts)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
@@ -26,6 +26,10 @@ public class ActorTests
 		GameObject eyes = new GameObject("Sensors");
 		eyes.transform.parent = go.transform;
 		eyes.AddComponent<Sensors>();
+		foreach (System.Type part in parts)
+		{
+			go.AddComponent(part);
+		}
 		Actor actor = go.AddComponent<Actor>();
 		TestScene.SetField(actor, "isPlayer", player);
 		go.SetActive(true);
@@ -262,5 +266,96 @@ public class ActorTests
 		TestScene.SetField(zone, "prioritizedGuards", new List<CharacterSpawner>(guards));
 		zoneObject.SetActive(true);
 		return zone;
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void HopeSeenSteppingIntoALockerIsCapturedThereButUnseenIsLost(bool seen)
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		if (ItemDatabase.Instance == null)
+			ItemDatabase.CreateInstance();
+		// Waypoints: the guard's, Hope's ahead on his left, and one at his left side, out of his sight.
+		Vector3[] points = { Vector3.zero, new Vector3(-2f, 0f, 2f), new Vector3(-3f, 0f, 0f) };
+		List<Waypoint> waypoints = new List<Waypoint>();
+		for (int i = 0; i < points.Length; i++)
+		{
+			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
+			waypoint.transform.position = points[i];
+			TestScene.SetField(waypoint, "index", i);
+			TestScene.SetField(waypoint, "connections", new List<Connection>());
+			waypoints.Add(waypoint);
+			if (i > 0)
+			{
+				waypoints[i - 1].Connections.Add(new Connection { fromNodeIndex = i - 1, endNodeIndex = i });
+				waypoint.Connections.Add(new Connection { fromNodeIndex = i, endNodeIndex = i - 1 });
+			}
+		}
+		GameObject mapObject = new GameObject("InfluenceMap");
+		mapObject.SetActive(false);
+		TestScene.SetField(mapObject.AddComponent<InfluenceMap>(), "allWaypoints", waypoints);
+		mapObject.SetActive(true);
+
+		// A locker where Hope stands or one out of the guard's sight, stepped into from the spot before it.
+		Vector3 front = seen ? points[1] : points[2];
+		GameObject locker = new GameObject("Locker");
+		locker.SetActive(false);
+		locker.transform.position = front + Vector3.forward;
+		AlignmentNode spot = new GameObject("LockerFront").AddComponent<AlignmentNode>();
+		spot.transform.position = front;
+		TestScene.SetField(locker.AddComponent<AINode>(), "alignments", new List<AlignmentNode> { spot });
+		PointOfInterest hidingSpot = locker.AddComponent<PointOfInterest>();
+		TestScene.SetField(hidingSpot, "duration", 0.5f);
+		TestScene.SetField(hidingSpot, "hidingSpotType", PointOfInterest.HidingSpot.Locker);
+		TestScene.SetField(hidingSpot, "animationType", AnimHashes.AnimationType.Hiding_Locker);
+		locker.SetActive(true);
+		// Hiding in a locker and searching one play the same animator state.
+		InteractAnimSO useLocker = ScriptableObject.CreateInstance<InteractAnimSO>();
+		useLocker.name = "Hiding_Locker";
+		AnimationPlaybackData playback = new AnimationPlaybackData();
+		TestScene.SetField(playback, "playType", AnimParameterType.Crossfade);
+		TestScene.SetField(playback, "stateName", "Hiding_Locker");
+		TestScene.SetField(useLocker, "playbackData", playback);
+		InteractAnimCollectionSO animations = ScriptableObject.CreateInstance<InteractAnimCollectionSO>();
+		TestScene.SetField(animations, "animations", new[] { useLocker });
+		animations = Object.Instantiate(animations);
+
+		System.Type pathfinder = System.Type.GetType("PathfindAStar, Assembly-CSharp");
+		Actor guard = MakeActor("Guard", false, typeof(AwarenessMgr), pathfinder, typeof(AICharacter));
+		TestScene.SetField(guard, "interactionAnimations", animations);
+		TestScene.SetField(guard.GetComponent<AICharacter>(), "goalNames", new[] { "IdleGoal", "CaptureTargetGoal", "ExplicitWorkGoal" });
+		TestScene.SetField(guard.GetComponent<AICharacter>(), "actionNames", new[] { "IdleAction", "GotoTargetAction", "PursuitAction", "CaptureAction", "UsePointOfInterestAction" });
+		Actor hope = MakeActor("Hope", true, typeof(AINode), pathfinder, typeof(AICharacter));
+		hope.transform.position = points[1];
+		TestScene.SetField(hope, "interactionAnimations", animations);
+		TestScene.SetField(hope.GetComponent<AICharacter>(), "goalNames", new[] { "IdleGoal", "HideGoal" });
+		TestScene.SetField(hope.GetComponent<AICharacter>(), "actionNames", new[] { "IdleAction", "GotoTargetAction", "UseHidingSpotAction" });
+		TestScene.Run(1f / 16f);
+		// Hope's hull is in the guard's sensor sphere, as the physics engine reports it.
+		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+
+		hope.ProcessClick(new ClickInformation { gameObject = locker, point = locker.transform.position }, false, false);
+		bool noticed = false;
+		for (int frame = 0; frame < 320; frame++)
+		{
+			TestScene.Run(1f / 64f);
+			noticed |= guard.GetCurrentPerception().target == hope.gameObject;
+			foreach (Actor actor in new[] { hope, guard })
+			{
+				// The animator's pass. Without root motion the walking is done here; the clips end at four seconds.
+				actor.OnAnimatorMove();
+				if (actor.GetTraversalStatus() == TraversalStatus.TRAVERSING)
+					actor.transform.position = Vector3.MoveTowards(actor.transform.position, front, 2f / 64f);
+				if (frame == 256)
+					actor.GetAnimator().Play(AnimHashes.standingIdle);
+			}
+		}
+
+		Assert.True(noticed);
+		Assert.Equal(Actor.HidingSpotState.INSIDE, hope.GetHidingSpotState());
+		Assert.Equal(seen ? AwarenessLevel.High : AwarenessLevel.None, guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject));
+		Assert.Same(seen ? hope : null, guard.Captive);
+		Assert.Same(seen ? guard : null, hope.Captor);
 	}
 }
