@@ -51,6 +51,21 @@ public class ConfinementCell : PlayerRespawnPoint
     }
 
     /// <summary>
+    /// A captive led into the cell her captor is bound for has this cell recorded as hers.
+    /// </summary>
+    void Update()
+    {
+        for (int i = 0; i < Actor.allActors.Count; ++i)
+        {
+            Actor actor = Actor.allActors[i];
+            if (actor != null && actor.Captor != null && actor.Captor.ConfinedCell == this && IsActorWithinConfinementCell(actor))
+            {
+                actor.ConfinedCell = this;
+            }
+        }
+    }
+
+    /// <summary>
     /// The first enabled cell whose room or cell volume holds the position, or null.
     /// </summary>
     public static ConfinementCell LocateCurrentConfinementCell(Vector3 position)

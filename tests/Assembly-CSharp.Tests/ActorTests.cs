@@ -11,10 +11,14 @@ public class ActorTests
 	}
 
 	// A character as its prefab holds it: animator, hull and influence on the root, sensors below.
-	static Actor MakeActor(string name, bool player)
+	internal static Actor MakeActor(string name, bool player, params System.Type[] parts)
 	{
 		GameObject go = new GameObject(name);
 		go.SetActive(false);
+		foreach (System.Type part in parts)
+		{
+			go.AddComponent(part);
+		}
 		go.AddComponent<Animator>();
 		go.AddComponent<CapsuleCollider>();
 		go.AddComponent<Character.ColliderData>();
@@ -252,6 +256,108 @@ public class ActorTests
 		Assert.NotNull(restored);
 		Assert.True(restored.IsUnconscious());
 		Assert.Equal(new Vector3(3f, 0f, 4f), restored.transform.position);
+	}
+
+	static readonly System.Type pathfinder = System.Type.GetType("PathfindAStar, Assembly-CSharp");
+
+	static AICharacter Drive(Actor actor, string[] goals, string[] actions)
+	{
+		AICharacter ai = actor.gameObject.AddComponent<AICharacter>();
+		TestScene.SetField(ai, "goalNames", goals);
+		TestScene.SetField(ai, "actionNames", actions);
+		return ai;
+	}
+
+	[Fact]
+	public void AGuardLeadsHisCaptiveIntoTheCellAndLocksHerIn()
+	{
+		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
+		SaveLoadMgr saveLoad = SaveLoadMgr.Instance;
+		List<Waypoint> corridor = PlannerTests.Corridor(4);
+		// The cell at the corridor's far end, in a room that holds the whole corridor.
+		GameObject cellObject = new GameObject("Cell");
+		cellObject.SetActive(false);
+		cellObject.transform.position = corridor[3].transform.position;
+		BoxCollider cellVolume = cellObject.AddComponent<BoxCollider>();
+		cellVolume.size = new Vector3(2f, 3f, 2f);
+		BoxCollider roomVolume = new GameObject("Room").AddComponent<BoxCollider>();
+		roomVolume.transform.position = new Vector3(0f, 0f, 3f);
+		roomVolume.size = new Vector3(4f, 3f, 12f);
+		ConfinementCell cell = cellObject.AddComponent<ConfinementCell>();
+		TestScene.SetField(cell, "cellVolume", cellVolume);
+		TestScene.SetField(cell, "roomVolume", roomVolume);
+		cellObject.SetActive(true);
+		Actor guard = MakeActor("Guard", false, pathfinder);
+		Drive(guard, new[] { "EscortPrisonerGoal" }, new[] { "GotoTargetAction", "LookAtAction", "ConfineAction" });
+		Actor hope = MakeActor("Hope", true, pathfinder);
+		Drive(hope, new[] { "GoToConfinementGoal" }, new[] { "FollowTargetAction" });
+		hope.transform.position = new Vector3(0f, 0f, -2f);
+		TestScene.Run(1f / 64f);
+		// The guard has just won the struggle with Hope.
+		TestScene.SetField(guard, "captive", hope);
+		TestScene.SetField(hope, "captor", guard);
+		int lockUps = 0;
+		ConfinementCell.LockedUpHandler counter = c => lockUps++;
+		ConfinementCell.OnLockedUp += counter;
+		try
+		{
+			TestScene.Run(4f);
+			// Both walk the corridor, moved by hand, and he leads her into the cell.
+			foreach (Waypoint waypoint in corridor)
+			{
+				guard.transform.position = waypoint.transform.position;
+				hope.transform.position = waypoint.transform.position - new Vector3(0f, 0f, 2f);
+				TestScene.Run(0.25f);
+			}
+			hope.transform.position = new Vector3(0f, 0f, 5.2f);
+			TestScene.Run(0.25f);
+			// His radio animation plays and ends, as the animator reports it.
+			TestScene.SetField(guard, "currentAnimationStateInfo", new[] { new Actor.AnimationStateInfo { TagHash = AnimHashes.useRadio } });
+			TestScene.Run(0.25f);
+			TestScene.SetField(guard, "currentAnimationStateInfo", new[] { new Actor.AnimationStateInfo() });
+			TestScene.Run(0.25f);
+		}
+		finally
+		{
+			ConfinementCell.OnLockedUp -= counter;
+		}
+
+		Assert.Equal(1, lockUps);
+		Assert.True(hope.IsLockedInConfinement());
+		Assert.True(saveLoad.SaveQueued);
+	}
+
+	[Fact]
+	public void AGuardWhoGlimpsesHopeLooksAroundWhereSheWasLastSeenUntilSheTurnsUpFarOff()
+	{
+		List<Waypoint> corridor = PlannerTests.Corridor(4);
+		Actor guard = MakeActor("Guard", false, pathfinder);
+		AICharacter ai = Drive(guard, new[] { "IdleGoal", "InvestigateTargetLowPriGoal" }, new[] { "IdleAction", "GotoTargetAction", "LookAroundAction", "LookAtAction" });
+		Actor hope = MakeActor("Hope", true);
+		hope.transform.position = new Vector3(1.5f, 0f, 6f);
+		TestScene.Run(1f / 16f);
+		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		for (int frame = 0; frame < 192 && guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject) < AwarenessLevel.Med; frame++)
+		{
+			TestScene.Run(1f / 64f);
+		}
+
+		// She is out of his sight from here on.
+		guard.Sensors.SightDistance = 1f;
+		TestScene.Run(1f / 64f);
+		Assert.IsType<InvestigateTargetLowPriGoal>(ai.CurrentGoal);
+		Assert.True(guard.IsHeadedToDestinationPoint(corridor[3].transform.position, true));
+
+		// Walked there by hand, he looks around.
+		guard.transform.position = corridor[3].transform.position;
+		TestScene.Run(3f);
+		Assert.IsType<InvestigateTargetLowPriGoal>(ai.CurrentGoal);
+		Assert.True(guard.GetAnimator().GetBool(AnimHashes.startled));
+
+		guard.Sensors.SightDistance = 15f;
+		hope.transform.position = new Vector3(0f, 0f, 14f);
+		TestScene.Run(0.5f);
+		Assert.IsType<IdleGoal>(ai.CurrentGoal);
 	}
 
 	static GuardPriorityTrigger Zone(string name, params CharacterSpawner[] guards)

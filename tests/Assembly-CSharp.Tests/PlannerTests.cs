@@ -96,25 +96,7 @@ public class PlannerTests
 	{
 		new GameObject("GlobalThreatLevelManager").AddComponent<GlobalThreatLevelManager>();
 		// A corridor of waypoints ahead of the guard; Hope stands at its far end.
-		List<Waypoint> corridor = new List<Waypoint>();
-		for (int i = 0; i < 3; i++)
-		{
-			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
-			waypoint.transform.position = new Vector3(0f, 0f, 2f * i);
-			TestScene.SetField(waypoint, "index", i);
-			TestScene.SetField(waypoint, "connections", new List<Connection>());
-			corridor.Add(waypoint);
-			if (i > 0)
-			{
-				corridor[i - 1].Connections.Add(new Connection { fromNodeIndex = i - 1, endNodeIndex = i });
-				waypoint.Connections.Add(new Connection { fromNodeIndex = i, endNodeIndex = i - 1 });
-			}
-		}
-		GameObject mapObject = new GameObject("InfluenceMap");
-		mapObject.SetActive(false);
-		TestScene.SetField(mapObject.AddComponent<InfluenceMap>(), "allWaypoints", corridor);
-		mapObject.SetActive(true);
-
+		List<Waypoint> corridor = Corridor(3);
 		Actor guard = NewGuard(false, typeof(AwarenessMgr), System.Type.GetType("PathfindAStar, Assembly-CSharp"));
 		AICharacter ai = guard.gameObject.AddComponent<AICharacter>();
 		TestScene.SetField(ai, "goalNames", new[] { "IdleGoal", "CaptureTargetGoal" });
@@ -136,6 +118,30 @@ public class PlannerTests
 		Assert.Equal(AwarenessLevel.High, awareness);
 		TestScene.Run(1f / 16f);
 		Assert.Equal(TraversalStatus.TRAVERSING, guard.GetTraversalStatus());
+	}
+
+	// A corridor of waypoints 2 apart along z from the origin, on the scene's influence map.
+	internal static List<Waypoint> Corridor(int count)
+	{
+		List<Waypoint> corridor = new List<Waypoint>();
+		for (int i = 0; i < count; i++)
+		{
+			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
+			waypoint.transform.position = new Vector3(0f, 0f, 2f * i);
+			TestScene.SetField(waypoint, "index", i);
+			TestScene.SetField(waypoint, "connections", new List<Connection>());
+			corridor.Add(waypoint);
+			if (i > 0)
+			{
+				corridor[i - 1].Connections.Add(new Connection { fromNodeIndex = i - 1, endNodeIndex = i });
+				waypoint.Connections.Add(new Connection { fromNodeIndex = i, endNodeIndex = i - 1 });
+			}
+		}
+		GameObject mapObject = new GameObject("InfluenceMap");
+		mapObject.SetActive(false);
+		TestScene.SetField(mapObject.AddComponent<InfluenceMap>(), "allWaypoints", corridor);
+		mapObject.SetActive(true);
+		return corridor;
 	}
 
 	[Fact]

@@ -5,8 +5,9 @@ namespace AI
 {
     /// <summary>
     /// Drives an Actor by goals: it registers the goals and actions named in the inspector,
-    /// picks the most relevant goal and plans for it whenever the Actor's perception changed or
-    /// the plan is done or no longer valid, and runs the scheduled actions every frame.
+    /// picks the most relevant goal every frame and plans for it when it changes, when the
+    /// Actor's perception changed or when the plan is done or no longer valid, and runs the
+    /// scheduled actions every frame.
     /// </summary>
     public class AICharacter : MonoBehaviour
     {
@@ -65,14 +66,14 @@ namespace AI
         {
             bool planComplete = actionManager.IsPlanComplete();
             bool planValid = actionManager.IsPlanValid();
+            bool stillRelevant = currentGoal == null || currentGoal.IsStillRelevant();
 
-            if (planComplete || !planValid || actor.HasPerceptionChanged())
-                Replan(planComplete, planValid);
+            Replan(planComplete, planValid, stillRelevant, actor.HasPerceptionChanged());
 
             actionManager.Execute();
         }
 
-        private void Replan(bool planComplete, bool planValid)
+        private void Replan(bool planComplete, bool planValid, bool stillRelevant, bool perceptionChanged)
         {
             if (planComplete && currentGoal != null && currentPlan != null && currentPlan.Count > 0)
             {
@@ -85,11 +86,13 @@ namespace AI
                     currentGoal.OnCompleted();
             }
 
-            Goal goal = goalManager.FindMostRelevantGoal(currentGoal, true);
+            // The choice is made every frame; a goal that is no longer relevant is not resumed.
+            Goal goal = goalManager.FindMostRelevantGoal(stillRelevant ? currentGoal : null, true);
             bool sameGoal = goal != null && goal == currentGoal;
 
-            // A reselected goal may keep the plan it is running.
-            if (sameGoal && !planComplete && planValid && !goal.CreateNewPlanWhenReselected())
+            // A reselected goal keeps the plan it is running, unless the perception changed and
+            // the goal asks for a new plan.
+            if (sameGoal && !planComplete && planValid && stillRelevant && !(perceptionChanged && goal.CreateNewPlanWhenReselected()))
                 return;
 
             actionManager.ClearPlan();
