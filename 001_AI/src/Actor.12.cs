@@ -1062,12 +1062,12 @@ public partial class Actor : MonoBehaviour
     }
 
     /// <summary>
-    /// An alignment is assumed still available when the node reports one or when this actor cannot
-    /// see the node to check.
+    /// An alignment is assumed still available when the node reports one, when this actor holds one
+    /// or when this actor cannot see the node to check.
     /// </summary>
     public bool ThinksHasAvailableAlignment(AINode aiNode)
     {
-        bool currentlyDesiringIt = aiNode.IsThereAlignmentAvailable();
+        bool currentlyDesiringIt = aiNode.IsThereAlignmentAvailable() || aiNode.HasAnyReservationBy(this);
 
         if (!currentlyDesiringIt)
         {

@@ -5,9 +5,10 @@ namespace AI
 {
     /// <summary>
     /// Drives an Actor by goals: it registers the goals and actions named in the inspector,
-    /// picks the most relevant goal every frame and plans for it when it changes, when the
-    /// Actor's perception changed or when the plan is done or no longer valid, and runs the
-    /// scheduled actions every frame.
+    /// chooses the most relevant goal every frame (the player's only when her perception changed or
+    /// her plan is done, no longer valid or no longer relevant), plans for it when it changes, when
+    /// the perception changed or when the plan is done or no longer valid, and runs the scheduled
+    /// actions every frame.
     /// </summary>
     public class AICharacter : MonoBehaviour
     {
@@ -68,7 +69,9 @@ namespace AI
             bool planValid = actionManager.IsPlanValid();
             bool stillRelevant = currentGoal == null || currentGoal.IsStillRelevant();
 
-            Replan(planComplete, planValid, stillRelevant, actor.HasPerceptionChanged());
+            // The player's goals follow her commands; other actors choose again every frame.
+            if (planComplete || !planValid || !stillRelevant || actor.HasPerceptionChanged() || !actor.IsPlayer())
+                Replan(planComplete, planValid, stillRelevant, actor.HasPerceptionChanged());
 
             actionManager.Execute();
         }
