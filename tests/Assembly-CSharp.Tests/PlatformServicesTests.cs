@@ -2,11 +2,17 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-public class PlatformServicesTests
+public class PlatformServicesTests : System.IDisposable
 {
 	public PlatformServicesTests()
 	{
 		EngineLoop.Reset();
+	}
+
+	// The selected slot lives in a static, as in a real run; the next test starts with none.
+	public void Dispose()
+	{
+		LevelSerializer.PlayerName = string.Empty;
 	}
 
 	[Fact]

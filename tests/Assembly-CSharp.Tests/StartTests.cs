@@ -3,12 +3,18 @@ using Xunit;
 
 // The start (Example/): the MainMenu scene boots through the intro logos to the main menu, where a new game is
 // started in a save slot.
-public class StartTests
+public class StartTests : System.IDisposable
 {
 	public StartTests()
 	{
 		EngineLoop.Reset();
 		TestScene.FreshDataPath();
+	}
+
+	// The selected slot lives in a static, as in a real run; the next test starts with none.
+	public void Dispose()
+	{
+		LevelSerializer.PlayerName = string.Empty;
 	}
 
 	[Fact]
