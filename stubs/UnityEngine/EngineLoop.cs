@@ -26,7 +26,7 @@ namespace UnityEngine
 		static readonly List<Object> s_PendingDestroy = new List<Object>();
 		static readonly List<Func<bool>> s_Steps = new List<Func<bool>>();
 
-		/// One frame: Start of new scripts, FixedUpdate steps, Update, Invokes and coroutines due, LateUpdate,
+		/// One frame: Start of new scripts, FixedUpdate steps, Update, Invokes and coroutines due, the animators, LateUpdate,
 		/// end-of-frame coroutines, then the destroys that have come due.
 		public static void RunFrame(float deltaTime)
 		{
@@ -44,6 +44,7 @@ namespace UnityEngine
 				if (c.IsDueAfterUpdate(s_Frame, Time.time))
 					c.Step();
 			}
+			RunAnimators();
 			RunPhase("LateUpdate");
 			s_Phase++;
 			foreach (Coroutine c in s_Coroutines.ToArray())
@@ -174,6 +175,20 @@ namespace UnityEngine
 			{
 				if (mb.m_Started && mb.m_Live && !mb.m_Destroyed)
 					Messages.Call(mb, message);
+			}
+		}
+
+		/// The animators' pass: the scripts beside an enabled Animator get OnAnimatorMove.
+		static void RunAnimators()
+		{
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+			{
+				if (mb.m_Started && mb.m_Live && !mb.m_Destroyed)
+				{
+					Animator animator = mb.GetComponent<Animator>();
+					if (animator != null && animator.isActiveAndEnabled)
+						Messages.Call(mb, "OnAnimatorMove");
+				}
 			}
 		}
 

@@ -447,8 +447,7 @@ public class ActorTests
 			noticed |= guard.GetCurrentPerception().target == hope.gameObject;
 			foreach (Actor actor in new[] { hope, guard })
 			{
-				// The animator's pass. Without root motion the walking is done here; the clips end at four seconds.
-				actor.OnAnimatorMove();
+				// Without root motion the walking is done here; the clips end at four seconds.
 				if (actor.GetTraversalStatus() == TraversalStatus.TRAVERSING)
 					actor.transform.position = Vector3.MoveTowards(actor.transform.position, front, 2f / 64f);
 				if (frame == 256)
