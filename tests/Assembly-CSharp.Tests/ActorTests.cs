@@ -382,24 +382,7 @@ public class ActorTests
 		GlobalSingletonWrapper<ProgressionMgr>.CreateInstance();
 		// Waypoints: the guard's, Hope's ahead on his left, and one at his left side, out of his sight.
 		Vector3[] points = { Vector3.zero, new Vector3(-2f, 0f, 2f), new Vector3(-3f, 0f, 0f) };
-		List<Waypoint> waypoints = new List<Waypoint>();
-		for (int i = 0; i < points.Length; i++)
-		{
-			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
-			waypoint.transform.position = points[i];
-			TestScene.SetField(waypoint, "index", i);
-			TestScene.SetField(waypoint, "connections", new List<Connection>());
-			waypoints.Add(waypoint);
-			if (i > 0)
-			{
-				waypoints[i - 1].Connections.Add(new Connection { fromNodeIndex = i - 1, endNodeIndex = i });
-				waypoint.Connections.Add(new Connection { fromNodeIndex = i, endNodeIndex = i - 1 });
-			}
-		}
-		GameObject mapObject = new GameObject("InfluenceMap");
-		mapObject.SetActive(false);
-		TestScene.SetField(mapObject.AddComponent<InfluenceMap>(), "allWaypoints", waypoints);
-		mapObject.SetActive(true);
+		PlannerTests.Corridor(points);
 
 		// A locker where Hope stands or one out of the guard's sight, stepped into from the spot before it.
 		Vector3 front = seen ? points[1] : points[2];

@@ -123,11 +123,22 @@ public class PlannerTests
 	// A corridor of waypoints 2 apart along z from the origin, on the scene's influence map.
 	internal static List<Waypoint> Corridor(int count)
 	{
-		List<Waypoint> corridor = new List<Waypoint>();
+		Vector3[] points = new Vector3[count];
 		for (int i = 0; i < count; i++)
 		{
+			points[i] = new Vector3(0f, 0f, 2f * i);
+		}
+		return Corridor(points);
+	}
+
+	// Waypoints joined one to the next, on the scene's influence map.
+	internal static List<Waypoint> Corridor(Vector3[] points)
+	{
+		List<Waypoint> corridor = new List<Waypoint>();
+		for (int i = 0; i < points.Length; i++)
+		{
 			Waypoint waypoint = new GameObject("Waypoint" + i).AddComponent<Waypoint>();
-			waypoint.transform.position = new Vector3(0f, 0f, 2f * i);
+			waypoint.transform.position = points[i];
 			TestScene.SetField(waypoint, "index", i);
 			TestScene.SetField(waypoint, "connections", new List<Connection>());
 			corridor.Add(waypoint);
