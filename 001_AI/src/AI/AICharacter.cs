@@ -89,7 +89,7 @@ namespace AI
                     currentGoal.OnCompleted();
             }
 
-            // The choice is made every frame; a goal that is no longer relevant is not resumed.
+            // A goal that is no longer relevant is not resumed.
             Goal goal = goalManager.FindMostRelevantGoal(stillRelevant ? currentGoal : null, true);
             bool sameGoal = goal != null && goal == currentGoal;
 
