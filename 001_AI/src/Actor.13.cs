@@ -49,6 +49,28 @@ public partial class Actor : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// Subscribes ConfinementCellDoor_OnLockStateChange to the doors of this actor's cell, or with
+	/// false removes it.
+	/// </summary>
+	void HookConfinementCellDoors(bool hook)
+	{
+		if (this.confinedCell != null)
+		{
+			foreach (Door door in this.confinedCell.CellDoors)
+			{
+				if (door != null)
+				{
+					door.OnLockStateChanged -= this.ConfinementCellDoor_OnLockStateChange;
+					if (hook)
+					{
+						door.OnLockStateChanged += this.ConfinementCellDoor_OnLockStateChange;
+					}
+				}
+			}
+		}
+	}
+	
 	public bool GetCurrentDestination(out Vector3 currentDestination)
 	{
 		currentDestination = Vector3.zero;

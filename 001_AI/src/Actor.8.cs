@@ -521,6 +521,7 @@ public partial class Actor : MonoBehaviour {
 						// these lines still read through it. The captive then remains reachable as
 						// confinedPerson.
 						captive.isConfinedToCell = true;
+						captive.HookConfinementCellDoors(true);
 		            	captive.confinedCell.LockUp(false);
                         ProgressionMgr.StatTracker.CurrentEpisode.ConfinedCount++;
                         AnalyticsReportConfined(captive.confinedCell.name);
@@ -548,6 +549,7 @@ public partial class Actor : MonoBehaviour {
 	}
 
 	public void ClearEscortAndConfinementData() {
+        HookConfinementCellDoors(false);
         confinedCell = null;
         isConfinedToCell = false;
 		captor = null;
@@ -563,6 +565,7 @@ public partial class Actor : MonoBehaviour {
 	/// </summary>
 	public void ClearConfinementData()
 	{
+		HookConfinementCellDoors(false);
 		confinedCell = null;
 		isConfinedToCell = false;
 	}

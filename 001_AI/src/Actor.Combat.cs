@@ -321,6 +321,7 @@ public partial class Actor : MonoBehaviour
         }
         Teleport(confinedCell.transform.position, false);
         isConfinedToCell = true;
+        HookConfinementCellDoors(true);
         confinedCell.LockUp(false);
         captor = null;
         leader.SkipToConfinement_Captor(this);

@@ -332,6 +332,38 @@ public class ActorTests
 	}
 
 	[Fact]
+	public void UnlockingTheCellDoorFreesHopeLockedInside()
+	{
+		GameObject cellObject = new GameObject("Cell");
+		cellObject.SetActive(false);
+		BoxCollider cellVolume = cellObject.AddComponent<BoxCollider>();
+		BoxCollider roomVolume = new GameObject("Room").AddComponent<BoxCollider>();
+		roomVolume.size = new Vector3(6f, 3f, 6f);
+		Door door = new GameObject("CellDoor").AddComponent<Door>();
+		ConfinementCell cell = cellObject.AddComponent<ConfinementCell>();
+		TestScene.SetField(cell, "cellVolume", cellVolume);
+		TestScene.SetField(cell, "roomVolume", roomVolume);
+		TestScene.SetField(cell, "cellDoors", new List<Door> { door });
+		cellObject.SetActive(true);
+		Actor guard = MakeActor("Guard", false);
+		guard.transform.position = new Vector3(0f, 0f, 20f);
+		Actor hope = MakeActor("Hope", true);
+		TestScene.Run(0.05f);
+		TestScene.SetField(guard, "captive", hope);
+		TestScene.SetField(hope, "captor", guard);
+		guard.ConfinedCell = cell;
+		hope.ConfinedCell = cell;
+		hope.SkipEscort();
+		Assert.True(hope.IsLockedInConfinement());
+
+		door.TrySetLock(false);
+		TestScene.Run(0.05f);
+
+		Assert.False(door.IsLocked);
+		Assert.False(hope.IsConfined());
+	}
+
+	[Fact]
 	public void AGuardWhoGlimpsesHopeLooksAroundWhereSheWasLastSeenUntilSheTurnsUpFarOff()
 	{
 		List<Waypoint> corridor = PlannerTests.Corridor(4);
