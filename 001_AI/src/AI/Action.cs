@@ -249,7 +249,7 @@ namespace AI
             float distanceCost = GetDistanceCost(context, worldStateGoal);
             float timeCost = GetTimeCost(context);
             // Example: base 1, distance 0 and time 0.5 give 1.5.
-            float totalCost = baseCost + distanceCost + timeCost;
+            float totalCost = GetBaseCost(context) + distanceCost + timeCost;
 
             return totalCost;
 
