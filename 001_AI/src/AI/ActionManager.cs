@@ -102,7 +102,9 @@ namespace AI
                     }
 
                     active.Clear();
+                    pending.RemoveAt(i);
                     active.Add(planStep);
+                    planStep.action.Activate(characterOwnerContext, planStep.worldState);
                     activePriority = priority;
 
                     break;
