@@ -89,6 +89,11 @@ namespace AI
                             relevance = changeHidingRelevance;
                             target    = newSpot.gameObject;
                         }
+                        else if (currentSpot != null)
+                        {
+                            relevance = stayHidingRelevance;
+                            target    = currentSpot.gameObject;
+                        }
                         else
                         {
                             relevance = 0f;
