@@ -313,13 +313,13 @@ namespace AI
 					else
 					{
 						Actor objectActor = disturbanceProperty.contextualData.GetComponent<Actor>();
-						if (objectActor != null && !objectActor.IsPlayer() && objectActor.IsUnconscious())
-						{
-							context.EndLookAtUnconsciousGuard();
-						}
-						else if (objectActor != null && objectActor == context.Captive)
+						if (objectActor != null && objectActor == context.Captive)
 						{
 							context.EndLookAtWithCaptive();
+						}
+						else if (objectActor != null && !objectActor.IsPlayer() && objectActor.IsUnconscious())
+						{
+							context.EndLookAtUnconsciousGuard();
 						}
 					}
 				}
