@@ -220,7 +220,7 @@ public class AINode : MonoBehaviour
         {
             AlignmentNode node = alignments[i];
             
-            if (node.GetReservedActor() == actor)
+            if (node != null && node.GetReservedActor() == actor)
             {
                 node.ClearReservation();
                 countAlignmentsReserved--;
