@@ -1057,7 +1057,10 @@ public partial class Actor : MonoBehaviour
             }
             else // call to fix cameras or lasers
             {
-                GlobalThreatLevelManager.Instance.CallCenter.StartCall(this);
+                if (GlobalThreatLevelManager.Instance != null)
+                {
+                    GlobalThreatLevelManager.Instance.CallCenter.StartCall(this);
+                }
                 radioStatus = RadioStatus.STARTING_CALL;
             }
 
@@ -1151,7 +1154,10 @@ public partial class Actor : MonoBehaviour
         }
         else if (scheduledRadioCall == 1)
         {
-            GlobalThreatLevelManager.Instance.CallCenter.EndCall(this);
+            if (GlobalThreatLevelManager.Instance != null)
+            {
+                GlobalThreatLevelManager.Instance.CallCenter.EndCall(this);
+            }
 
             // A door hack starts only for a successful locked-door call that came with a door
             // object.
