@@ -382,7 +382,7 @@ public partial class Actor : MonoBehaviour
 		this.ultratechState = Actor.UltratechState.SAW_OTHER;
 		this.PlayDialog("SeeFoe");
 		// Shivering only when no path is left.
-		if (this.currentPath.Empty())
+		if (this.currentPath == null || this.currentPath.Empty())
 		{
 			this.animator.SetBool(AnimHashes.shiver, true);
 		}
