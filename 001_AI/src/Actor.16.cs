@@ -82,7 +82,7 @@ public partial class Actor : MonoBehaviour
                 inputAdjustmentCapturer = Quaternion.AngleAxis(directionCapturer * angleStepCapturer, Vector3.up) * inputAdjustmentCapturer; 
             }
             //Case 3: Wall, hit right but not left, rotate left
-            else if (hitDistanceForward - hitDistanceRight < moveStopVariance || hitDistanceLeft - hitDistanceForward < moveStopVariance)
+            else if (hitDistanceForward - hitDistanceRight > moveStopVariance || hitDistanceLeft - hitDistanceForward > moveStopVariance)
             {
                 angleStepCapturer += 5;
                 directionCapturer = -1;
@@ -198,10 +198,11 @@ public partial class Actor : MonoBehaviour
 
     private void ResetCornerCoverInfo()
     {
-        // Only one flag is cleared: the inside one if set, otherwise the outside one.
+        // Both flags end up cleared, whichever traversal was running.
         if (isTraversingInsideCornerCover)
         {
             SetTraversingInsideCornerCoverFlag(false);
+            SetTraversingOutsideCornerCoverFlag(false);
         }
         else
         {
@@ -917,7 +918,7 @@ public partial class Actor : MonoBehaviour
                     {
                         this.SetCoverFacing(Facing.LEFT); // use set so the actor can update whether we look out left or right
                     }
-                    else if (angle < visionConeVerticalOffset && angle > -170f)
+                    else if (angle < -10f && angle > -170f)
                     {
                         this.SetCoverFacing(Facing.RIGHT); // use set so the actor can update whether we look out left or right
                     }
@@ -1052,7 +1053,7 @@ public partial class Actor : MonoBehaviour
                 {
                     this.SetCoverFacing(Facing.LEFT); // use set so the actor can update whether we look out left or right
                 }
-                else if (angle < visionConeVerticalOffset && angle > -170f)
+                else if (angle < -10f && angle > -170f)
                 {
                     this.SetCoverFacing(Facing.RIGHT); // use set so the actor can update whether we look out left or right
                 }
