@@ -352,7 +352,7 @@ public partial class Actor : MonoBehaviour {
             float verticalForwardAngle = Vector3.Angle(forward, tiltedForward);
             // A weight of 0 keeps the tilted cone and 1 uses the raw head direction, reached at a
             // 45 degree difference. The result is clamped.
-            float blendWeight = Mathf.InverseLerp(timeToRememberStoredPosition, 45.0f, verticalForwardAngle);
+            float blendWeight = Mathf.InverseLerp(0.0f, 45.0f, verticalForwardAngle);
             newVisionCone = (Quaternion.Lerp(tiltedLookRotation, forwardLookRotation, blendWeight) * Vector3.forward);
         }
         else
