@@ -160,13 +160,13 @@ public partial class Actor : MonoBehaviour {
             if (current.perceivedThreatLevel == PerceivedSafetyLevel.IN_DANGER) {
                 // Entering IN_DANGER asks for a replan only when the actor is idle and standing
                 // still.
-                hasNewPerceptionData = idle && !IsMoving();     // If the actor is moving, we don't want to trigger dialog, because they will be not talking much
+                hasNewPerceptionData |= idle && !IsMoving();     // If the actor is moving, we don't want to trigger dialog, because they will be not talking much
             }
         }
 
         if (previousPerception.investigationTarget != currentPerception.investigationTarget) {
             previousPerception.investigationTarget = currentPerception.investigationTarget;
-            hasNewPerceptionData = (currentPerception.investigationTarget != null);
+            hasNewPerceptionData |= (currentPerception.investigationTarget != null);
         }
 
         return hasNewPerceptionData;
@@ -322,7 +322,7 @@ public partial class Actor : MonoBehaviour {
                             captureTargetAINode.ClearReservation(engagedActor);
                             engagedActor.ForceEngagementStatus(EngagementStatus.NONE);
                         }
-                        SetEngagementNode(targetAINode);
+                        SetEngagementNode(captureTargetAINode);
 
                         captureTargetAINode.ReserveEngagementAlignment(this);
                         engagementStatus = EngagementStatus.ENGAGING;
