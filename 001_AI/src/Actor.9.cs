@@ -677,7 +677,7 @@ public partial class Actor : MonoBehaviour
                 // Fallback timeline, used when no container animation is tracked. Up to 2/3 s the
                 // POI is driven at 1. From there to 4/3 s the items are picked up and it is driven
                 // at 0. After that it is driven at -1. The use is done once 2 s have passed.
-                if (itemContainerPOI.ItemContainer.GetItemCount() > 0)
+                if (this.pickedUpItemsOnContainer || itemContainerPOI.ItemContainer.GetItemCount() > 0)
                 {
                     if (this.TimeUsingPoi < 0.6666667f)
                     {
