@@ -663,11 +663,11 @@ public partial class Actor : MonoBehaviour
 			Vector3 directionToGuard = MathAux.DirectionIgnoreY(closestThreat.transform.position, transform.position);
 			float angleToGuard = MathAux.AngleSignedInDegrees(GetCoverNormal(), directionToGuard, transform.up);
 
-			if (angleToGuard < visionConeVerticalOffset && angleToGuard > -170.0f)
+			if (angleToGuard < -10.0f && angleToGuard > -170.0f)
 			{
 				didTurn = coverFacing != Facing.LEFT;
 			}
-			else if (angleToGuard > 10.0f && angleToCover < 170.0f)
+			else if (angleToGuard > 10.0f && angleToGuard < 170.0f)
 			{
 				didTurn = coverFacing != Facing.RIGHT;
 			}
@@ -750,7 +750,7 @@ public partial class Actor : MonoBehaviour
 				raycastOrigin.y -= initialColliderHeight * 0.5f;
 				raycastOrigin.y += initialColliderHeight * 0.1f;
 
-				Quaternion rotation = Quaternion.AngleAxis(maxAngleToRotateCapturer, transform.up);
+				Quaternion rotation = Quaternion.AngleAxis(90.0f, transform.up);
 				Vector3 testVector = rotation * closestAdjacentObject.hit.normal;
 
 				Vector3 normal = -closestAdjacentObject.hit.normal;
