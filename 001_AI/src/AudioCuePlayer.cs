@@ -341,6 +341,8 @@ public class AudioCuePlayer : MonoBehaviour
 			calculatedLength = false;
 			source.source.ResetParameters();
             hasFiredCueFinishedEvent = false;
+            OnCueFinished = null;
+            refCount = 0;
             ForgetSubtitle();
             ForgetTimeMeasurerAndStopwatch();
             markedForPoolReturn = false;
@@ -481,7 +483,7 @@ public class AudioCuePlayer : MonoBehaviour
     {
         // A held player stays active after it ends until every Hold or AddRef is matched by
         // Release.
-        if(refCount < 1 && IsFinishedOrStopped())
+        if(refCount < 1 && playedFirstTime && IsFinishedOrStopped())
         {
             markedForPoolReturn = true;
             return;
