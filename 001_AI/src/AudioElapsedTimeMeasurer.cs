@@ -31,7 +31,9 @@ public class AudioElapsedTimeMeasurer : IElapsedTimeMeasurer {
             // Records how far the cue clock is ahead of the stopwatch, so the stopwatch carries on
             // from the cue time once the player is cleared. For example, cue 5000 and stopwatch
             // 3000 give a difference of 2000.
-            difference = retVal - stopwatch.ElapsedMilliseconds;
+            if (stopwatch != null) {
+                difference = retVal - stopwatch.ElapsedMilliseconds;
+            }
         } else if (stopwatch != null) {
             retVal = stopwatch.ElapsedMilliseconds + difference;
         } else {
