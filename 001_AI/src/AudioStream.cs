@@ -273,6 +273,7 @@ public class AudioStream : MonoBehaviour
 
         public void StartStopWatch(long cueTime)
         {
+            this.stopWatch.Reset();
             this.stopWatch.Start();
             this.startTime = cueTime;
         }
