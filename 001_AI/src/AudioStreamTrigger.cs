@@ -31,6 +31,12 @@ public class AudioStreamTrigger : MonoBehaviour
 
 	void OnDestroy()
 	{
+		if (this.hopeActivatedPriority)
+		{
+			this.hopeActivatedPriority = false;
+			InformStreamController(false);
+		}
+
 		if (this.subsribedForEventIDSatisfied && GlobalSingletonWrapper<ProgressionMgr>.Instance != null)
 		{
 			GlobalSingletonWrapper<ProgressionMgr>.Instance.OnEventSatisfied -= OnEventSatisfied;
