@@ -779,9 +779,12 @@ public class BioCamManager : MonoBehaviour
 		// here.
 		activeIBioCam = requestedIBioCam;
 		requestedIBioCam = null;
-		activeIBioCam.OnSwitchedTo( requestedManualSwitch );
+		if( activeIBioCam != null )
+		{
+			activeIBioCam.OnSwitchedTo( requestedManualSwitch );
 
-		ApplyCameraSettingsToMainCamera( activeIBioCam );
+			ApplyCameraSettingsToMainCamera( activeIBioCam );
+		}
 
 		BusSnapshotLogic.SetCameraSnapshot( GetCurrentCameraBusSnapshot() );
 		BusSnapshotLogic.SetSilent( false );
@@ -984,7 +987,9 @@ public class BioCamManager : MonoBehaviour
 			BioCam cam = GetFindHopeCamera();
 			if( cam != null )
 			{
-				QueueAutoFrameTarget( Actor.GetPlayer().GetBoneTransform( HumanBodyBones.Chest ), false );
+				Actor player = Actor.GetPlayer();
+				if( player != null )
+					QueueAutoFrameTarget( player.GetBoneTransform( HumanBodyBones.Chest ), false );
 				success = SwitchToBioCam( cam, false, true );
 			}
 			else
