@@ -247,8 +247,10 @@ namespace BioCamSystem {
 					float max_v = dir.y > 0.0f ? verticalLimits.max : verticalLimits.min;
 					max_h = Mathf.Abs(max_h);
 					max_v = Mathf.Abs(max_v);
-					pivotAngle.x = dir.x * (max_v / Mathf.Abs(deltaRaw.y)) * max_h;
-					pivotAngle.y = dir.y * (max_h / Mathf.Abs(deltaRaw.x)) * max_v;
+					float scale = Mathf.Min(
+						Mathf.Abs(deltaRaw.x) > max_h ? max_h / Mathf.Abs(deltaRaw.x) : 1.0f,
+						Mathf.Abs(deltaRaw.y) > max_v ? max_v / Mathf.Abs(deltaRaw.y) : 1.0f);
+					pivotAngle = deltaRaw * scale;
 
 					pivotAngle.x = Mathf.Clamp(pivotAngle.x, horizontalLimits.min, horizontalLimits.max);
 					pivotAngle.y = Mathf.Clamp(pivotAngle.y, verticalLimits.min, verticalLimits.max);
