@@ -913,6 +913,7 @@ public abstract class BioHack : BaseHack
 	    this.timeLeftInCurrentState = float.PositiveInfinity;
 	    this.InitOrTransitionWidget(UIHackWidget.WidgetState.HACK_READY, canGenerateWidget);
 	    this.SubscribeToActorEvents(false);
+	    this.rateModifier = 1f;
 	    this.StopHackLoop();
 	    if (this.hackWidget != null)
 	    {
