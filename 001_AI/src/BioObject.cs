@@ -117,9 +117,9 @@ public class BioObject : MonoBehaviour {
 				bounds = new Bounds(this.transform.position, Vector3.one);
 			}
 		}
-		// Only the center goes into local space. Without a renderer or collider, this falls back
-		// to a 1x1x1 box at the object's position.
-		this.cachedBoundsLocal = new Bounds(this.transform.InverseTransformPoint(bounds.center), bounds.size);
+		// Only the center is stored, as an offset from the object's position. Without a renderer
+		// or collider, this falls back to a 1x1x1 box at the object's position.
+		this.cachedBoundsLocal = new Bounds(bounds.center - this.transform.position, bounds.size);
 	}
 
 	private void FixCollider() {
