@@ -46,7 +46,7 @@ public class Blending : MonoBehaviour
             base.transform.rotation = Quaternion.Lerp(base.transform.rotation, quaternion, Time.deltaTime * this.blendTime);
             if (Vector3.Distance(base.transform.position, this.targetTransform.position) <= 0.01f)
             {
-                if (Mathf.Abs(Vector3.Angle(base.transform.rotation.eulerAngles, quaternion.eulerAngles)) <= 0.01f)
+                if (Mathf.Abs(Quaternion.Angle(base.transform.rotation, quaternion)) <= 0.01f)
                 {
                     // On arrival it snaps, then parents to the target with a 180° local yaw, so it
                     // follows the target from then on.
