@@ -76,7 +76,6 @@ public class CameraEstablishingShot : MonoBehaviour {
 				BioCamManager.Instance.OverrideTransform.position = Vector3.Slerp(this.startingPosition, BioCamManager.Instance.ActiveBioCam.AssignedCamera.transform.position, slerpAmount);
 				// The last forward seen while moving becomes the start of the turn.
 				this.startingForward = BioCamManager.Instance.OverrideTransform.forward;
-				currentTime += Time.deltaTime;
 			} else {
 				// hold on before we move so we can establish some depth
 			}
