@@ -11,8 +11,7 @@ public class CameraHack : BioHack
 		hackCooldownTime = 0;
 		canCancel		= false;
 
-		// Null when the bio object is not a BioCam. Activation then only plays the fail sound, but
-		// the lock checks and icon code below assume it is set.
+		// Null when the bio object is not a BioCam. Activation then only plays the fail sound.
 		bioCam = bioObject as BioCam;
 		
 		if(overrideIcons == false)
@@ -44,7 +43,7 @@ public class CameraHack : BioHack
 	/// </summary>
 	protected override bool CustomCanTransitionToStartup()
 	{
-		if(bioCam.Ai == null || !bioCam.Ai.Locked)
+		if(bioCam == null || bioCam.Ai == null || !bioCam.Ai.Locked)
 		{
 			return true;
 		}
@@ -63,7 +62,7 @@ public class CameraHack : BioHack
 	protected override void OnClicked()
 	{
 		// CAMERA HACKED INFO
-		if (CanUseHack() && (bioCam.Ai == null || !bioCam.Ai.Locked))
+		if (CanUseHack() && (bioCam == null || bioCam.Ai == null || !bioCam.Ai.Locked))
 		{
 			OnClickedInternalBaseHack();
 		} 
@@ -117,7 +116,7 @@ public class CameraHack : BioHack
 	/// </summary>
 	private void GetIconsAndColors(out UIHackWidget.HackIcon icon, out Color widgetColor, out Color netMatColor)
 	{
-		if (bioCam.Ai != null)
+		if (bioCam != null && bioCam.Ai != null)
 		{
 			if(bioCam.Ai.DetectingNow)
 			{
