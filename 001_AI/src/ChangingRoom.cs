@@ -133,6 +133,12 @@ public class ChangingRoom : MonoBehaviour
             if (_coroutine != null)
             {
                 StopCoroutine(_coroutine);
+                _requestSmootherLoad.Release();
+                if (_requestDisableXray != null)
+                {
+                    _requestDisableXray.Release();
+                    _requestDisableXray = null;
+                }
             }
             CleanupAfterCostumeChange();
             CostumeUI.DestroyInstance();
