@@ -148,6 +148,8 @@ namespace Character
             ambushAttackFacing = Facing.NONE;
 
             weaponFired = false;
+            coverAttack = false;
+            animationHash = 0;
             CurrentAttackIsAmbush = false;
 
             // Line of sight starts as true, not false, after every Clear.
