@@ -20,6 +20,8 @@ public class DNADecoder : ItemBasedInteractableGeneric<DNADecoder> {
 
     protected override void OnDestroy() {
         if (_spawnedUI) {
+            RestoreGameState();
+
             DestroyUIInstance();
         }
 
