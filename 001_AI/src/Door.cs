@@ -709,7 +709,7 @@ public class Door : MonoBehaviour
 	{
 		_permanentUnlock = permanentUnlockAuthority = permanentUnlock;
 		
-		if (!everSatisfiedByPlayer) {
+		if (permanentUnlock && !everSatisfiedByPlayer) {
 			FirstSatisfactionByPlayer();
 		}
 	}
