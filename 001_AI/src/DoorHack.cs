@@ -358,8 +358,6 @@ public class DoorHack : BioHack
             _uiRestrictionDisplay.closeEvent -= HandleUIRestrictionDisplayClose;
             _uiRestrictionDisplay = null;
         }
-		
-        OnClickedInternalBaseHack();
 	}
 
 	/// <summary>
