@@ -289,7 +289,7 @@ public class DoorTrigger : MonoBehaviour
 			allowLock &= !CharacterCanLockOnExit( this.charactersWithin[ i ] );
 		}
 
-		return this.TryAutomaticLock();
+		return allowLock && this.TryAutomaticLock();
 	}
 
 	/// <summary>
