@@ -57,8 +57,13 @@ namespace Drone {
                 RewiredWrapper.EnableMap("OMNI", true);
             }
 
-            // This reference is replaced on every switch-to, and it is stopped only when switching
-            // to a different camera.
+            // Any earlier sequence and its loops are stopped before this reference is replaced, and
+            // it is also stopped when switching to a different camera.
+            if (_sfxRoutine != null) {
+                StopCoroutine(_sfxRoutine);
+            }
+            AudioCuePlayer.StopAndRelease(ref _hudLoop);
+            AudioCuePlayer.StopAndRelease(ref _mechLoop);
             _sfxRoutine = StartCoroutine(SoundEffectsSequence());
         }
 
