@@ -93,7 +93,7 @@ public class FaceTime : MonoBehaviour {
         if (time > frameTime)
         {
             time = 0;
-            if (currentFrame >= totalFrames)
+            if (currentFrame >= totalFrames - 1)
             {
                 currentFrame = 0;
             }
