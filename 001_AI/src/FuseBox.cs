@@ -183,9 +183,12 @@ public class FuseBox : BioObject, IDistractionSpawner {
                 }
             }
 
-            // Toggles every link back without sound whatever the state. currentState is left as it
-            // was.
-            DehackAll(false);
+            // Toggles every link back without sound when a hack is starting or done, and returns
+            // the box to IDLE.
+            if (currentState == State.HACKED || currentState == State.HACK_START) {
+                DehackAll(false);
+                currentState = State.IDLE;
+            }
         }
     }
 
