@@ -168,7 +168,7 @@ public class Influencer : MonoBehaviour {
         {
 			if (dangerToTouch)
             {
-                danger = Waypoint.Max(danger, GetDangerFromProximity(to.Position, position));
+                danger = Waypoint.Max(danger, GetDangerFromProximity(to.Position, fromPosition));
 			}
 			
 			// The sight check is skipped once proximity already gives IsClose or worse.
