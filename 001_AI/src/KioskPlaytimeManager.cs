@@ -30,10 +30,10 @@ public class KioskPlaytimeManager : GlobalSingletonWrapper<KioskPlaytimeManager>
 		if (paxSettings != null)
 		{
 			string[] lines = paxSettings.text.Split('\n');
-			startScene = lines[0];
+			startScene = lines[0].TrimEnd('\r');
 			float.TryParse(lines[1], out inactivityTimeout);
+			Resources.UnloadAsset(paxSettings);
 		}
-		Resources.UnloadAsset(paxSettings);
 
 		// Counting starts one frame later, and only when the current level is not the start scene.
 		StartCoroutine("OnLevelWasLoaded");
