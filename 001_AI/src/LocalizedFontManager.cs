@@ -83,15 +83,13 @@ public class LocalizedFontManager
 
     private Font GetOverrideDynamicFontForLanguage( LocalizationManager.Languages language )
     {
-        // Only one load is ever attempted, for whichever language asks first. A failed load is not
-        // retried, and later languages get the same result.
+        // Languages without an override font get null. The override font is loaded only once,
+        // and a failed load is not retried.
+        var path = GetPathForFont( language );
+        if ( string.IsNullOrEmpty( path ) ) return null;
         if ( _cachedDynamicFont == null && !_triedToLoadDynamicFontFromResources )
         {
-            var path = GetPathForFont( language );
-            if ( !string.IsNullOrEmpty( path ) )
-            {
-                _cachedDynamicFont = Resources.Load<Font>( path );
-            }
+            _cachedDynamicFont = Resources.Load<Font>( path );
             _triedToLoadDynamicFontFromResources = true;
         }
 
