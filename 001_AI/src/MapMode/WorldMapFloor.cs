@@ -179,6 +179,10 @@ namespace MapMode
             if (floorOutlineGeometry != null) {
                 // Stops any flash in progress before the state changes.
                 StopAllCoroutines();
+                if(borderState == BorderRenderState.FLASHING) {
+                    InternalRenderBorder(true);
+                    borderState = BorderRenderState.SOLID;
+                }
                 if(shouldRender) {
                     if (borderState == BorderRenderState.OFF) {
                         // Coroutines cannot start on an inactive object, so an inactive floor
