@@ -255,7 +255,9 @@ namespace MapMode
             if(targetIndex >= 0 && targetIndex < allFloors.Length) {
                 if(targetIndex != floorToDisplayIndex) {
                     // hide previous floor
-                    RenderFloor(floorToDisplayIndex, false);
+                    if(floorToDisplayIndex >= 0) {
+                        RenderFloor(floorToDisplayIndex, false);
+                    }
                     // set new floor
                     floorToDisplayIndex = targetIndex;
                     // do the floor animation
@@ -411,7 +413,9 @@ namespace MapMode
         void OnDestroy()
         {
             if(loadedWorldMapLevels != null) {
-                loadedWorldMapLevels.Remove(levelID);
+                if(loadedWorldMapLevels.ContainsKey(levelID) && object.ReferenceEquals(loadedWorldMapLevels[levelID], this)) {
+                    loadedWorldMapLevels.Remove(levelID);
+                }
                 if(loadedWorldMapLevels.Keys.Count <= 0) {
                     // Set to null when empty so the next Awake creates a new registry.
                     loadedWorldMapLevels = null;
