@@ -541,6 +541,12 @@ public class MasterInventory
 		if (cleanLHSFirst)
 		{
 			_items.Clear();
+
+			// Nothing can stay equipped once its item is gone.
+			if (_equippedItem != null || _equippedWeaponItem != null)
+			{
+				EquipItem(null);
+			}
 		}
 
 		// Make a copy of the item list.  This fixes issues with addition of RHS components during the loop.
