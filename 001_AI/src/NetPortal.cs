@@ -167,7 +167,7 @@ public class NetPortal
             if (i > 0)
             {
                 // Apply Offset
-                newPoints [i] = Vector3.Scale(newPoints [i], Vector3.one*featherOutProgress);
+                newPoints [i] = (p0+drag*0.5f) + Vector3.Scale(newPoints [i] - (p0+drag*0.5f), Vector3.one*featherOutProgress);
             }
 
             // Convert to worldspace
