@@ -194,7 +194,7 @@ public class NetworkModeEdgeLoop : MonoBehaviour
 
 			//combine the child and parent meshes
 			combine[i].mesh = meshFilter.sharedMesh;
-			combine[i].transform = meshFilter.transform.localToWorldMatrix;
+			combine[i].transform = meshFilter.gameObject == transform.gameObject ? Matrix4x4.identity : meshFilter.transform.localToWorldMatrix;
 
 			// Don't destroy the parent object's mesh filter since we need it to hold the combined mesh...
 			if (meshFilters[i].gameObject != transform.gameObject)
