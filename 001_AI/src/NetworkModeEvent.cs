@@ -17,6 +17,8 @@ public class NetworkModeEvent : DynamicEvent {
     [SerializeField]
     private bool _isPermaShutdown = true;
 
+    private bool _hasPermaShutdown;
+
     private void Start() {
         HookUpBioHacksToGUIDs();
     }
@@ -58,7 +60,7 @@ public class NetworkModeEvent : DynamicEvent {
     }
 
     private void StartHacks(){
-        if((_isPermaShutdown == true) && (_bioHackGuids != null && _bioHackGuids.Count > 0)){ 
+        if((_isPermaShutdown == true) && _hasPermaShutdown){ 
            return; 
         } 
         if (_validBioHacks != null && _validBioHacks.Count > 0) {
@@ -79,6 +81,7 @@ public class NetworkModeEvent : DynamicEvent {
             for (int i = 0, count = _validBioHacks.Count; i < count; ++i) {
                 if (_validBioHacks[i] != null) {
                     if (_isPermaShutdown) {
+                        _hasPermaShutdown = true;
                         _validBioHacks[i].PermaShutdownHack();
                     }
                     else {
