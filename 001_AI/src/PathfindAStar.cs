@@ -78,10 +78,15 @@ class PathfindAStar : MonoBehaviour {
         bool outsideMaxSearch = false;
 
         while (openQueue.Size() > 0) {
-            // After the loop ends without reaching the goal, current is the last expanded node, so
+            // After the loop ends without reaching the goal, current is the last popped node, so
             // the goal check below fails.
             current = openQueue.First()._obj;
             openQueue.Pop();
+
+            // An older queue entry for a record already expanded at a lower cost is skipped.
+            if (!current.open) {
+                continue;
+            }
 
             //get out early if we've already found our goal.
             if (current.node == goal) {
@@ -183,13 +188,11 @@ class PathfindAStar : MonoBehaviour {
                 successorNode.totalDistance = current.totalDistance + edgeDistanceCost;
 
                 // totalDistance is raw edge length, not cost, so the limit is on walking distance
-                // whatever the danger weights. Only records not currently queued are pushed; a
-                // queued record takes its new cost in place.
+                // whatever the danger weights. A record is pushed again with its new cost; any
+                // older entry for it is skipped when popped.
                 if (successorNode.totalDistance < maxSearchDistance) {
-                    if (!successorNode.open) {
-                        successorNode.open = true;
-                        openQueue.Push(successorNode, successorNode.estimatedTotalCost);
-                    }
+                    successorNode.open = true;
+                    openQueue.Push(successorNode, successorNode.estimatedTotalCost);
                 }
                 else {
                     outsideMaxSearch = true;
