@@ -45,9 +45,9 @@ namespace Pellelor
                 if (im != null)
                 {
                     Bounds b = cl.bounds;
-                    // The query radius is the larger horizontal extent. Contains then keeps only
+                    // The query radius reaches the farthest corner of the box. Contains then keeps only
                     // waypoints inside the full box, height included.
-                    float radius = Mathf.Max(b.extents.x, b.extents.z);
+                    float radius = b.extents.magnitude;
                     System.Collections.Generic.List<Waypoint> wps = im.GetLocalWaypoints(b.center, radius);
                     for (int i = 0; i < wps.Count; ++i)
                     {
