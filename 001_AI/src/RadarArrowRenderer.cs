@@ -62,8 +62,8 @@ public class RadarArrowRenderer : MonoBehaviour
 		// about the center of the screen
 		if (screenPos.z < 0.0f)
 		{
-			screenPos.x *= -1;
-			screenPos.y *= -1;
+			screenPos.x = 1.0f - screenPos.x;
+			screenPos.y = 1.0f - screenPos.y;
 		}
 
 		// Make sure to only draw while needed; points behind the camera
