@@ -27,5 +27,5 @@ public class RepubliqueAudioCategories
     public const string USER_VOICE = "User_VO";
     public const string FOOTSTEPS = "Footsteps";
     public const string MOVEMENT = "Movement";
-    public const string PROPS = "Prop";
+    public const string PROPS = "Props";
 }
