@@ -20,6 +20,7 @@ public class RumbleThread
 	private int[] values;
 	private int[] scratchValues;
 	private object lockObj = new object();
+	private volatile bool stopRequested = false;
 	private List<OngoingRumbleEvent> rumbleEvents = new List<OngoingRumbleEvent>();
 	/// <summary>
 	/// In milliseconds. 33 gives roughly 30 updates per second.
@@ -36,6 +37,7 @@ public class RumbleThread
 	{
 		actualThread = new Thread(new ThreadStart(Main));
 		actualThread.Name = "Rumble Thread";
+		actualThread.IsBackground = true;
 	}
 
 	public void PostRequest(IRumbleRequest request)
@@ -58,8 +60,15 @@ public class RumbleThread
 		if (actualThread.ThreadState == System.Threading.ThreadState.Unstarted)
 		{
 			Initialize();
+			Application.quitting += OnApplicationQuitting;
 			actualThread.Start();
 		}
+	}
+
+	private void OnApplicationQuitting()
+	{
+		Application.quitting -= OnApplicationQuitting;
+		stopRequested = true;
 	}
 
 	public bool IsStarted()
@@ -73,7 +82,7 @@ public class RumbleThread
 		stopwatch.Start();
 		long prevTime = stopwatch.ElapsedMilliseconds;
 		
-		while (true)
+		while (!stopRequested)
 		{
 			prevTime = stopwatch.ElapsedMilliseconds;
 
@@ -126,7 +135,10 @@ public class RumbleThread
 				}
 				
 				//Apply results
-				Apply();
+				if (!stopRequested)
+				{
+					Apply();
+				}
 			}
 			
 			// Subtracts the time spent working so ticks stay about updateInterval apart. After an

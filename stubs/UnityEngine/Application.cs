@@ -62,9 +62,12 @@ namespace UnityEngine
 		// Set by Quit; the host decides what to do with it.
 		internal static bool quitRequested { get; set; }
 
+		public static event Action quitting;
+
 		public static void Quit()
 		{
 			quitRequested = true;
+			quitting?.Invoke();
 		}
 
 		// No browser here: the URL goes to the log.
