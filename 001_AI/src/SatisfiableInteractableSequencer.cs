@@ -58,7 +58,7 @@ public class SatisfiableInteractableSequencer : MonoBehaviour
     {
     	if(!_isPermaSatisfied)
     	{
-    		if(_satisfiableInteractables[_indexOfNextSatisfiable] == satisfiableInteractable)
+    		if(_indexOfNextSatisfiable < _satisfiableInteractables.Length && _satisfiableInteractables[_indexOfNextSatisfiable] == satisfiableInteractable)
 	    	{
 	    		++_indexOfNextSatisfiable;
 
