@@ -565,7 +565,11 @@ public class SaveLoadMgr : GlobalSingletonWrapper<SaveLoadMgr>
         // Slot 1 is selected before SaveGameData, so the fallback save is written under slot 1's
         // label. That label is not slot 0's, so HandlePostSaveDataChanges does not start another
         // cloud commit.
+        PlayerSaveData playerSaveDataToKeep = _cachedPlayerSaveData;
+        bool hadCachedPlayerSaveData = _hasCachedPlayerSaveData;
         SelectUserSlot((uint)1, false);
+        _cachedPlayerSaveData = playerSaveDataToKeep;
+        _hasCachedPlayerSaveData = hadCachedPlayerSaveData;
         ResetLastSaveGameTimeStamp();
         DWAlertWrapper.ShowAlert(null, HardcodedLocalizedTextManager.getLocalizedString("SaveLoadMgr25835196"), HardcodedLocalizedTextManager.getLocalizedString("SaveLoadMgr58094304"), HardcodedLocalizedTextManager.getLocalizedString("SaveLoadMgr37597604"),null,4);
         SaveGameData();
