@@ -139,6 +139,7 @@ public class SceneLoadTransition : MonoBehaviour
 			StartCoroutine(FadeOut_LoadScene_FadeIn());
 			break;
 		case TransitionType.TitleCardButton:
+			NoFade_LoadScene();
 			break;
 		case TransitionType.FadeIn:
 			StartCoroutine(LoadScene_FadeIn());
@@ -219,6 +220,10 @@ public class SceneLoadTransition : MonoBehaviour
 			{
 				yield return cachedEnumerator;
 			}
+		}
+		else if (_onFadeoutComplete != null)
+		{
+			_onFadeoutComplete();
 		}
 		cachedEnumerator = LoadLevel();
 		while (cachedEnumerator.MoveNext())
@@ -303,7 +308,7 @@ public class SceneLoadTransition : MonoBehaviour
 	private void BlockScreen()
 	{
 		// Only blacken the screen when no fade is active, so a running fade is not overridden.
-		if (!GlobalSingletonWrapper<ScreenColorFade>.Instance.FadeActive)
+		if (GlobalSingletonWrapper<ScreenColorFade>.Instance == null || !GlobalSingletonWrapper<ScreenColorFade>.Instance.FadeActive)
 		{
 			ScreenColorFade.BlackScreen();
 		}
