@@ -665,6 +665,11 @@ public class SceneMaster : MonoBehaviour
 
 	private void Update()
     {
+        if (ensureScenesLoadedAlgorithm == null)
+        {
+            return;
+        }
+
         LoadRequestedScenes();
         UnloadRequestedScenes();
 
@@ -1056,7 +1061,10 @@ public class SceneMaster : MonoBehaviour
 			StreamingDebugger.Destroy(this);
 		}
 		
-		ensureScenesLoadedAlgorithm.RemoveRefs();
+		if (ensureScenesLoadedAlgorithm != null)
+		{
+			ensureScenesLoadedAlgorithm.RemoveRefs();
+		}
         InGameOptions.Instance.OnGamepadModeChanged -= OnGamepadModeChanged;
 	}
 
@@ -1175,12 +1183,13 @@ public class SceneMaster : MonoBehaviour
 		{
 			// The state is cleared before the callback runs, so requests issued from the callback
 			// are not held.
-			this.algorithmState = AlgorithmState.NOT_IN_USE;
-			if( this.scenesToEnsureLoadedCallback != null ) {
-				this.scenesToEnsureLoadedCallback();
-			}
+			System.Action finishedCallback = this.scenesToEnsureLoadedCallback;
 			this.scenesToEnsureLoadedCallback = null;
 			this.scenesToEnsureLoaded = null;
+			this.algorithmState = AlgorithmState.NOT_IN_USE;
+			if( finishedCallback != null ) {
+				finishedCallback();
+			}
 		}
 
 		public bool IsAlgorithmRunning()
