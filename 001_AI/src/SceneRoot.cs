@@ -139,7 +139,8 @@ public class SceneRoot : MonoBehaviour
         {
             for (int i = 0; i < dynamicArts.Count; ++i)
             {
-                SetLightmapIndicesOnChildren(dynamicArts[i], index);
+                if (dynamicArts[i] != null)
+                    SetLightmapIndicesOnChildren(dynamicArts[i], index);
             }
         }
     }
