@@ -9,6 +9,6 @@ public enum SenseTypes
 	None = 0,
 	Seen = 1,
 	Heard = 2,
-	Touched = 3,
+	Touched = 8,
 	Informed = 4,
 }
