@@ -242,12 +242,14 @@ public class Sensors : MonoBehaviour
 		this.timesBecameAwareOfActors.Clear();
 		this.characterIntersectionResults.Clear();
 		this.currentlyVisibleObjects.Clear();
+		Blackboard.RemoveFromDespawnDelegate(this.OnGameObjectDespawned);
+		Blackboard.RegisterForDespawnDelegate(this.OnGameObjectDespawned);
 	}
 
 	private void OnDespawned()
 	{
-		// Unregisters the callback that Init registers. Init runs from Start, so this pairing
-		// assumes Start has already run.
+		// Unregisters the callback that OnSpawned and Init register; the next OnSpawned
+		// registers it again.
 		Blackboard.RemoveFromDespawnDelegate(this.OnGameObjectDespawned);
 	}
 
@@ -274,6 +276,7 @@ public class Sensors : MonoBehaviour
 	private void Init()
 	{
 		this.influencee = base.transform.parent.GetComponent<Influencee>();
+		Blackboard.RemoveFromDespawnDelegate(this.OnGameObjectDespawned);
 		Blackboard.RegisterForDespawnDelegate(this.OnGameObjectDespawned);
 	}
 
