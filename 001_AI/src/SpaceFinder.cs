@@ -62,10 +62,8 @@ public class SpaceFinder {
             fowardRight = Quaternion.AngleAxis(-45, Vector3.up) * fowardRight;
 
             //Get hit distance by using spherecast and then changing direction if cast does not hit anything
-            Physics.SphereCast(position, radius, fowardLeft, out hit, minDistance * 5, layerMask);
-            var forwardLeftHit = hit.distance;
-            Physics.SphereCast(position, radius, fowardRight, out hit, minDistance * 5, layerMask);
-            var forwardRightHit = hit.distance;
+            var forwardLeftHit = Physics.SphereCast(position, radius, fowardLeft, out hit, minDistance * 5, layerMask) ? hit.distance : minDistance * 5;
+            var forwardRightHit = Physics.SphereCast(position, radius, fowardRight, out hit, minDistance * 5, layerMask) ? hit.distance : minDistance * 5;
 
             // Either side counts as clear once it reaches past minDistance; the side with the
             // longer hit distance is chosen, and a tie goes to the left.
