@@ -63,7 +63,7 @@ public class SprayWeapon : Weapon
         }
         else
         {
-            AimParticles(transform.forward);
+            AimParticles((fireParticles != null ? fireParticles.transform.position : transform.position) + transform.forward);
         }
     }
 
