@@ -316,6 +316,11 @@ public class StreamingDebugger
     /// </summary>
     private void UpdateCounter()
     {
+        if (sceneTrackerLookUp == null)
+        {
+            return;
+        }
+
         Dictionary<string, SceneTracker>.Enumerator enumerator = sceneTrackerLookUp.GetEnumerator();
 
         while (enumerator.MoveNext())
