@@ -72,7 +72,10 @@ public class TerminalsDisplayPanel : MonoBehaviour {
             // A panel with an invalid ability keeps its button hidden in ShowListView.
             isVisible = false;
             //Hide
-            FMV.GetComponent<Renderer> ().enabled = false;
+            if(FMV != null)
+            {
+                FMV.GetComponent<Renderer> ().enabled = false;
+            }
             iconList.gameObject.SetActive(false);
         }
 
