@@ -128,7 +128,6 @@ public class ToggleHack : BioHack
     {
         if (uiRestrictionDisplay != null)
         {
-            OnClickedInternalBaseHack();
             uiRestrictionDisplay.closeEvent -= HandleUIRestrictionDisplayClose;
             uiRestrictionDisplay = null;
         }
