@@ -59,7 +59,7 @@ namespace TorbeRen
 			Vector3 dstVec = dstPoint / dstSize;
 			Vector3 axis = Vector3.Cross (srcVec, dstVec);
 			// Kept in degrees because AngleAxis takes degrees.
-			float theta = Mathf.Acos (Vector3.Dot (srcVec, dstVec)) * Mathf.Rad2Deg;
+			float theta = Mathf.Acos (Mathf.Clamp (Vector3.Dot (srcVec, dstVec), -1f, 1f)) * Mathf.Rad2Deg;
 
 			float cTheta = Mathf.Lerp (0f, theta, value);
 			transform.localPosition = Quaternion.AngleAxis (cTheta, axis) * srcVec;
