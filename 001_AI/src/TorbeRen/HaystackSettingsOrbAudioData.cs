@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 namespace TorbeRen
@@ -26,10 +27,10 @@ namespace TorbeRen
         {
             if (_spectrumData != null)
             {
-                // '\r' and '\n' split separately, so CRLF text gives an empty row between lines.
-                // For example, "1,2\r\n3,4" becomes [1,2], [0], [3,4], because an empty line
+                // "\r\n", "\r" and "\n" each end one line, so CRLF text gives no extra rows.
+                // For example, "1,2\r\n3,4" becomes [1,2], [3,4]; an empty line
                 // parses to a single 0.
-                string[] values = _spectrumData.text.Split(new char[] { '\r', '\n' });
+                string[] values = _spectrumData.text.Split(new string[] { "\r\n", "\r", "\n" }, System.StringSplitOptions.None);
                 _spectrum = new float[values.Length][];
                 float dummyValue = 0;
                 for (int i = 0; i < values.Length; i++)
@@ -38,9 +39,9 @@ namespace TorbeRen
                     _spectrum[i] = new float[fftValues.Length];
                     for (int j = 0; j < fftValues.Length; j++)
                     {
-                        // Parsing uses the current culture. A cell that does not parse becomes 0
+                        // Parsing uses the invariant culture. A cell that does not parse becomes 0
                         // rather than failing.
-                        if(float.TryParse(fftValues[j], out dummyValue)) {
+                        if(float.TryParse(fftValues[j], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out dummyValue)) {
                             _spectrum[i][j] = dummyValue;
                         }
                         else
