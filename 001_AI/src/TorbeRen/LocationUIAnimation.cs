@@ -73,6 +73,7 @@ namespace TorbeRen
         Rewired.Player input;
 
         bool isOpen;
+        Coroutine expandCoroutine;
         bool isShowing;
         /// <summary>
         /// Each counter rises when an effect starts and falls when it ends; gamepad input is read
@@ -243,13 +244,14 @@ namespace TorbeRen
             AudioCuePlayer.PlayAudioCue("UI_Haystack", "UI_Phase03_MenuOpen", transform.position);
             // isOpen turns true when the animation starts, not when it ends.
             isOpen = true;
-            StartCoroutine(OnExpandCoroutine());
+            expandCoroutine = StartCoroutine(OnExpandCoroutine());
         }
 
         void OnShrink()
         {
             AudioCuePlayer.PlayAudioCue("UI_Haystack", "UI_Phase03_MenuClose", transform.position);
             isOpen = false;
+            if (expandCoroutine != null) StopCoroutine(expandCoroutine);
             StartCoroutine(OnShrinkCoroutine());
         }
 
