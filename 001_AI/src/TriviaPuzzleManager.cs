@@ -525,6 +525,10 @@ public class TriviaPuzzleManager : PuzzleManager, IAbstractMenu
                         {
                             GrantAccess();
                         }
+                        else if (saveData.answersIncorrect >= wrongAnswersToSetOffAlarm)
+                        {
+                            SoundAlarm();
+                        }
                         else
                         {
                             CloseInternal();
@@ -845,7 +849,14 @@ public class TriviaPuzzleManager : PuzzleManager, IAbstractMenu
     {
         if(closeButtonGameObject.activeInHierarchy)
         {
-            CloseInternal();
+            if (saveData.answersIncorrect >= wrongAnswersToSetOffAlarm)
+            {
+                SoundAlarm();
+            }
+            else
+            {
+                CloseInternal();
+            }
         }
     }
 
