@@ -238,7 +238,7 @@ public class TutorialAudio : MonoBehaviour
             if (this.objectOnScreen != null)
             {
                 this.objectOnScreen.OnViewed -= this.OnHackStateChanged;
-                if (!_progressionRestrictions.IsSatisfied())
+                if (_progressionRestrictions != null && !_progressionRestrictions.IsSatisfied())
                 {
                     Destroy(this.objectOnScreen);
                     this.objectOnScreen = null;
