@@ -89,6 +89,15 @@ public class TutorialIcon : MonoBehaviour {
 	}
 
 	void OnDestroy() {
+		if(_tutorialState != TutorialState.Off) {
+			if(_uiTutorial != null) {
+				GameObject.Destroy(_uiTutorial.gameObject);
+				_uiTutorial = null;
+			}
+
+			OnTutorialDeactivate();
+		}
+
 		if(firedByTriggers != null) {
 			for(int i = 0; i < firedByTriggers.Length; i++) {
 				if(firedByTriggers[i] != null) {
