@@ -97,8 +97,11 @@ public class TutorialPopup : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        dpad.SetActive(false);
-        lStick.SetActive(false);
+        if (!isDisplayed)
+        {
+            dpad.SetActive(false);
+            lStick.SetActive(false);
+        }
         nguiPanel = GetComponent<UIPanel>();
 
         // In the SCEJ region Cancel dismisses the popup, so the prompt icon is switched to match
