@@ -54,13 +54,13 @@ public class TweenPanelClipWidth : UITweener
 		if (anchor == AnchorSide.Left)
 		{
 			Vector2 offset = cachedPanel.clipOffset;
-			offset.x = factor * 0.5f * Mathf.Abs (from - to);
+			offset.x = factor * 0.5f * (to - from);
 			cachedPanel.clipOffset = offset;
 		}
 		else if (anchor == AnchorSide.Right)
 		{
 			Vector2 offset = cachedPanel.clipOffset;
-			offset.x = -(factor * 0.5f * Mathf.Abs (from - to));
+			offset.x = -(factor * 0.5f * (to - from));
 			cachedPanel.clipOffset = offset;
 		}
 	}
