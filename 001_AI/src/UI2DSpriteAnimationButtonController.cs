@@ -63,6 +63,14 @@ public class UI2DSpriteAnimationButtonController : MonoBehaviour
 		}
 	}
 
+	void OnDestroy()
+	{
+		if (Singleton<UIMainMenu>.Instance != null)
+		{
+			Singleton<UIMainMenu>.Instance.ContentChanged -= ResetAndDisableAnimation;
+		}
+	}
+
 	void OnHover(bool isHovering)
 	{
 		// Hover changes are ignored while the click animation runs, so the click can finish.
