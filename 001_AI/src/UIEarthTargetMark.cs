@@ -181,6 +181,7 @@ public class UIEarthTargetMark : MonoBehaviour {
 			hasBeenClicked = true;
 			
 			Color target = serverGroup == manager.ServerGroup ? manager.ViewedActiveMarkColor : manager.ViewedInactiveMarkColor;
+			colorBasedOnServerGroup = target;
 			spriteRenderer.color = target;
 			
 			iTween.ScaleTo(gameObject, transform.localScale * 0.85f, 1f);
