@@ -278,7 +278,7 @@ public partial class UIHackWidget : MonoBehaviour, IUIHackRestrictionPopupClient
     public bool IsInRange
     {
         get { return !IsOutOfRange; }
-        set { IsOutOfRange = value; }
+        set { IsOutOfRange = !value; }
     }
 
     /// <summary>
