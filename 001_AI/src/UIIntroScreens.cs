@@ -235,17 +235,15 @@ public class UIIntroScreens : MonoBehaviour {
 			_logoCardImages[logoCardIndex].gameObject.SetActive(true);
 			
 			//fade in the logo
-			iTween tween = GetComponent<iTween>();	
 			// Drops a running tween so two alpha tweens do not fight over the panel.
-			if(tween != null) {
-				Destroy(tween);
-			}
+			iTween.StopByName(gameObject, "PanelFade");
 
 			iTween.ValueTo(gameObject, iTween.Hash(
 				"from", _logoCardsPanel.alpha,
 				"to", 1,
 				"time", panelFadeInDuration,
 				"delay", 0,
+				"name", "PanelFade",
 				"onupdate", "ChangingPanelAlpha",
 				"oncomplete", "OnPanelShowComplete",
 				"ignoretimescale", true,
@@ -278,16 +276,14 @@ public class UIIntroScreens : MonoBehaviour {
 	
 	public void HidePanel() {
 
-		iTween tween = GetComponent<iTween>();	
-		if(tween != null) {
-			Destroy(tween);
-		}			
+		iTween.StopByName(gameObject, "PanelFade");
 
 		iTween.ValueTo(gameObject, iTween.Hash(
 				"from", _logoCardsPanel.alpha,
     		    "to", 0,
     		    "speed", 1 / panelFadeInDuration,
     		    "delay", 0,
+    		    "name", "PanelFade",
     		    "onupdate", "ChangingPanelAlpha",
     		    "oncomplete", "OnPanelHideComplete",
     		    "ignoretimescale", true,
