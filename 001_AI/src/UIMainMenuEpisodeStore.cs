@@ -33,6 +33,7 @@ public class UIMainMenuEpisodeStore : UIMainMenuContentManager
     private UIMainMenuStoreProductDisplay[] productDisplays = null;
 
     private UIPanel uiPanel;
+    private Coroutine fadeCoroutine;
     #endregion
 
     #region Unity Methods
@@ -92,6 +93,11 @@ public class UIMainMenuEpisodeStore : UIMainMenuContentManager
         PlatformIndependentStoreManager.RequestServerData ();
 
         // A previous fade leaves alpha at or below zero, so it is restored on every show.
+        if (fadeCoroutine != null)
+        {
+            StopCoroutine(fadeCoroutine);
+            fadeCoroutine = null;
+        }
         this.uiPanel.alpha = 1;
 
         if (productDisplays != null)
@@ -120,7 +126,7 @@ public class UIMainMenuEpisodeStore : UIMainMenuContentManager
         }
 
         // The object stays active until the fade ends, and the coroutine deactivates it then.
-        StartCoroutine(FadeOut());
+        fadeCoroutine = StartCoroutine(FadeOut());
     }
 
     /// <summary>
