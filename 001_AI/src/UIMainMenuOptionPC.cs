@@ -323,7 +323,14 @@ public class UIMainMenuOptionPC : UIMainMenuContentManager
             _input = RewiredWrapper.Hope;
 
             _currentMenuItem = 0;
-            _currentSubMenu = 0;
+            for (int i = 0; i < _subMenus.Count; i++)
+            {
+                if (_subMenus[i].categoryUI.activeSelf)
+                {
+                    _currentSubMenu = i;
+                    _currentCategory = _subMenus[i].category;
+                }
+            }
 
             _dropdownList = null;
             _dropdownListIndex = 0;
@@ -514,11 +521,17 @@ public class UIMainMenuOptionPC : UIMainMenuContentManager
         }
         else
         {
+            _currentCategory = newCategory;
+            _currentMenuItem = 0;
+            GameObject gameObject = GetUIObjectByCategory(newCategory);
             for (int i = 0; i < _subMenus.Count; i++)
             {
+                if (_subMenus[i].categoryUI == gameObject)
+                {
+                    _currentSubMenu = i;
+                }
                 _subMenus[i].categoryUI.SetActive(false);
             }
-            GameObject gameObject = GetUIObjectByCategory(newCategory);
             gameObject.SetActive(true);
         }
 
