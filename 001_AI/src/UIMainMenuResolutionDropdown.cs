@@ -76,8 +76,11 @@ public class UIMainMenuResolutionDropdown : MonoBehaviour
             {
                 string resolutionString = GetResolutionAsString(resolution.width, resolution.height);
 
-                _resolutionDictionary.Add(resolutionString, resolution);
-                _resolutionStrings.Add(resolutionString);
+                if (!_resolutionDictionary.ContainsKey(resolutionString))
+                {
+                    _resolutionDictionary.Add(resolutionString, resolution);
+                    _resolutionStrings.Add(resolutionString);
+                }
             }
         }
 
