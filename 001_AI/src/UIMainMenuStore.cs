@@ -20,6 +20,7 @@ public class UIMainMenuStore : UIMainMenuContentManager {
 	[SerializeField] private UILabel makingOfLabel;
 
 	private UIPanel uiPanel;
+	private Coroutine fadeCoroutine;
 
 	private void Awake()
 	{
@@ -66,6 +67,11 @@ public class UIMainMenuStore : UIMainMenuContentManager {
 	{
 		// FadeOut leaves alpha at zero or below, so showing the page again must restore full
 		// opacity.
+		if (fadeCoroutine != null)
+		{
+			StopCoroutine(fadeCoroutine);
+			fadeCoroutine = null;
+		}
 		uiPanel.alpha = 1;
 
 		seasonPassDisplay.Initialize(HandleSeasonPassDisplayClick);
@@ -85,7 +91,7 @@ public class UIMainMenuStore : UIMainMenuContentManager {
 	{
 		// The fade drops alpha by 1 per second, so it takes about one second from full. The
 		// GameObject is deactivated only once alpha reaches zero.
-		StartCoroutine(FadeOut());
+		fadeCoroutine = StartCoroutine(FadeOut());
 
 		seasonPassDisplay.Disable();
 
