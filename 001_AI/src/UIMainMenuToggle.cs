@@ -105,7 +105,8 @@ public class UIMainMenuToggle : MonoBehaviour
                         "to", to,
                         "time", 0.1f,
                         "onUpdate", "OnUpdate",
-                        "easetype", iTween.EaseType.easeOutQuad));
+                        "easetype", iTween.EaseType.easeOutQuad,
+                        "ignoretimescale", true));
     }
 
     /// <summary>
