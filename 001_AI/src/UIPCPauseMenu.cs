@@ -233,6 +233,10 @@ public class UIPCPauseMenu : MonoBehaviour, IAbstractMenu
 			{
 				RewiredWrapper.EnableMapOnButtonRelease("GameplayBio", "Pause");
 			}
+			else
+			{
+				RewiredWrapper.EnableMap("GameplayBio");
+			}
 		}
 	}
 
