@@ -122,14 +122,15 @@ public class UIPlatformSpecificLayout : MonoBehaviour
 					_uiPanel.baseClipRegion = clipRegion;
 					
 					UIScrollView scrollViewController = GetComponent<UIScrollView>();
-					scrollViewController.ResetPosition();
+					if(scrollViewController != null)
+						scrollViewController.ResetPosition();
 				}
 				else
 				{
-					Vector2 clipOffset = _uiPanel.clipOffset;
-					clipOffset.x = _target.Widget.width;
-					clipOffset.y = _target.Widget.height;
-					_uiPanel.clipOffset = clipOffset;
+					Vector4 clipRegion = _uiPanel.baseClipRegion;
+					clipRegion.z = _target.Widget.width;
+					clipRegion.w = _target.Widget.height;
+					_uiPanel.baseClipRegion = clipRegion;
 				}
 				
 				// Finalizing waits one frame so that it runs after this frame's layout changes.
