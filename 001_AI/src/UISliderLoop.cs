@@ -73,9 +73,9 @@ public class UISliderLoop : MonoBehaviour
         if(slider.interactable == true)
         {
             float speed = move / Time.deltaTime;
-            // A zero deltaTime turns movement into infinity; that case is treated as standing
+            // A zero deltaTime turns movement into infinity or NaN; that case is treated as standing
             // still.
-            if (float.IsInfinity(speed)) speed = 0f;
+            if (float.IsInfinity(speed) || float.IsNaN(speed)) speed = 0f;
             movementLoop.Update (Mathf.Abs (speed), Time.deltaTime);
         }
         else
