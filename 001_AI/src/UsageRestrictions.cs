@@ -285,10 +285,9 @@ public class UsageRestrictions : MonoBehaviour
                     satisfaction = DoesSatisfy(out failedData, masterInventory);
                     if (IsSatisfied(satisfaction))
                     {
-                        // Here any level requirement above zero fails, because the actor's level
-                        // is never compared.
-                        bool isLevelSatisfied = IsRestrictive_HackerLevelRequired();
-                        if (isLevelSatisfied)
+                        // The player's hacker level is compared against the requirement.
+                        bool isLevelSatisfied = DoesPlayerSatisfy_HackerLevelRequired();
+                        if (!isLevelSatisfied)
                         {
                             isLevelSatisfied = false;
                             satisfaction = ESatisfaction.NOT_SATISFIED_HACKERLEVEL;
