@@ -243,7 +243,8 @@ public class VideoCall : MonoBehaviour
 		eventsReceiver.EyeController = _eyeTracking;
 
         eventsReceiver.Voice = voice;
-        eventsReceiver.Voice.SetPlaySpeedMatch(AudioCuePlayer.PlaySpeedMatch.AlwaysContinue);
+        if (eventsReceiver.Voice != null)
+            eventsReceiver.Voice.SetPlaySpeedMatch(AudioCuePlayer.PlaySpeedMatch.AlwaysContinue);
 
         eventsReceiver.Animator = _characterAnimator;
         eventsReceiver.SetAudioData(_audioData);
@@ -253,6 +254,14 @@ public class VideoCall : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		if(IsConfigured)
+		{
+			ReturnPhone();
+
+			if(_characterInstance != null)
+				Destroy(_characterInstance);
+		}
+
 		Cleanup();
 
 		// Dropping the subscribers means the destroyed object no longer holds references to its
