@@ -23,11 +23,13 @@ public class VideoCallSpaceFinder
 			Vector3 raycastEnd = startPosition + direction * distanceForward;
 			bool hit = NavMesh.Raycast(startPosition, raycastEnd, out hitInfo, RepubliqueNavmesh.AllNavigableLayers);
 
-			// Nothing blocks distanceForward, so the start position already fits.
+			// Nothing blocks distanceForward, so the start position fits if distanceBack is clear too.
 			if (!hit)
 			{
-				clearPosition = startPosition;
-				return true;
+				Vector3 backEnd = startPosition + direction * -distanceBack;
+				bool backHit = NavMesh.Raycast(startPosition, backEnd, out hitInfo, RepubliqueNavmesh.AllNavigableLayers);
+				clearPosition = backHit ? Vector3.zero : startPosition;
+				return !backHit;
 			}
 
 			// Example: forward 2, back 1, wall 1.5 ahead. Checks 3 m back from the wall; if clear,
