@@ -323,8 +323,9 @@ public class VisibleState : MonoBehaviour, IDistributedUpdateable
 
 	void TestLineOfSight()
 	{
-		if(_outOfRange || !testLOS) {
-			// When out of range or not testing, line of sight is assumed, so range alone decides.
+		if(_outOfRange || !testLOS || mainCameraTransform == null) {
+			// When out of range, not testing or without a main camera, line of sight is assumed,
+			// so range alone decides.
 			_hasLOS = true;
 		}
 		else {
@@ -590,7 +591,7 @@ public class VisibleState : MonoBehaviour, IDistributedUpdateable
 			}
 			lastSetColor = color;
 
-			if(setIfLinked && linkedVisibleStateSendsColor) {
+			if(!isLinked && linkedVisibleStateSendsColor && linkedVisibleState != null) {
 				for(int i = 0; i < linkedVisibleState.Length; i++) {
 					if(linkedVisibleState[i] != null) {
 						linkedVisibleState[i].SetNetRenderersColor(color, true);
