@@ -845,7 +845,7 @@ public class Waypoint : MonoBehaviour
                     && potentialFriend.GetOcclusionStatus() >= mostOccludedNeighbor)
                 {
                     mostOccludedNeighbor = potentialFriend.GetOcclusionStatus();
-                    if (mostOccludedNeighbor == OcclusionStatus.IsSeen)
+                    if (mostOccludedNeighbor == OcclusionStatus.IsTouching)
                     {
                         // can't get any worse, no need to continue looking.
                         break;
