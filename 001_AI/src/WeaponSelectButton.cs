@@ -137,6 +137,7 @@ public class WeaponSelectButton : EquipmentSelectButtonBase
         UnsubscribeFromItem();
 
         NetworkMode.OnChangeControlState -= RefreshSetMineButton;
+        InGameOptions.Instance.OnGamepadModeChanged -= OnGamepadModeChanged;
         base.OnDestroy();
     }
 
