@@ -213,9 +213,9 @@ public class WorldProperties : MonoBehaviour
 	[SerializeField] private string loadUiPrefabPath = "Prefabs/UI";
 	[SerializeField] private string uiTutorial = "UITutorial";
 	[SerializeField] private string uiCinematicCredits = "CinematicCredits";
-	[SerializeField] private string uiInventory = "Prefabs/UI/Inventory";
-	[SerializeField] private string uiPincodePanel = "Prefabs/UI/UIPincodePanel";
-	[SerializeField] private string uiDyingBatter = "Prefabs/UI/UIDyingBattery";
+	[SerializeField] private string uiInventory = "Inventory";
+	[SerializeField] private string uiPincodePanel = "UIPincodePanel";
+	[SerializeField] private string uiDyingBatter = "UIDyingBattery";
 	
 	[SerializeField] private string scannablePoiPath = "Prefabs/UI/POI";
 	[SerializeField] private string uiEmail = "UIEmail";
