@@ -114,9 +114,11 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
 
     public void OnCostumeSwapped()
     {
+        float lastAmt = this._lastSetAmt;
         this.CacheMaterials();
+        this.Refresh();
         // Reapplies the last amount so the new costume's materials match the old ones.
-        this.ForceRefreshXRayAmount(this._lastSetAmt);
+        this.ForceRefreshXRayAmount(lastAmt);
     }
 
     private void CacheMaterials()
