@@ -268,9 +268,14 @@ public static class AmazonGameCircleBridge
     {
         string _value = string.Empty;
 
-        if(IsServiceReady() || String.IsNullOrEmpty(key))
+        if(IsServiceReady() && !String.IsNullOrEmpty(key))
         {
             _value = GetDeveloperString(key, firstNestedMap, secondNestedMap);
+        }
+
+        if (String.IsNullOrEmpty(_value) && typeof(T) != typeof(string))
+        {
+            return default(T);
         }
 
         return (T)Convert.ChangeType(_value, typeof(T));
@@ -621,6 +626,7 @@ public static class AmazonGameCircleBridge
         AGSPlayerClient.OnSignedInStateChangedEvent += HandleSignedInStateChanged;
 
         //Listen for events on Whispersync
+        AGSWhispersyncClient.OnFirstSynchronizeEvent += HandleFirstSynchronize;
         AGSWhispersyncClient.OnNewCloudDataEvent += HandlePotentialConflict;
         // Both new cloud data and a finished upload can leave values in conflict, so both raise
         // OnPotentialConflictEvent for the game to call ResolveConflict.

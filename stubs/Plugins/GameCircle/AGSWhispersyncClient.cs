@@ -5,6 +5,7 @@ public static class AGSWhispersyncClient
 {
 	static readonly AGSGameDataMap s_GameData = new AGSGameDataMap();
 
+	public static event Action OnFirstSynchronizeEvent;
 	public static event Action OnNewCloudDataEvent;
 	public static event Action OnDataUploadedToCloudEvent;
 
