@@ -14,7 +14,7 @@ public static class AndroidMemoryHelper
 	private static long s_lastPss = 0;
 
 	// Disk
-	private static float s_lastDiskCheck = -10;
+	private static float s_lastDiskCheck = float.NegativeInfinity;
 	private static long s_lastDiskSpace = 0;
 
 	static AndroidMemoryHelper() {
