@@ -21,7 +21,7 @@ public static class IOSSandboxFileUtilities
 		if(pathOrURL.StartsWith("file://") == true)
 		{
 			Uri fileUri = new Uri(pathOrURL);
-			pathOrURL = fileUri.AbsolutePath;
+			pathOrURL = Uri.UnescapeDataString(fileUri.AbsolutePath);
 			changesMade = true;
 		}
 
