@@ -240,7 +240,7 @@ public class SnapshotsWrapper : MonoBehaviour {
 
 		if (CanMakeCalls()) {
 			_plugin.CallStatic("UnlockAchievement",
-								 RegisterDelegates(onSuccess, onFailure, null),
+								 RegisterDelegates(onSuccess, onFailure == null ? null : new Action<int>(status => onFailure()), null),
 								 achievementID);
 		} else {
 			if (_logLevel <= (int) SnapshotsLogLevel.ERROR) {
@@ -254,7 +254,7 @@ public class SnapshotsWrapper : MonoBehaviour {
 
 		if (CanMakeCalls()) {
 			_plugin.CallStatic("SubmitScore",
-								 RegisterDelegates(onSuccess, onFailure, null),
+								 RegisterDelegates(onSuccess, onFailure == null ? null : new Action<int>(status => onFailure()), null),
 								 leaderboardID,
 								 score);
 		} else {
