@@ -47,10 +47,11 @@ public static class ZipUtil
             using (AndroidJavaClass cls = new AndroidJavaClass("com.tsw.zipper"))
                 cls.CallStatic("unzip", zipFilePath, location);
         }
-        catch (Exception)
+        catch (Exception e)
         {
             using (AndroidJavaClass cls = new AndroidJavaClass("android.util.Log"))
-                cls.CallStatic("v", "whatever");
+                cls.CallStatic<int>("e", "ZipUtil", "unzip failed: " + e.Message);
+            throw;
         }
         finally 
         {
