@@ -132,7 +132,7 @@ public static class iCloudDocumentsBackup
 			allowMonitoringPredicate = paramAllowMonitoringPredicate;
 			
 			cachedDateTimes = new Dictionary<string, System.DateTime>();
-			cachedIgnoredEvents = new List<FileSystemEvent>();
+			cachedIgnoredEvents = null;
 
 			if(!Directory.Exists(localSaveDirectory))
 				Directory.CreateDirectory(localSaveDirectory);
