@@ -176,4 +176,23 @@ public class PlannerTests
 		Assert.IsType<IdleGoal>(ai.CurrentGoal);
 		Assert.False(guard.GetAnimator().GetBool(AnimHashes.radioIdle));
 	}
+
+	[Fact]
+	public void AGuardRadiosForHelpWithTheDoorBlockingHisPathAlsoWithoutAThreatLevelManager()
+	{
+		Actor guard = NewGuard(false, typeof(PersonalRadio));
+		GameObject door = new GameObject("Door");
+		door.AddComponent<Door>();
+		TestScene.Run(0.05f);
+		RadioForHelpAction radioForHelp = new RadioForHelpAction();
+		radioForHelp.Initialize();
+		WorldState goal = new WorldState();
+		goal.SetProperty(PROPERTY_KEY.PathClear, PROPERTY_TYPE.Variable, door);
+
+		radioForHelp.Activate(guard, goal);
+		radioForHelp.Execute(guard, goal);
+
+		Assert.True(guard.IsMakingRadioCall(1));
+		Assert.False(radioForHelp.IsComplete(guard, goal));
+	}
 }
