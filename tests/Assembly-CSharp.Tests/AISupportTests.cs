@@ -169,6 +169,24 @@ public class AISupportTests
 	}
 
 	[Fact]
+	public void AnObserverReleasesItsSpotAroundANodeWithAnEmptySlotBeforeIt()
+	{
+		GameObject nodeObject = new GameObject("Node");
+		nodeObject.SetActive(false);
+		AINode node = nodeObject.AddComponent<AINode>();
+		AlignmentNode spot = new GameObject("Spot").AddComponent<AlignmentNode>();
+		TestScene.SetField(node, "alignments", new List<AlignmentNode> { new GameObject("Front").AddComponent<AlignmentNode>(), null, spot });
+		nodeObject.SetActive(true);
+		Actor observer = MakeActor("Observer", false, out _);
+		Assert.Same(spot, node.ReserveObservationAlignment(observer));
+
+		node.ClearEngagementReservation(observer);
+
+		Assert.False(spot.IsReserved());
+		Assert.True(node.IsThereAlignmentAvailable());
+	}
+
+	[Fact]
 	public void APlayersTapBecomesItsClickCommand()
 	{
 		Actor hope = MakeActor("Hope", true, out _);
