@@ -33,6 +33,34 @@ public class PlayerItemsTests
 	}
 
 	[Fact]
+	public void SearchingABoxTakesItsBatteriesAndRunsItsFullTwoSeconds()
+	{
+		Actor hope = ActorTests.MakeActor("Hope", true);
+		TestScene.SetField(hope, "interactionAnimations", ScriptableObject.CreateInstance<InteractAnimCollectionSO>());
+		PickUpItem crate = new GameObject("Crate").AddComponent<PickUpItem>();
+		TestScene.SetField(crate, "_itemID", ItemDatabase.CellphoneBatteryId);
+		TestScene.SetField(crate, "_initialQuantity", 2);
+		GameObject box = new GameObject("Box");
+		box.SetActive(false);
+		ItemContainer container = box.AddComponent<ItemContainer>();
+		TestScene.SetField(container, "pickupItemsInside", new List<PickUpItem> { crate });
+		PointOfInterest poi = box.AddComponent<PointOfInterest>();
+		box.SetActive(true);
+		TestScene.Run(0.05f);
+
+		hope.BeginUseItemContainer(poi);
+		float searched = 0f;
+		while (!hope.UpdateUseItemContainer(poi) && searched < 5f)
+		{
+			EngineLoop.RunFrame(1f / 64f);
+			searched += 1f / 64f;
+		}
+
+		Assert.True(crate.Spent);
+		Assert.InRange(searched, 2f, 2.1f);
+	}
+
+	[Fact]
 	public void LootingAKnockedOutGuardMakesHisItemsThePlayersOnce()
 	{
 		Actor hope = ActorTests.MakeActor("Hope", true);
