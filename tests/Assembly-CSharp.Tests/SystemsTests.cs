@@ -253,4 +253,27 @@ public class SystemsTests
 			File.Delete(sheetFile);
 		}
 	}
+
+	[Fact]
+	public void ACuesFinishListenerIsNotCalledAgainForTheNextCueItsPooledPlayerPlays()
+	{
+		new GameObject("CriWare").AddComponent<CriWareInitializer>();
+		AudioCuePlayer.InitializePool(true);
+		int finishes = 0;
+		AudioCuePlayer first = AudioCuePlayer.PlayAudioCue("SFX", "Beep", Vector3.zero);
+		first.OnCueFinished += () => finishes++;
+		TestScene.Run(0.1f);
+		Assert.Equal(1, finishes);
+
+		// The pool hands its 32 players out in turn, so the 32nd cue gets the first player back.
+		AudioCuePlayer reused = null;
+		for (int i = 0; i < 32; i++)
+		{
+			reused = AudioCuePlayer.PlayAudioCue("SFX", "Boop", Vector3.zero);
+		}
+		Assert.Same(first, reused);
+		TestScene.Run(0.1f);
+
+		Assert.Equal(1, finishes);
+	}
 }
