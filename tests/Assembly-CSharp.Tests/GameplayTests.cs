@@ -421,6 +421,28 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void AnEventThatLocksADoorKeepsItBarredToEscortsUntilThePlayerGetsThrough()
+	{
+		NewLevel();
+		NewHope();
+		GameObject doorObject = new GameObject("Door");
+		doorObject.SetActive(false);
+		TestScene.SetField(doorObject.AddComponent<UsageRestrictions>(), "_hackerLevelRequired", 1);
+		Door door = doorObject.AddComponent<Door>();
+		TestScene.SetField(door, "_onEventIDTriggeredLockDoor", "CH2_STARTED");
+		TestScene.SetField(door, "_doNotUseForEscort", true);
+		doorObject.SetActive(true);
+		TestScene.Run(1f);
+		Assert.True(door.DoNotUseForEscort);
+
+		ProgressionMgr.Instance.SetEventIDToTriggered("CH2_STARTED");
+		TestScene.Run(0.1f);
+		Assert.True(door.IsLocked);
+		Assert.False(door.WasEverSatisfiedByPlayer);
+		Assert.True(door.DoNotUseForEscort);
+	}
+
+	[Fact]
 	public void ThePlayerWalkingIntoACamerasVolumeSwitchesToItWithoutAClick()
 	{
 		NewLevel();
