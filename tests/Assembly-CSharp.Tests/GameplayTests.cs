@@ -443,6 +443,26 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void AnIdleFuseBoxTurnedOffAndOnAgainLeavesItsLightAsItWas()
+	{
+		NewLevel();
+		FuseBoxLinkedObject light = new GameObject("Light").AddComponent<FuseBoxLinkedObject>();
+		GameObject fuseBoxObject = new GameObject("FuseBox");
+		fuseBoxObject.SetActive(false);
+		FuseBox fuseBox = fuseBoxObject.AddComponent<FuseBox>();
+		TestScene.SetField(fuseBox, "startActive", false);
+		fuseBox.linkedObjects = new[] { new FuseBox.LinkedObject { link = light } };
+		fuseBoxObject.SetActive(true);
+		TestScene.Run(0.1f);
+		Assert.True(light.IsCurrentlyActive());
+
+		fuseBoxObject.SetActive(false);
+		fuseBoxObject.SetActive(true);
+		TestScene.Run(0.1f);
+		Assert.True(light.IsCurrentlyActive());
+	}
+
+	[Fact]
 	public void ThePlayerWalkingIntoACamerasVolumeSwitchesToItWithoutAClick()
 	{
 		NewLevel();
