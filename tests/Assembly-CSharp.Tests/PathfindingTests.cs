@@ -18,6 +18,11 @@ public class PathfindingTests
 	{
 		Vector3[] positions = { new Vector3(0, 0.4f, 0), new Vector3(2, 0.4f, 0), new Vector3(4, 0.4f, 0), new Vector3(0, 0.4f, -3), new Vector3(4, 0.4f, -3), new Vector3(10, 0.4f, 10) };
 		int[,] edges = { { 0, 1 }, { 1, 2 }, { 0, 3 }, { 3, 4 }, { 4, 2 } };
+		BuildGraph(positions, edges);
+	}
+
+	void BuildGraph(Vector3[] positions, int[,] edges)
+	{
 		GameObject mapObject = new GameObject("InfluenceMap");
 		mapObject.SetActive(false);
 		InfluenceMap map = mapObject.AddComponent<InfluenceMap>();
@@ -87,6 +92,25 @@ public class PathfindingTests
 
 		guard.GotoDestination(waypoints[5].transform.position);
 		Assert.Equal(TraversalStatus.NO_PATH, guard.GetTraversalStatus());
+	}
+
+	// From 0 to 5: 2 is reached from 1 first, then more cheaply from 3 while it waits in the
+	// queue; the short way 0-3-2-5 (about 11.95) beats the way through 4 (about 12.09).
+	[Fact]
+	public void AStarTakesTheShortestWayWhenAQueuedWaypointIsReachedMoreCheaply()
+	{
+		Vector3[] positions = { new Vector3(0, 0.4f, 0), new Vector3(3, 0.4f, -0.5f), new Vector3(6, 0.4f, 3), new Vector3(3, 0.4f, 2.5f), new Vector3(5, 0.4f, -3.4f), new Vector3(10, 0.4f, 0) };
+		int[,] edges = { { 0, 1 }, { 1, 2 }, { 0, 3 }, { 3, 2 }, { 2, 5 }, { 0, 4 }, { 4, 5 } };
+		BuildGraph(positions, edges);
+		Actor guard = NewGuard();
+		TestScene.Run(1f / 64f);
+
+		Vector3 destination;
+		TraversablePath path;
+		Assert.Equal(0, guard.CalculatePathToDestination(positions[5], out destination, true, false, out path));
+
+		float shortest = Vector3.Distance(positions[0], positions[3]) + Vector3.Distance(positions[3], positions[2]) + Vector3.Distance(positions[2], positions[5]);
+		Assert.Equal(shortest, path.RoughDistance, 3);
 	}
 
 	[Fact]
