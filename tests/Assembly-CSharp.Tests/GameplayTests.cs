@@ -79,6 +79,24 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void UsingTheLastLeverAgainAfterTheSequenceIsDoneStartsItOver()
+	{
+		InteractableWorldObject first = new GameObject("First").AddComponent<InteractableWorldObject>();
+		InteractableWorldObject last = new GameObject("Last").AddComponent<InteractableWorldObject>();
+		GameObject go = new GameObject("Sequencer");
+		go.SetActive(false);
+		TestScene.SetField(go.AddComponent<SatisfiableInteractableSequencer>(), "_satisfiableInteractables", new SatisfiableInteractable[] { first, last });
+		go.SetActive(true);
+
+		first.Interact();
+		last.Interact();
+		last.Interact();
+
+		Assert.False(first.IsSatisfied());
+		Assert.False(last.IsSatisfied());
+	}
+
+	[Fact]
 	public void AbilitiesTakeTheirNamesFromTheXmlAndReportTheirUnlockOnce()
 	{
 		AbilityManager manager = AbilityManager.CreateInstance();
