@@ -52,6 +52,14 @@ public class UIMainMenuSpriteAnimation : MonoBehaviour
 		ResetAndDisableAnimation();
 	}
 
+	void OnDestroy()
+	{
+		if (Singleton<UIMainMenu>.Instance != null)
+		{
+			Singleton<UIMainMenu>.Instance.ContentChanged -= ResetAndDisableAnimation;
+		}
+	}
+
 	void OnHover(bool isHovering)
 	{
 		// Hover is ignored while in the clicked state. Only ResetAndDisableAnimation, for example
