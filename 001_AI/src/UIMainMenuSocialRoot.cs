@@ -25,6 +25,7 @@ public class UIMainMenuSocialRoot : UIMainMenuContentManager
 	private BuildPlatform buildPlatform;
 
 	private bool cachedGameCenterButtonState;
+	private Coroutine fadeCoroutine;
 
 	
 	// Use this for initialization
@@ -57,6 +58,11 @@ public class UIMainMenuSocialRoot : UIMainMenuContentManager
 	
 	private void Show()
 	{
+		if(fadeCoroutine != null)
+		{
+			StopCoroutine(fadeCoroutine);
+			fadeCoroutine = null;
+		}
 		uiPanel.alpha = 1.0f;
 		twitterButton.clickedEvent += handleTwitterClicked;
 		facebookButton.clickedEvent += handleFacebookClicked;
@@ -73,7 +79,7 @@ public class UIMainMenuSocialRoot : UIMainMenuContentManager
 		
 		// Handlers are removed before the fade starts, so clicks during the fade do nothing.
 		// fadeOut deactivates the object after about one second.
-		StartCoroutine(fadeOut());
+		fadeCoroutine = StartCoroutine(fadeOut());
 	}
 	
 
