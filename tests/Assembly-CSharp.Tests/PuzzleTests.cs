@@ -264,4 +264,31 @@ public class PuzzleTests
 			TestScene.Run(3f);
 		}
 	}
+
+	[Fact]
+	public void ClosingTheTriviaDuringTheLossPopupStillSoundsTheAlarm()
+	{
+		GameObject ui = EngineLoop.NewPrefab("TriviaPuzzle");
+		TriviaPuzzleManager trivia = ui.AddComponent<TriviaPuzzleManager>();
+		TestScene.SetField(trivia, "answersButtons", Enumerable.Range(0, 4).Select(i => Child(ui.transform, "answer" + i).AddComponent<GenericUIClickButtonCallback>()).ToArray());
+		TestScene.SetField(trivia, "answersDisplay", Enumerable.Range(0, 4).Select(i => Child(ui.transform, "answerLabel" + i).AddComponent<UILabel>()).ToArray());
+		TestScene.SetField(trivia, "correctBoxes", Enumerable.Range(0, 3).Select(i => Child(ui.transform, "correctBox" + i).AddComponent<UISprite>()).ToArray());
+		Wire(trivia, ui.transform);
+		Hack<TriviaHack>(ui, "Prefabs/UI/TriviaPuzzle", "Sample", "TriviaPuzzle_Sample_Completed");
+		GlobalThreatLevelManager threat = new GameObject("Threat").AddComponent<GlobalThreatLevelManager>();
+		TestScene.Run(2f);
+		Click("introductionContinueButton");
+		for (int i = 0; i < 3; i++)
+		{
+			object shown = typeof(TriviaPuzzleManager).GetProperty("CurrentQuestion", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Object.FindObjectOfType<TriviaPuzzleManager>());
+			Click("answer" + (((TriviaPuzzleManager.TriviaPuzzleQuestion)shown).correctIndex + 1) % 4);
+			if (i < 2)
+				TestScene.Run(2.5f);
+		}
+		Click("closeButton");
+		TestScene.Run(1f);
+
+		Assert.Null(Object.FindObjectOfType<TriviaPuzzleManager>());
+		Assert.Equal(GlobalThreatLevel.GUARDED + 1, threat.CurrentThreatLevel);
+	}
 }
