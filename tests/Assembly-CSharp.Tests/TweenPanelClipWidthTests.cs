@@ -26,4 +26,19 @@ public class TweenPanelClipWidthTests
 		Assert.Equal(45f, panel.clipOffset.x, 3);
 		Assert.False(tween.enabled);
 	}
+
+	[Fact]
+	public void NarrowsTheClipRegionKeepingTheLeftEdge()
+	{
+		GameObject go = new GameObject("ScrollPanel");
+		UIPanel panel = go.AddComponent<UIPanel>();
+		panel.baseClipRegion = new Vector4(0f, 0f, 100f, 50f);
+
+		TweenPanelClipWidth tween = TweenPanelClipWidth.Begin(panel, 1f, 10f);
+		tween.anchor = TweenPanelClipWidth.AnchorSide.Left;
+		TestScene.Run(1.25f);
+
+		Assert.Equal(10f, panel.baseClipRegion.z, 3);
+		Assert.Equal(-50f, panel.clipOffset.x - panel.baseClipRegion.z / 2f, 3);
+	}
 }
