@@ -10,10 +10,11 @@ public class SpaceFinder {
             var possiblyClearPosition = startPosition + direction * distanceForward;
             var raycastResult = NavMesh.Raycast(startPosition, possiblyClearPosition, out hit, RepubliqueNavmesh.AllNavigableLayers);
             // No navmesh edge was crossed on the way forward, so the start itself is returned
-            // unchanged, not the forward point.
+            // unchanged, not the forward point, if distanceBack behind it is clear too.
             if (!raycastResult) {
-                clearPosition = startPosition;
-                return true;
+                var backClear = !NavMesh.Raycast(startPosition, startPosition + direction * -distanceBack, out hit, RepubliqueNavmesh.AllNavigableLayers);
+                clearPosition = backClear ? startPosition : Vector3.zero;
+                return backClear;
             } else {
                 var hitPosition = hit.position;
                 var fullDistance = distanceForward + distanceBack;
