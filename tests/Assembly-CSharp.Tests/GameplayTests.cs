@@ -481,6 +481,28 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void HopeAtTheRightHackerLevelUnlocksALockedDoorHerself()
+	{
+		NewLevel();
+		TestScene.SetField(new GameObject("Selector").AddComponent<InitialCameraSelector>(), "_initialCamera", NewBioCam("Hall", new Vector3(0f, 3f, 0f)));
+		Actor hope = NewHope();
+		GameObject doorObject = new GameObject("Door");
+		doorObject.SetActive(false);
+		UsageRestrictions restrictions = doorObject.AddComponent<UsageRestrictions>();
+		TestScene.SetField(restrictions, "_hackerLevelRequired", 1);
+		TestScene.SetField(restrictions, "_itemsRequired", new List<string>());
+		Door door = doorObject.AddComponent<Door>();
+		doorObject.SetActive(true);
+		TestScene.Run(1f);
+
+		Assert.False(door.TryToUnlockBy(hope));
+		Assert.True(door.IsLocked);
+		NetworkMode.Instance.HackerLevelUp();
+		Assert.True(door.TryToUnlockBy(hope));
+		Assert.False(door.IsLocked);
+	}
+
+	[Fact]
 	public void ThePlayerWalkingIntoACamerasVolumeSwitchesToItWithoutAClick()
 	{
 		NewLevel();
