@@ -24,4 +24,16 @@ public class AmazonGameCircleBridgeTests
 		Assert.Equal(string.Empty, AmazonGameCircleBridge.GetString("checkpoint"));
 		Assert.Empty(AmazonGameCircleBridge.GetAllKeys());
 	}
+
+	[Fact]
+	public void NumbersReadFromAnUnavailableCloudAreZero()
+	{
+		IEnumerator init = AmazonGameCircleBridge.InitAndWaitForReady();
+		int steps = 0;
+		while (init.MoveNext())
+			Assert.True(++steps < 1000);
+
+		Assert.Equal(0, AmazonGameCircleBridge.GetInt("level"));
+		Assert.Equal(0f, AmazonGameCircleBridge.GetFloat("playTime"));
+	}
 }
