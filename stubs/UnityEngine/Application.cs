@@ -76,6 +76,6 @@ namespace UnityEngine
 			Debug.Log("OpenURL " + url);
 		}
 
-		// Level loading (LoadLevel*, loadedLevel*, isLoadingLevel) goes in a second part, Application.2.cs.
+		// Level loading (LoadLevel*, loadedLevel*, isLoadingLevel) goes in a second part, Application.LevelLoading.cs.
 	}
 }
