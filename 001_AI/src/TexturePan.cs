@@ -25,12 +25,12 @@ public class TexturePan : MonoBehaviour
     {
         // The offset advances hertz UV units per second. The scale shows a window that is width
         // wide.
-        float num = this.hertz * Time.deltaTime;
-        this.head += num;
-        this.tail += num;
-        Vector2 v = new Vector2(this.tail, 0f);
-        Vector2 v2 = new Vector2(this.width, 1f);
-        base.GetComponent<Renderer>().material.SetTextureOffset("_MainTex", v);
-        base.GetComponent<Renderer>().material.SetTextureScale("_MainTex", v2);
+        float step = this.hertz * Time.deltaTime;
+        this.head += step;
+        this.tail += step;
+        Vector2 offset = new Vector2(this.tail, 0f);
+        Vector2 scale = new Vector2(this.width, 1f);
+        base.GetComponent<Renderer>().material.SetTextureOffset("_MainTex", offset);
+        base.GetComponent<Renderer>().material.SetTextureScale("_MainTex", scale);
     }
 }
