@@ -79,8 +79,8 @@ public class AbilityManager
 
     public void LockAllAbilities()
     {
-        int num = System.Enum.GetValues(typeof(AbilityType)).Length;
-        for (int i = 0; i < num; i++)
+        int abilityCount = System.Enum.GetValues(typeof(AbilityType)).Length;
+        for (int i = 0; i < abilityCount; i++)
         {
             Ability ability = GetAbility((AbilityType)i);
             if (ability != null)
