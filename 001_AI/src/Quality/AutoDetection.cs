@@ -38,14 +38,14 @@ namespace Quality
 				tierSettings = null;
 			}
 			SettingsMap settingsMap;
-			int num;
+			int fpsCap;
 			ResolutionPreference preference;
 			if (tierSettings != null)
 			{
 				// A tier without a Map gets a default SettingsMap, with every field at its enum
 				// default.
 				settingsMap = ((tierSettings.Map != null) ? tierSettings.Map.Data : default(SettingsMap));
-				num = tierSettings.FpsCap;
+				fpsCap = tierSettings.FpsCap;
 				preference = tierSettings.ResolutionPreference;
 			}
 			else
@@ -61,10 +61,10 @@ namespace Quality
 					shadows = EShadows.High,
 					textureSize = ETextureSize.High
 				};
-				num = 60;
+				fpsCap = 60;
 				preference = ResolutionPreference.Medium;
 			}
-			FPSCap.Effective.Value = num;
+			FPSCap.Effective.Value = fpsCap;
 			// systemMemorySize is in MB. Below 1920 MB, textures are forced Low whatever the tier
 			// says.
 			if (SystemInfo.systemMemorySize < 1920)
@@ -100,9 +100,9 @@ namespace Quality
 				shadows = EShadows.Medium,
 				textureSize = ETextureSize.High
 			};
-			int num = 30;
+			int fpsCap = 30;
 			ResolutionPreference preference = ResolutionPreference.Highest;
-			FPSCap.Effective.Value = num;
+			FPSCap.Effective.Value = fpsCap;
 			if (SystemInfo.systemMemorySize < 1920)
 			{
 				settingsMap.textureSize = ETextureSize.Low;
@@ -155,26 +155,26 @@ namespace Quality
 		{
 			quality = GraphicsQuality.HIGH;
 			memory = EMemory._2GB;
-			string text = SystemInfo.graphicsDeviceName.ToLower();
-			if (text.Contains("adreno"))
+			string deviceName = SystemInfo.graphicsDeviceName.ToLower();
+			if (deviceName.Contains("adreno"))
 			{
-				if (text.Contains("200") || text.Contains("203") || text.Contains("205"))
+				if (deviceName.Contains("200") || deviceName.Contains("203") || deviceName.Contains("205"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("220") || text.Contains("225") || text.Contains("230"))
+				else if (deviceName.Contains("220") || deviceName.Contains("225") || deviceName.Contains("230"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("302") || text.Contains("305"))
+				else if (deviceName.Contains("302") || deviceName.Contains("305"))
 				{
 					quality = GraphicsQuality.LOW;
 				}
-				else if (text.Contains("320") || text.Contains("330"))
+				else if (deviceName.Contains("320") || deviceName.Contains("330"))
 				{
 					quality = GraphicsQuality.NORMAL;
 				}
-				else if (text.Contains("420") || text.Contains("430") || text.Contains("530"))
+				else if (deviceName.Contains("420") || deviceName.Contains("430") || deviceName.Contains("530"))
 				{
 					quality = GraphicsQuality.HIGH;
 				}
@@ -184,19 +184,19 @@ namespace Quality
 					quality = GraphicsQuality.HIGH;
 				}
 			}
-			else if (text.Contains("powervr"))
+			else if (deviceName.Contains("powervr"))
 			{
-				if (text.Contains("sgx"))
+				if (deviceName.Contains("sgx"))
 				{
-					if (text.Contains("520") || text.Contains("530") || text.Contains("531") || text.Contains("535") || text.Contains("540") || text.Contains("545"))
+					if (deviceName.Contains("520") || deviceName.Contains("530") || deviceName.Contains("531") || deviceName.Contains("535") || deviceName.Contains("540") || deviceName.Contains("545"))
 					{
 						quality = GraphicsQuality.MINIMAL;
 					}
-					else if (text.Contains("543") || text.Contains("544"))
+					else if (deviceName.Contains("543") || deviceName.Contains("544"))
 					{
 						quality = GraphicsQuality.LOW;
 					}
-					else if (text.Contains("554"))
+					else if (deviceName.Contains("554"))
 					{
 						quality = GraphicsQuality.NORMAL;
 					}
@@ -206,19 +206,19 @@ namespace Quality
 						quality = GraphicsQuality.HIGH;
 					}
 				}
-				else if (text.Contains("mbx"))
+				else if (deviceName.Contains("mbx"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("g6100"))
+				else if (deviceName.Contains("g6100"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("g6200") || text.Contains("g6230"))
+				else if (deviceName.Contains("g6200") || deviceName.Contains("g6230"))
 				{
 					quality = GraphicsQuality.NORMAL;
 				}
-				else if (text.Contains("g6400") || text.Contains("g6430") || text.Contains("g6630"))
+				else if (deviceName.Contains("g6400") || deviceName.Contains("g6430") || deviceName.Contains("g6630"))
 				{
 					quality = GraphicsQuality.HIGH;
 				}
@@ -228,21 +228,21 @@ namespace Quality
 					quality = GraphicsQuality.HIGH;
 				}
 			}
-			else if (text.Contains("tegra"))
+			else if (deviceName.Contains("tegra"))
 			{
-				if (text.Contains("600") || text.Contains("650") || text.Contains("2500") || text.Contains("2600"))
+				if (deviceName.Contains("600") || deviceName.Contains("650") || deviceName.Contains("2500") || deviceName.Contains("2600"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Equals("nvidia tegra"))
+				else if (deviceName.Equals("nvidia tegra"))
 				{
 					quality = GraphicsQuality.HIGH;
 				}
-				else if (text.Contains(" 3"))
+				else if (deviceName.Contains(" 3"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains(" 4") || text.Contains("k1") || text.Contains("x1"))
+				else if (deviceName.Contains(" 4") || deviceName.Contains("k1") || deviceName.Contains("x1"))
 				{
 					quality = GraphicsQuality.HIGH;
 				}
@@ -252,21 +252,21 @@ namespace Quality
 					quality = GraphicsQuality.HIGH;
 				}
 			}
-			else if (text.Contains("mali"))
+			else if (deviceName.Contains("mali"))
 			{
-				if (text.Contains("200") || text.Contains("300"))
+				if (deviceName.Contains("200") || deviceName.Contains("300"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("400") || text.Contains("450"))
+				else if (deviceName.Contains("400") || deviceName.Contains("450"))
 				{
 					quality = GraphicsQuality.MINIMAL;
 				}
-				else if (text.Contains("t604") || text.Contains("t622") || text.Contains("t624") || text.Contains("t628") || text.Contains("t658") || text.Contains("t678"))
+				else if (deviceName.Contains("t604") || deviceName.Contains("t622") || deviceName.Contains("t624") || deviceName.Contains("t628") || deviceName.Contains("t658") || deviceName.Contains("t678"))
 				{
 					quality = GraphicsQuality.NORMAL;
 				}
-				else if (text.Contains("t720") || text.Contains("t760"))
+				else if (deviceName.Contains("t720") || deviceName.Contains("t760"))
 				{
 					quality = GraphicsQuality.HIGH;
 				}
