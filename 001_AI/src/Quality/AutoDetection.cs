@@ -13,7 +13,7 @@ namespace Quality
 
 		public static void LoadPCDefaults()
 		{
-			PCITiersSO pCITiersSO = Resources.Load<PCITiersSO>("ScriptableObjects/Quality/PCIData");
+			PCITiersSO pCITiersSO = Resources.Load<PCITiersSO>(PCI_RESOURCES_FILE);
 			UnityEngine.Debug.Log(string.Format("vendor: {0}\ndevice: {1}\nVRAM: {2}", SystemInfo.graphicsDeviceVendorID, SystemInfo.graphicsDeviceID, SystemInfo.graphicsMemorySize));
 			PCI.TierSettings tierSettings;
 			if (pCITiersSO != null)
