@@ -83,10 +83,10 @@ public class SceneAssetBundleLoader
 	private bool LoadAssetsForTransition(AssetBundleIdentifier[] nextSceneRequiredBundles)
 	{
 		_nextSceneRequired = nextSceneRequiredBundles;
-		bool flag = true;
+		bool allLoaded = true;
 		// Stops at the first failed load. Bundles loaded before the failure stay in the list until
 		// the next unload.
-		for (int i = 0; i < _nextSceneRequired.Length && flag; i++)
+		for (int i = 0; i < _nextSceneRequired.Length && allLoaded; i++)
 		{
 			// Contains compares identifiers by field values, so a shared bundle already loaded for
 			// the same product is not loaded again.
@@ -98,11 +98,11 @@ public class SceneAssetBundleLoader
 				}
 				else
 				{
-					flag = false;
+					allLoaded = false;
 				}
 			}
 		}
-		return flag;
+		return allLoaded;
 	}
 
 	public void OnLevelWasLoaded()
