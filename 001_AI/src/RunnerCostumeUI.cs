@@ -69,33 +69,33 @@ public class RunnerCostumeUI : MonoBehaviour, IRunnerUI
 
 	private void Start()
 	{
-		bool flag = true;
-		string text = string.Empty;
+		bool hasTitle = true;
+		string titleLocId = string.Empty;
 		switch (GlobalSingletonWrapper<ProgressionMgr>.Instance.CurrentChapter)
 		{
 		case ProgressionDatabase.EChapter.CH1:
-			text = "RunnerCostumeUI83149448";
+			titleLocId = "RunnerCostumeUI83149448";
 			break;
 		case ProgressionDatabase.EChapter.CH2:
-			text = "RunnerCostumeUI29096094";
+			titleLocId = "RunnerCostumeUI29096094";
 			break;
 		case ProgressionDatabase.EChapter.CH3:
-			text = "RunnerCostumeUI26229360";
+			titleLocId = "RunnerCostumeUI26229360";
 			break;
 		case ProgressionDatabase.EChapter.CH4:
-			text = "RunnerCostumeUI75493112";
+			titleLocId = "RunnerCostumeUI75493112";
 			break;
 		case ProgressionDatabase.EChapter.CH5:
-			text = "RunnerCostumeUI9840180";
+			titleLocId = "RunnerCostumeUI9840180";
 			break;
 		default:
 			// Chapters outside CH1 to CH5 get an empty title and a hidden episode timer.
-			flag = false;
+			hasTitle = false;
 			break;
 		}
-		if (flag)
+		if (hasTitle)
 		{
-			episodeTitleLabel.text = HardcodedLocalizedTextManager.getLocalizedString(text);
+			episodeTitleLabel.text = HardcodedLocalizedTextManager.getLocalizedString(titleLocId);
 		}
 		else
 		{
