@@ -124,41 +124,41 @@ public class UnorderedCollectionPuzzle : BaseCollectionPuzzle
 
 	protected override bool CheckPuzzleComplete(bool duringGame)
 	{
-		int num = 0;
+		int completedSteps = 0;
 		for (int i = 0; i < this._requirementSteps.Length; i++)
 		{
 			// A completed step stays counted even if its restriction later stops holding.
 			// OnSatisfied runs at most once per step in this instance.
 			if (this._requirementSteps[i].Completed)
 			{
-				num++;
+				completedSteps++;
 			}
 			else if (this._requirementSteps[i].Restriction.IsSatisfied())
 			{
 				this._requirementSteps[i].Restriction.OnSatisfied();
 				this._requirementSteps[i].Completed = true;
-				num++;
+				completedSteps++;
 			}
 		}
-		int num2 = 0;
+		int completedEvents = 0;
 		for (int j = 0; j < this._completionEvents.Length; j++)
 		{
 			if (this._completionEvents[j].Completed)
 			{
-				num2++;
+				completedEvents++;
 			}
-			else if (num >= this._completionEvents[j].NumberStepsCompleted)
+			else if (completedSteps >= this._completionEvents[j].NumberStepsCompleted)
 			{
 				if (duringGame || this._completionEvents[j].RefireOnSceneLoad)
 				{
 					this._completionEvents[j].DynamicEvent.CallSpecifiedFunction();
 				}
 				this._completionEvents[j].Completed = true;
-				num2++;
+				completedEvents++;
 			}
 		}
 		// True only when every completion event has been marked, whether or not it fired.
-		return num2 == this._completionEvents.Length;
+		return completedEvents == this._completionEvents.Length;
 	}
 
 	protected override void Unsubscribe()
