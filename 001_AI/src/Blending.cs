@@ -42,11 +42,11 @@ public class Blending : MonoBehaviour
             base.transform.position = Vector3.Lerp(base.transform.position, this.targetTransform.position, Time.deltaTime * this.blendTime);
             // Faces back along the target's forward: the target's look rotation turned 180° about
             // up.
-            Quaternion quaternion = Quaternion.LookRotation(this.targetTransform.forward) * Quaternion.Euler(Vector3.up * 180f);
-            base.transform.rotation = Quaternion.Lerp(base.transform.rotation, quaternion, Time.deltaTime * this.blendTime);
+            Quaternion targetRotation = Quaternion.LookRotation(this.targetTransform.forward) * Quaternion.Euler(Vector3.up * 180f);
+            base.transform.rotation = Quaternion.Lerp(base.transform.rotation, targetRotation, Time.deltaTime * this.blendTime);
             if (Vector3.Distance(base.transform.position, this.targetTransform.position) <= 0.01f)
             {
-                if (Mathf.Abs(Quaternion.Angle(base.transform.rotation, quaternion)) <= 0.01f)
+                if (Mathf.Abs(Quaternion.Angle(base.transform.rotation, targetRotation)) <= 0.01f)
                 {
                     // On arrival it snaps, then parents to the target with a 180° local yaw, so it
                     // follows the target from then on.
