@@ -69,13 +69,13 @@ namespace ObbUtil
             // The proxy is reserved before the Java call. It is released on failure, and on
             // success it stays busy until its handler runs.
             var proxy = GetNextProxy(callback);
-            var flag = (obbMounting.GetRawObject() != IntPtr.Zero)
+            var called = (obbMounting.GetRawObject() != IntPtr.Zero)
                        && obbMounting.Call<bool>("mountObb", new object[] {rawPath, key, proxy.name});
-            if (!flag)
+            if (!called)
             {
                 proxy.inUse = false;
             }
-            return flag;
+            return called;
         }
 
         public bool UnmountObb(string rawPath, bool force, OnObbStateChanged callback)
@@ -86,13 +86,13 @@ namespace ObbUtil
                 return false;
             }
             var proxy = GetNextProxy(callback);
-            var flag = (obbMounting.GetRawObject() != IntPtr.Zero)
+            var called = (obbMounting.GetRawObject() != IntPtr.Zero)
                        && obbMounting.Call<bool>("unmountObb", new object[] {rawPath, force, proxy.name});
-            if (!flag)
+            if (!called)
             {
                 proxy.inUse = false;
             }
-            return flag;
+            return called;
         }
 
         public bool IsObbMounted(string rawPath)
