@@ -250,7 +250,7 @@ public class InfluenceMap : MonoBehaviour
         // Non-recursive BFS to find the safest waypoint nearby.
         if (waypointStart != null)
         {
-            int coverAdjacentID = 0;
+            int coverAdjacentID = Waypoint.NotCoverID;
             int coverSubGroupID = waypointStart.CoverSubgroupId;
             
             if (preferToStickInSameCoverObj)
@@ -258,7 +258,7 @@ public class InfluenceMap : MonoBehaviour
                 coverAdjacentID = waypointStart.CoverAdjacentID;
                 // An id of 0 means the start has no cover object, so the same-object restriction
                 // is dropped.
-                if (coverAdjacentID == 0)
+                if (coverAdjacentID == Waypoint.NotCoverID)
                     preferToStickInSameCoverObj = false;
             }
 
