@@ -101,7 +101,7 @@ public class ItemContainer : MonoBehaviour, ILockable
 
                     int pickUpResult = item.PickUp(actor);
 
-                    if (pickUpResult == 1)
+                    if (pickUpResult == PickUpItem.PickUpSuccessObjectRemoved)
                     {
                         pickupItemsInside.RemoveAt(i);
                     }
