@@ -34,7 +34,7 @@ public class UINetworkHackerLevel : MonoBehaviour {
 	void LevelUp()
 	{
 		// Level 5 is the cap; at 5 nothing plays.
-		if(hackerLevel == 5)
+		if(hackerLevel == NetworkMode.MaxHackerLevel)
 		{
 			Debug.LogWarning("ERR! max level is 5. can not rise player level!");
 			return;
