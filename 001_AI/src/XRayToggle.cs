@@ -38,7 +38,7 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
 
     private bool _shadersEnabled;
 
-    private float _decayModifier = 5f;
+    private float _decayModifier = FAST_DECAY_MODIFIER;
 
     private float _lastSetAmt = float.NegativeInfinity;
 
@@ -97,7 +97,7 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
         }
         this.CacheMaterials();
         // Chosen once here, so switching gamepad mode later does not change the fade time.
-        this.selectedFadeTime = ((!InGameOptions.Instance.GamepadMode) ? 4f : 1.5f);
+        this.selectedFadeTime = ((!InGameOptions.Instance.GamepadMode) ? FADE_TIME : FADE_TIME_GAMEPAD);
     }
 
     private void Refresh()
@@ -228,7 +228,7 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
 
     public void EnableFastDecay(bool fastDecay)
     {
-        this._decayModifier = ((!fastDecay) ? 0.6f : 5f);
+        this._decayModifier = ((!fastDecay) ? SLOW_DECAY_MODIFIER : FAST_DECAY_MODIFIER);
     }
 
     private void EnableEffect()
@@ -238,7 +238,7 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
         {
             for (int i = 0; i < this._materials.Length; i++)
             {
-                this._materials[i].EnableKeyword("SEETHRU_ON");
+                this._materials[i].EnableKeyword(SEETHRU_ON_KEYWORD);
             }
             this._shadersEnabled = true;
         }
@@ -250,8 +250,8 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
         {
             for (int i = 0; i < this._materials.Length; i++)
             {
-                this._materials[i].SetFloat("_Xray", 0f);
-                this._materials[i].DisableKeyword("SEETHRU_ON");
+                this._materials[i].SetFloat(XRAY_VARIABLE, 0f);
+                this._materials[i].DisableKeyword(SEETHRU_ON_KEYWORD);
             }
             // Recording 0 makes a following SetXRayAmount(0) skip the material writes.
             this._lastSetAmt = 0f;
@@ -272,7 +272,7 @@ public class XRayToggle : MonoBehaviour, ICostumeSwapListener
     {
         for (int i = 0; i < this._materials.Length; i++)
         {
-            this._materials[i].SetFloat("_Xray", Mathf.SmoothStep(0f, 1f, value));
+            this._materials[i].SetFloat(XRAY_VARIABLE, Mathf.SmoothStep(0f, 1f, value));
         }
         this._lastSetAmt = value;
     }
