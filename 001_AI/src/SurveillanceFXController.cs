@@ -214,9 +214,9 @@ public class SurveillanceFXController : MonoBehaviour
     {
         this.SetVibranceRespectingOverride(this.vibrance_Phone);
         this.surveillanceFX.VignetteAndBorder = this.vignetteAndBorder_CameraPhone;
-        this.surveillanceFX.ScanLinesStrength = 0f;
-        this.surveillanceFX.WhiteLinesStrength = 0f;
-        this.surveillanceFX.PanOffsetStrength = 0f;
+        this.surveillanceFX.ScanLinesStrength = PHONE_SCAN_LINES_STRENGTH;
+        this.surveillanceFX.WhiteLinesStrength = PHONE_WHITE_LINES_STRENGTH;
+        this.surveillanceFX.PanOffsetStrength = PHONE_PAN_OFFSET_STRENGTH;
     }
     private void SetParametersForMap()
     {
