@@ -66,7 +66,7 @@ public class JournalismPuzzleCreditPrompt : MonoBehaviour
 		// the current pair.
 		this._acceptButton.RegisterCallback(new Action<Action>(this.HandleAcceptCredit), acceptCreditCallback);
 		this._rejectButton.RegisterCallback(new Action<Action>(this.HandleRejectCredit), rejectCreditCallback);
-		this.PlayAnimation("CreditPrompt_Show");
+		this.PlayAnimation(ANIMATION_NAME_SHOW_PROMPT);
 	}
 
 	/// <summary>
@@ -74,7 +74,7 @@ public class JournalismPuzzleCreditPrompt : MonoBehaviour
 	/// </summary>
 	public void CloseCreditPrompt()
 	{
-		this.PlayAnimation("CreditPrompt_Hide_Rejected");
+		this.PlayAnimation(ANIMATION_NAME_HIDE_REJECT_PROMPT);
 	}
 
 	private void HandleRejectCredit(Action callback)
@@ -82,13 +82,13 @@ public class JournalismPuzzleCreditPrompt : MonoBehaviour
 		// The caller's action runs before the hide clip starts, so if it throws, the prompt stays
 		// up.
 		callback();
-		this.PlayAnimation("CreditPrompt_Hide_Rejected");
+		this.PlayAnimation(ANIMATION_NAME_HIDE_REJECT_PROMPT);
 	}
 
 	private void HandleAcceptCredit(Action callback)
 	{
 		callback();
-		this.PlayAnimation("CreditPrompt_Hide_Accepted");
+		this.PlayAnimation(ANIMATION_NAME_HIDE_ACCEPT_PROMPT);
 	}
 
 	/// <summary>
