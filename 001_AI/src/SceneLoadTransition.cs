@@ -53,7 +53,7 @@ public class SceneLoadTransition : MonoBehaviour
 	{
 		get
 		{
-			return "TitleCard";
+			return _titleCardSceneName;
 		}
 	}
 
