@@ -646,8 +646,8 @@ public abstract class BioHack : BaseHack
 		    {
 			    if (this.hackWidget != null)
 			    {
-				    this.hackWidget.UpdateProgress(1f);
-				    this.hackWidget.UpdateTimer(-1f);
+				    this.hackWidget.UpdateProgress(infiniteProgress);
+				    this.hackWidget.UpdateTimer(infiniteTimer);
 			    }
 		    }
 		    else if (this.timeLeftInCurrentState > 0f)
@@ -861,7 +861,7 @@ public abstract class BioHack : BaseHack
 				    this.timeLeftInCurrentState = this.hackLifetime;
 				    if (this.hackWidget != null)
 				    {
-					    this.hackWidget.UpdateTimer(-1f);
+					    this.hackWidget.UpdateTimer(infiniteTimer);
 				    }
 			    }
 			    else
