@@ -1318,8 +1318,7 @@ public abstract class BioHack : BaseHack
 
     public virtual Color GetNetMatColor()
     {
-	    Color a = (!this.ShowIconAsAccessible()) ? WorldProperties.Instance.colorBioObjectNoAccess : WorldProperties.Instance.colorBioObjectAccess;
-	    return a;
+	    return (!this.ShowIconAsAccessible()) ? WorldProperties.Instance.colorBioObjectNoAccess : WorldProperties.Instance.colorBioObjectAccess;
     }
 
     public virtual void GetHackIcon(out UIHackWidget.HackIcon icon, out Color color)
