@@ -27,7 +27,7 @@ public class PickUpItem : MonoBehaviour
 	// Used to determine how much to give out upon successful item retrieval.
 	// 0 defaults to the default instance of the item in the database.
 	[SerializeField]
-	private int _initialQuantity = 0;
+	private int _initialQuantity = UseDefaultStackAmount;
 
 	// Used to force the initial quantity of the item in this pickup.  If this is specified and then updated, the changes will be reflected in the pickup.
 	[SerializeThis]
@@ -283,7 +283,7 @@ public class PickUpItem : MonoBehaviour
 				{
 					// An _initialQuantity of 0 means the item's default stack amount, such as a
 					// weapon's stackAmount.
-					int actualAmountToAdd = (_initialQuantity == 0) ? resultInstance.GetDefaultStackAmount() : _initialQuantity;
+					int actualAmountToAdd = (_initialQuantity == UseDefaultStackAmount) ? resultInstance.GetDefaultStackAmount() : _initialQuantity;
 					resultInstance.SetQuantity(actualAmountToAdd);
 				}
 			}
