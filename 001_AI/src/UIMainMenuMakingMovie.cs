@@ -131,7 +131,7 @@ public class UIMainMenuMakingMovie : UIMainMenuContentManager
 		// 60 fps each step adds about 0.017.
 		while(uiPanel.alpha < 1.0f)
 		{
-			uiPanel.alpha += (float)Time.deltaTime * 1.0f;
+			uiPanel.alpha += Time.deltaTime * 1.0f;
 			yield return null;
 		}
 		

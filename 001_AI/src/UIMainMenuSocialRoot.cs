@@ -123,7 +123,7 @@ public class UIMainMenuSocialRoot : UIMainMenuContentManager
 	{
 		while(uiPanel.alpha > 0.0f)
 		{
-			uiPanel.alpha -= (float)Time.deltaTime * 1.0f;
+			uiPanel.alpha -= Time.deltaTime * 1.0f;
 			yield return null;
 		}
 		this.gameObject.SetActive(false);
