@@ -293,16 +293,16 @@ public class MasterInventory
 					{
 						// We make sure to do a clean total of the items being swapped.
 						// Add as many as possible to the existing amount in the pouch.
-						int amountAdded;
+						int amountLeftOver;
 						int amountTryingToAdd = itemToAdd.Quantity;
 
-						// SetQuantity will automatically adjust the quantity upward to whatever can be stored in the
-						// player's master inventory.  If we try to add 20 and only 10 remain, it will automatically try to
-						// adjust the amount being added to that amount that can be accommodated.
-						if (currentItem.AdjustQuantity(itemToAdd.Quantity, out amountAdded))
+						// AdjustQuantity will automatically cap the quantity at whatever can be stored in the
+						// player's master inventory.  If we try to add 20 and only 10 fit, it will add those 10 and
+						// hand back the other 10 as the amount left over.
+						if (currentItem.AdjustQuantity(itemToAdd.Quantity, out amountLeftOver))
 						{
-							// Set the amount we successfully added on the incoming item in order to properly inform the caller.
-							if (!itemToAdd.SetQuantity(amountAdded))
+							// Leave the amount that did not fit on the incoming item in order to properly inform the caller.
+							if (!itemToAdd.SetQuantity(amountLeftOver))
 							{
 								// This shouldn't hit, the call to AdjustQuantity should zero out retVal and return with no effect.
 							}
@@ -311,7 +311,7 @@ public class MasterInventory
 						}
 
 						// Compute the quantity delta that we were able to add.
-						amountTryingToAdd -= amountAdded;
+						amountTryingToAdd -= amountLeftOver;
 
 						// Total amount added was greater than 0 if we call this successful.
 						retVal = (amountTryingToAdd > 0);
