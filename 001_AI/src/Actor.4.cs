@@ -289,7 +289,7 @@ public partial class Actor : MonoBehaviour
 
                 if (traversalStatus == TraversalStatus.MOVING_BY_GAMEPAD)
                 {
-                    //restore the prior behavior of requiring shift to keep running.  it was removed in CL#43096
+                    //restore the prior behavior of requiring shift to keep running.
                     if (hopeInput.GetButton(BUTTON_RUN))
                     {
                         // This can only switch the cover detector off, and it does so while
