@@ -959,7 +959,7 @@ public partial class Actor : MonoBehaviour
                     //calculate whether the prof is already in front of the follower
                     else
                     {
-                        bool isLeaderAlreadyPastMyDestination = false;
+                        bool isMyDestinationOnLeaderPath = false;
 
                         if ( nextDestination != null && targetActor.currentPath != null )
                         {
@@ -969,21 +969,21 @@ public partial class Actor : MonoBehaviour
                                 //there are other things to compare: position within the room, cover, etc. but the position is the only thing we really need right now.
                                 if ( MathAux.Approx( targetActor.currentPath.Path[ iter ].position, nextDestination.position, 0.1f ) )
                                 {
-                                    isLeaderAlreadyPastMyDestination = true;
+                                    isMyDestinationOnLeaderPath = true;
                                     break;
                                 }
                             }
                         }
 
-                        if ( isLeaderAlreadyPastMyDestination )
+                        if ( isMyDestinationOnLeaderPath )
                         {
                             res = true;
                         }
                         else
                         {
                             //get lengths of the paths and then check
-                            //if the leader path length is smaller than our path length,
-                            //the leader is closer to their destination than me to my destination, wait.
+                            //if our path length is not greater than the leader path length,
+                            //I am at least as close to my destination as the leader is to their destination, wait.
 
                             //this works for two important scenarios:
                             //leader is now peeking a corner, instead of continuing the path to their destination.
