@@ -231,7 +231,7 @@ namespace BioCamSystem {
 
 
 		// adjusts, if necessary, a vector to match current angle's direction, while fitting within limits
-		// will do its best to be as close to the limit as it's going in the correct direction, prioritizing the horizontal axis
+		// will do its best to be as close to the limit as it's going in the correct direction, favouring neither axis
 		private Vector2 ConvertToRepresentationWithShortestDeltaAndClamped(Vector2 pivotAngle) {
 			// Both axes are adjusted first so the clamping below sees each in its final form.
 			bool withinRangeH = CheckInRangeAndFlipIfNecessary(ref pivotAngle, X_INDEX);
