@@ -124,9 +124,9 @@ private Weapon LoadWeapon(string assetName)
 		{
 			// Player and non-player lines are muted by separate triggers. Important lines bypass
 			// only the unimportant-VO mute, not these.
-			bool flag = (!this.isPlayer) ? MuteTrigger.MuteGuardWildVO.HasRequests() : MuteTrigger.MuteHopeWildVO.HasRequests();
-			flag |= (!important && MuteTrigger.MuteUnimportantWildVO.HasRequests());
-			if (!flag)
+			bool muted = (!this.isPlayer) ? MuteTrigger.MuteGuardWildVO.HasRequests() : MuteTrigger.MuteHopeWildVO.HasRequests();
+			muted |= (!important && MuteTrigger.MuteUnimportantWildVO.HasRequests());
+			if (!muted)
 			{
 				this.voice.PlayDialog(cueSheet, cueName, important, forceLoad);
 			}
@@ -177,10 +177,10 @@ private Weapon LoadWeapon(string assetName)
 			{
 				if (this.IsTargetAThreat(this.currentPerception.lostTarget))
 				{
-					float f = Vector3.SqrMagnitude(this.currentPerception.lostTarget.transform.position - this._cachedTransform.position);
+					float sqrDistance = Vector3.SqrMagnitude(this.currentPerception.lostTarget.transform.position - this._cachedTransform.position);
 					// 2.25 is 1.5 squared, so the line plays only when the lost target is more
 					// than 1.5 units away.
-					if (f > 2.25f)
+					if (sqrDistance > 2.25f)
 					{
 						this.PlayDialog(GuardDialogIds.searchLostTarget);
 					}
@@ -332,10 +332,10 @@ private Weapon LoadWeapon(string assetName)
 		if (this.pathFinderAStar != null)
 		{
 			// Doors unusable during escort are passed only while escorting; otherwise null.
-			IList<Door> list = (!this.IsInEscortProcess()) ? null : Door.UpdateDoorsUnusableDuringEscort();
+			IList<Door> escortUnusableDoors = (!this.IsInEscortProcess()) ? null : Door.UpdateDoorsUnusableDuringEscort();
 			// Without known restrictive doors, Door.NoDoors is passed instead of null.
 			IList<Door> obstructionsToAvoid = (!useKnownRestrictiveDoors) ? Door.NoDoors : this.PathfindObstructions;
-			result = this.pathFinderAStar.CalculatePath(base.transform, finalPointDest, this.currentWaypoint, destinationWaypoint, this.pathfindOptions.ignoreCover, this.ShouldTryToMoveDestinationsToCover(), this.pathfindOptions.rubberBanding, this.pathfindOptions.smoothPath, forceShortestPath, this.GetCurrentPathSearchLimit(), obstructionsToAvoid, list, out obstructions, out path);
+			result = this.pathFinderAStar.CalculatePath(base.transform, finalPointDest, this.currentWaypoint, destinationWaypoint, this.pathfindOptions.ignoreCover, this.ShouldTryToMoveDestinationsToCover(), this.pathfindOptions.rubberBanding, this.pathfindOptions.smoothPath, forceShortestPath, this.GetCurrentPathSearchLimit(), obstructionsToAvoid, escortUnusableDoors, out obstructions, out path);
 			if (path != null && this.isPlayer)
 			{
 				// Peek points are marked only on the player's paths.
@@ -356,10 +356,10 @@ private Weapon LoadWeapon(string assetName)
 
 	private int CalculatePathIgnoringDoors(Waypoint destination, out TraversablePath path)
 	{
-		List<GameObject> list;
+		List<GameObject> obstructions;
 		// Ignores doors: no obstruction lists are passed, the shortest path is forced, and cover,
 		// auto-cover, rubber banding and smoothing are all off.
-		return this.pathFinderAStar.CalculatePath(base.transform, destination.transform.position, this.currentWaypoint, destination, false, false, false, false, true, this.GetCurrentPathSearchLimit(), null, null, out list, out path);
+		return this.pathFinderAStar.CalculatePath(base.transform, destination.transform.position, this.currentWaypoint, destination, false, false, false, false, true, this.GetCurrentPathSearchLimit(), null, null, out obstructions, out path);
 	}
 
 	/// <summary>
@@ -417,8 +417,8 @@ private Weapon LoadWeapon(string assetName)
 		if (targetWaypoint != null)
 		{
 			// Actors without a cover detector can never reach crawl-cover waypoints.
-			bool flag = this.CanTakeCover() || !targetWaypoint.GetIsCrawlCover();
-			if (flag && this.currentWaypoint != null)
+			bool coverAllowed = this.CanTakeCover() || !targetWaypoint.GetIsCrawlCover();
+			if (coverAllowed && this.currentWaypoint != null)
 			{
 				if (!this.PreviouslyTooFar(this.currentWaypoint, targetWaypoint))
 				{
@@ -444,31 +444,31 @@ private Weapon LoadWeapon(string assetName)
 
 	public bool IsPathClear(Waypoint waypoint, out GameObject closestObstruction)
 	{
-		bool flag = this.IsInEscortProcess();
+		bool escorting = this.IsInEscortProcess();
 		bool result;
 		if (!this.PreviouslyTooFar(this.currentWaypoint, waypoint))
 		{
 			IList<Door> obstructionsToAvoid = (!this.IsInEscortProcess()) ? null : Door.UpdateDoorsUnusableDuringEscort();
 			IList<Door> obstructionsToAvoid2 = this.PathfindObstructions;
-			List<GameObject> list = null;
+			List<GameObject> obstructingObjects = null;
 			// Checks by area ID, avoiding PathfindObstructions and, during escort, the
 			// escort-unusable doors.
-			bool flag2 = SceneAnalyzer.Instance.ExistPath(this.currentWaypoint.AreaID, waypoint.AreaID, obstructionsToAvoid2, obstructionsToAvoid, ref list);
-			if (flag2 || list == null)
+			bool pathExists = SceneAnalyzer.Instance.ExistPath(this.currentWaypoint.AreaID, waypoint.AreaID, obstructionsToAvoid2, obstructionsToAvoid, ref obstructingObjects);
+			if (pathExists || obstructingObjects == null)
 			{
 				closestObstruction = null;
 			}
 			else
 			{
-				closestObstruction = this.TryGetClosestObstruction(list, flag);
+				closestObstruction = this.TryGetClosestObstruction(obstructingObjects, escorting);
 			}
-			result = flag2;
+			result = pathExists;
 		}
 		else
 		{
 			result = false;
 			// A remembered too-far pair reports the obstructions recorded when that move failed.
-			closestObstruction = this.TryGetClosestObstruction(this.tooFarObstructions, flag);
+			closestObstruction = this.TryGetClosestObstruction(this.tooFarObstructions, escorting);
 		}
 		return result;
 	}
@@ -483,11 +483,11 @@ private Weapon LoadWeapon(string assetName)
 		GameObject result = null;
 		if (obstructions != null)
 		{
-			float num = float.PositiveInfinity;
+			float closestSqrDistance = float.PositiveInfinity;
 			for (int i = 0; i < obstructions.Count; i++)
 			{
-				float num2 = Vector3.SqrMagnitude(obstructions[i].transform.position - base.transform.position);
-				if (num2 < num)
+				float sqrDistance = Vector3.SqrMagnitude(obstructions[i].transform.position - base.transform.position);
+				if (sqrDistance < closestSqrDistance)
 				{
 					if (escort)
 					{
@@ -497,7 +497,7 @@ private Weapon LoadWeapon(string assetName)
 						continue;
 					}
 				}
-					num = num2;
+					closestSqrDistance = sqrDistance;
 					result = obstructions[i];
 				}
 			}
@@ -587,20 +587,20 @@ private Weapon LoadWeapon(string assetName)
 
 	private int MoveToDestination(Vector3 destination, Waypoint destinationWaypoint, bool forceShortestPath)
 	{
-		List<GameObject> list;
+		List<GameObject> obstructions;
 		TraversablePath path;
-		int num = this.CalculatePath(destination, destinationWaypoint, forceShortestPath, out list, out path);
+		int pathResult = this.CalculatePath(destination, destinationWaypoint, forceShortestPath, out obstructions, out path);
 		// Results 1 and 4 record this source/destination pair and its obstructions, so later
 		// IsAbleToPathTo and IsPathClear calls reject the pair without searching. Only one pair is
 		// remembered. The path is started even on failure; a null path gives NO_PATH.
-		if (num == 1 || num == 4)
+		if (pathResult == 1 || pathResult == 4)
 		{
 			this.tooFarWaypointSource = this.currentWaypoint;
 			this.tooFarWaypointDestination = destinationWaypoint;
-			this.tooFarObstructions = list;
+			this.tooFarObstructions = obstructions;
 		}
 		this.StartTraversingPath(path);
-		return num;
+		return pathResult;
 	}
 
 
@@ -692,13 +692,13 @@ private Weapon LoadWeapon(string assetName)
 						}
 						else
 						{
-							object obj;
-							UsageRestrictions.ESatisfaction satisfaction = usageRestrictions.DoesActorSatisfy(this, out obj, true);
+							object missingRequirement;
+							UsageRestrictions.ESatisfaction satisfaction = usageRestrictions.DoesActorSatisfy(this, out missingRequirement, true);
 							switch (satisfaction)
 							{
 							case UsageRestrictions.ESatisfaction.NOT_SATISFIED_ITEM:
 							{
-								BaseItem baseItem = obj as BaseItem;
+								BaseItem baseItem = missingRequirement as BaseItem;
 								// No line plays when the returned object is not a BaseItem.
 								if (baseItem != null)
 								{
@@ -745,8 +745,8 @@ private Weapon LoadWeapon(string assetName)
 								// The hack line is used only if the door has a DoorHack child
 								// whose level is within this chapter's maximum; otherwise the
 								// generic line plays.
-								bool flag = componentInChildren != null && componentInChildren.HackerLevel <= ProgressionDatabase.GetMaxHackerLevelInSpacesForChapter();
-								this.PlayDialog((!flag) ? "CantOpenDoor_Generic" : "CantOpenDoor_Hack");
+								bool hackable = componentInChildren != null && componentInChildren.HackerLevel <= ProgressionDatabase.GetMaxHackerLevelInSpacesForChapter();
+								this.PlayDialog((!hackable) ? "CantOpenDoor_Generic" : "CantOpenDoor_Hack");
 								break;
 							}
 							// Any other result, including satisfied, falls back to the hack line.
@@ -809,8 +809,8 @@ private Weapon LoadWeapon(string assetName)
 
 	public int GotoDestination(GameObject destination)
 	{
-		Vector3 vector;
-		return this.GotoDestination(destination, out vector);
+		Vector3 actualDestination;
+		return this.GotoDestination(destination, out actualDestination);
 	}
 
 	public int GotoDestination(GameObject destination, out Vector3 actualDestination)
@@ -821,11 +821,11 @@ private Weapon LoadWeapon(string assetName)
 			AINode component = destination.GetComponent<AINode>();
 			if (component != null)
 			{
-				bool flag = component.HasAnyReservationBy(this);
+				bool holdsReservation = component.HasAnyReservationBy(this);
 				// Skip the move when this actor already holds a reservation on the node and is
 				// within 1 unit horizontally (squared 1 is still 1). That case returns 5 with
 				// COMPLETE.
-				if (!flag || MathAux.SqrMagnitudeIgnoreY(destination.transform.position, base.transform.position) > 1f)
+				if (!holdsReservation || MathAux.SqrMagnitudeIgnoreY(destination.transform.position, base.transform.position) > 1f)
 				{
 					GameObject alignedGameObject = this.GetEngagementAlignment(destination);
 					if (alignedGameObject != null)
@@ -877,14 +877,14 @@ private Weapon LoadWeapon(string assetName)
 	}
 	public int GotoDestination(Vector3 destination)
 	{
-		Vector3 vector;
-		return this.GotoDestination(destination, out vector, false);
+		Vector3 actualDestination;
+		return this.GotoDestination(destination, out actualDestination, false);
 	}
 
 	public int GotoDestination(Vector3 destination, bool forceShortestPath)
 	{
-		Vector3 vector;
-		return this.GotoDestination(destination, out vector, forceShortestPath);
+		Vector3 actualDestination;
+		return this.GotoDestination(destination, out actualDestination, forceShortestPath);
 	}
 
 	public int GotoDestination(Vector3 destination, out Vector3 actualDestination)
@@ -998,14 +998,14 @@ private Weapon LoadWeapon(string assetName)
 				// Aim for the end of cover when there is no recent cover point, when the
 				// destination is on a different cover edge, or when it is itself an end of cover.
 				// Otherwise aim for an outside corner.
-				bool flag = this.mostRecentCoverPoint == null || destinationWaypoint.CoverAdjacentID != this.mostRecentCoverPoint.coverAdjacentID || ((CornerType)destinationWaypoint.GetCornerType() & CornerType.END_OF_COVER) != CornerType.NONE;
+				bool aimForEndOfCover = this.mostRecentCoverPoint == null || destinationWaypoint.CoverAdjacentID != this.mostRecentCoverPoint.coverAdjacentID || ((CornerType)destinationWaypoint.GetCornerType() & CornerType.END_OF_COVER) != CornerType.NONE;
 				// Searches from the nearby safe waypoint if one was found, else from the original.
 				// A smart corner replaces the safe waypoint. The result is null when neither is
 				// found.
-				Waypoint waypoint2 = this.FindSmartCornerOnSameEdge(waypoint ?? destinationWaypoint, (int)((!flag) ? CornerType.OUTSIDE_CORNER : CornerType.END_OF_COVER));
-				if (waypoint2 != null)
+				Waypoint smartCorner = this.FindSmartCornerOnSameEdge(waypoint ?? destinationWaypoint, (int)((!aimForEndOfCover) ? CornerType.OUTSIDE_CORNER : CornerType.END_OF_COVER));
+				if (smartCorner != null)
 				{
-					waypoint = waypoint2;
+					waypoint = smartCorner;
 				}
 				result = waypoint;
 			}
@@ -1028,8 +1028,8 @@ private Weapon LoadWeapon(string assetName)
 		{
 			actualDestination = destination;
 		}
-		List<GameObject> list;
-		return this.CalculatePath(actualDestination, forceShortestPath, useKnownRestrictiveDoors, out list, out path);
+		List<GameObject> obstructions;
+		return this.CalculatePath(actualDestination, forceShortestPath, useKnownRestrictiveDoors, out obstructions, out path);
 	}
 
 	private void ResetPursuitWaitingDistance()
@@ -1044,8 +1044,8 @@ private Weapon LoadWeapon(string assetName)
 	private void SetPursuitWaitingDistance(float distance, float hysteresis)
 	{
 		this.pursuitWaitingDistanceSqr = distance * distance;
-		float f = distance + hysteresis;
-		this.pursuitWaitingDistanceWithHysteresisSqr = f * f;
+		float outerDistance = distance + hysteresis;
+		this.pursuitWaitingDistanceWithHysteresisSqr = outerDistance * outerDistance;
 	}
 
 	public void BeginPursuit(GameObject target)
@@ -1097,12 +1097,12 @@ private Weapon LoadWeapon(string assetName)
 
 	private bool PlanEscapePath()
 	{
-		List<Waypoint> list = new List<Waypoint>();
-		List<Door> list2 = new List<Door>();
-		bool flag = this.pathFinderEscape.CalculateEscapePath(this.currentWaypoint, this.escapeSearchRadius, this.influencee.GetAllInfluencers(), list, list2);
-		if (flag)
+		List<Waypoint> escapeWaypoints = new List<Waypoint>();
+		List<Door> escapeDoors = new List<Door>();
+		bool foundEscapePath = this.pathFinderEscape.CalculateEscapePath(this.currentWaypoint, this.escapeSearchRadius, this.influencee.GetAllInfluencers(), escapeWaypoints, escapeDoors);
+		if (foundEscapePath)
 		{
-			TraversablePath path = this.pathFinderAStar.CreateTraversablePath(list, list2, true, true);
+			TraversablePath path = this.pathFinderAStar.CreateTraversablePath(escapeWaypoints, escapeDoors, true, true);
 			this.StartTraversingPath(path);
 		}
 		// These apply even when no escape path was found. In that case the current path is kept
@@ -1111,6 +1111,6 @@ private Weapon LoadWeapon(string assetName)
 		this.pathfindOptions.ignoreCover = true;
 		this.SetRunning(true);
 		this.timeSinceLastPathfind = 0f;
-		return flag;
+		return foundEscapePath;
 	}
 }
