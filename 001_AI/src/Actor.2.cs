@@ -448,12 +448,12 @@ private Weapon LoadWeapon(string assetName)
 		bool result;
 		if (!this.PreviouslyTooFar(this.currentWaypoint, waypoint))
 		{
-			IList<Door> obstructionsToAvoid = (!this.IsInEscortProcess()) ? null : Door.UpdateDoorsUnusableDuringEscort();
-			IList<Door> obstructionsToAvoid2 = this.PathfindObstructions;
+			IList<Door> escortUnusableDoors = (!this.IsInEscortProcess()) ? null : Door.UpdateDoorsUnusableDuringEscort();
+			IList<Door> knownLockedDoors = this.PathfindObstructions;
 			List<GameObject> obstructingObjects = null;
 			// Checks by area ID, avoiding PathfindObstructions and, during escort, the
 			// escort-unusable doors.
-			bool pathExists = SceneAnalyzer.Instance.ExistPath(this.currentWaypoint.AreaID, waypoint.AreaID, obstructionsToAvoid2, obstructionsToAvoid, ref obstructingObjects);
+			bool pathExists = SceneAnalyzer.Instance.ExistPath(this.currentWaypoint.AreaID, waypoint.AreaID, knownLockedDoors, escortUnusableDoors, ref obstructingObjects);
 			if (pathExists || obstructingObjects == null)
 			{
 				closestObstruction = null;
