@@ -1076,7 +1076,7 @@ private Weapon LoadWeapon(string assetName)
 			}
 			this.SetEngagementNode(target.GetComponent<AINode>());
 			// Non-player only. 2f is a squared distance, about 1.41 units.
-			if (!this.isPlayer && this.traversalStatus == TraversalStatus.TRAVERSING && component != null && !component.IsInCaptureStruggle() && component.confinedCell == null && !this.hasRaisedGlobalThreatLevelAfterLastStimuli && sqrMagnitude > 2f && this.GetTimeSinceLastUse(7) > 16f)
+			if (!this.isPlayer && this.traversalStatus == TraversalStatus.TRAVERSING && component != null && !component.IsInCaptureStruggle() && component.confinedCell == null && !this.hasRaisedGlobalThreatLevelAfterLastStimuli && sqrMagnitude > 2f && this.GetTimeSinceLastUse((int)ActionID.Pursuit) > 16f)
 			{
 				this.PlayDialog("HopePursuing", true);
 			}
