@@ -658,8 +658,7 @@ private Weapon LoadWeapon(string assetName)
 
 	private Actor.ObstructionType ClassifyObstructionType(GameObject obstructingObject)
 	{
-		Actor.ObstructionType result = Actor.ObstructionType.LOCK;
-		return result;
+		return Actor.ObstructionType.LOCK;
 	}
 
 	/// <summary>
