@@ -95,15 +95,15 @@ public partial class Actor : MonoBehaviour {
                 Influencer influencer = null;
                 List<Influencer> allInfluencers = this.influencee.GetAllInfluencers();
                 if (allInfluencers != null && allInfluencers.Count > 0) {
-                    float num = float.PositiveInfinity;
+                    float closestInfluencerSqrDistance = float.PositiveInfinity;
                     for (int i = 0; i < allInfluencers.Count; i++) {
-                        Influencer influencer2 = allInfluencers[i];
+                        Influencer candidate = allInfluencers[i];
                         // The nearest influencer wins by squared distance. On a tie the earlier
                         // one in the list is kept.
-                        float num2 = Vector3.SqrMagnitude(waypointStart.transform.position - influencer2.transform.position);
-                        if (num2 < num) {
-                            influencer = influencer2;
-                            num = num2;
+                        float influencerSqrDistance = Vector3.SqrMagnitude(waypointStart.transform.position - candidate.transform.position);
+                        if (influencerSqrDistance < closestInfluencerSqrDistance) {
+                            influencer = candidate;
+                            closestInfluencerSqrDistance = influencerSqrDistance;
                         }
                     }
                 }
@@ -116,13 +116,13 @@ public partial class Actor : MonoBehaviour {
                     position = waypointStart.CachedTransform.position;
                 }
                 Waypoint result = null;
-                float num3 = float.PositiveInfinity;
+                float closestSqrDistance = float.PositiveInfinity;
                 for (int j = 0; j < list.Count; j++) {
                     Waypoint waypoint = list[j];
-                    float num4 = Vector3.SqrMagnitude(waypoint.CachedTransform.position - position);
-                    if (num4 < num3) {
+                    float sqrDistance = Vector3.SqrMagnitude(waypoint.CachedTransform.position - position);
+                    if (sqrDistance < closestSqrDistance) {
                         result = waypoint;
-                        num3 = num4;
+                        closestSqrDistance = sqrDistance;
                     }
                 }
                 return result;
@@ -144,9 +144,9 @@ public partial class Actor : MonoBehaviour {
     /// </summary>
     private void CalculateCurrentHeightNormalized() {
         if (this.currentAnimationStateInfo[0].TagHash != AnimHashes.cornerPeek) {
-            float num = this.initialColliderHeight - 0.8f;
-            float num2 = this.GetCurrentCapsuleHeight() - 0.8f;
-            float num3 = num2 / num;
+            float heightRange = this.initialColliderHeight - 0.8f;
+            float heightAboveCrouch = this.GetCurrentCapsuleHeight() - 0.8f;
+            float num3 = heightAboveCrouch / heightRange;
             this.currentHeightNormalized = Mathf.Clamp01(num3);
         }
     }
@@ -175,8 +175,8 @@ public partial class Actor : MonoBehaviour {
                 }
                 this.animator.SetBool(AnimHashes.startled, this.becameStartled);
             }
-            float num = this.GetTargetThreatParameter();
-            this.animator.SetFloat(AnimHashes.threatLevel, num, 0.6f, deltaTime);
+            float threatParameter = this.GetTargetThreatParameter();
+            this.animator.SetFloat(AnimHashes.threatLevel, threatParameter, 0.6f, deltaTime);
             this.animator.SetFloat(AnimHashes.walkRunBlend, this.walkRunBlend);
             for (int i = 0; i < moveAnimationMods.Modulators.Length; i++) {
                 MoveAnimationModulator moveAnimationModulator = moveAnimationMods.Modulators[i];
@@ -261,12 +261,12 @@ public partial class Actor : MonoBehaviour {
         // Confinement to a cell forces SAFE. The enum's numeric value becomes the animator
         // parameter.
         Actor.PerceivedSafetyLevel perceivedSafetyLevel = (!this.isConfinedToCell) ? this.currentPerception.perceivedThreatLevel : PerceivedSafetyLevel.SAFE;
-        float num = (float)perceivedSafetyLevel;
+        float threatParameter = (float)perceivedSafetyLevel;
         // A lowered capsule playing standingForward raises the threat level to at least 1.
-        if (num < 1f && this.currentHeightNormalized < 0.90f && this.IsPlayingAnimationTag(AnimHashes.standingForward, 0)) {
-            num = 1f;
+        if (threatParameter < 1f && this.currentHeightNormalized < 0.90f && this.IsPlayingAnimationTag(AnimHashes.standingForward, 0)) {
+            threatParameter = 1f;
         }
-        return num;
+        return threatParameter;
     }
 
     private void UpdateFlagsBasedOnAnimations(float deltaTime) {
@@ -337,19 +337,19 @@ public partial class Actor : MonoBehaviour {
                 this.respectAnimationRotation |= flag;
                 // MatchTarget starts once per turn, and only for non-cover turns without gamepad.
                 if (!this.coverTurn && !this.IsGamepadPlayer() && !this.startedMatchTargetForTurn && !this.animator.isMatchingTarget) {
-                    float num;
-                    float weight;
+                    float positionWeight;
+                    float rotationWeight;
                     Vector3 position = this.transform.position;
-                    num = 0f;
-                    weight = 1f;
+                    positionWeight = 0f;
+                    rotationWeight = 1f;
                     float normalizedTime = this.animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
-                    float f = this.animator.GetFloat(AnimHashes.matchEnd);
+                    float matchEnd = this.animator.GetFloat(AnimHashes.matchEnd);
                     // A matchEnd parameter above 0.1 is used as the end time, clamped to 1.
                     // Otherwise timeToDelayFollowHandshake is used.
-                    float matchEndNormalized = (f > 0.10f) ? Mathf.Clamp01(f) : this.timeToDelayFollowHandshake;
+                    float matchEndNormalized = (matchEnd > 0.10f) ? Mathf.Clamp01(matchEnd) : this.timeToDelayFollowHandshake;
                     // The mask has zero position weight and rotation weight 1, so only the root
                     // rotation is matched to the captured heading.
-                    this.animator.MatchTarget(position, Quaternion.LookRotation(this.animationTurnTargetHeading, Vector3.up), AvatarTarget.Root, new MatchTargetWeightMask(new Vector3(num, 0f, num), weight), normalizedTime, matchEndNormalized);
+                    this.animator.MatchTarget(position, Quaternion.LookRotation(this.animationTurnTargetHeading, Vector3.up), AvatarTarget.Root, new MatchTargetWeightMask(new Vector3(positionWeight, 0f, positionWeight), rotationWeight), normalizedTime, matchEndNormalized);
                     this.startedMatchTargetForTurn = true;
                 }
             }
@@ -650,8 +650,8 @@ public partial class Actor : MonoBehaviour {
             // A capsule taller than 1.30 reacts to cover within 6 m (36 is 6 squared). Once
             // lowered it uses distToCareAboutNextCoverWithHysteresisSqr instead, so the approach
             // state does not flicker at the boundary.
-            float num = (this.GetCurrentCapsuleHeight() > 1.30f) ? 36f : this.distToCareAboutNextCoverWithHysteresisSqr;
-            result = (sqrMagnitude < num);
+            float careDistanceSqr = (this.GetCurrentCapsuleHeight() > 1.30f) ? 36f : this.distToCareAboutNextCoverWithHysteresisSqr;
+            result = (sqrMagnitude < careDistanceSqr);
         } else {
             result = false;
         }
@@ -662,26 +662,26 @@ public partial class Actor : MonoBehaviour {
         this.coverDetector.DetectAdjacentCoverObjects(this.initialColliderHeight, initialColliderCenterY);
         List<CoverDetector.AdjacentObject> listAdjacentCoverObjects = this.coverDetector.GetAdjacentObjects();
         if (listAdjacentCoverObjects != null && listAdjacentCoverObjects.Count > 0) {
-            // The baseline is nextCoverHeight. If no adjacent object gives a lower target, flag
+            // The baseline is nextCoverHeight. If no adjacent object gives a lower target, noLowerTarget
             // stays true and the baseline itself is mapped through DetermineTargetCapsuleHeight.
-            float num = this.nextCoverHeight;
-            bool flag = true;
+            float lowestTargetHeight = this.nextCoverHeight;
+            bool noLowerTarget = true;
             for (int i = 0; i < listAdjacentCoverObjects.Count; i++) {
                 CoverDetector.AdjacentObject adjacentObject = listAdjacentCoverObjects[i];
                 float adjacentObjectHeight = this.coverDetector.GetAdjacentObjectHeight(adjacentObject, this.initialColliderHeight);
-                float num2 = this.DetermineTargetCapsuleHeight(adjacentObjectHeight);
-                if (num2 < num) {
-                    num = num2;
-                    flag = false;
+                float targetHeight = this.DetermineTargetCapsuleHeight(adjacentObjectHeight);
+                if (targetHeight < lowestTargetHeight) {
+                    lowestTargetHeight = targetHeight;
+                    noLowerTarget = false;
                     // DetermineTargetCapsuleHeight only returns initial height, 0.8 or the current
                     // height, so anything under 0.85 means crouch has been found and nothing lower
                     // can follow.
-                    if (num < 0.85f) {
+                    if (lowestTargetHeight < 0.85f) {
                         break;
                     }
                 }
             }
-            if (!flag) {
+            if (!noLowerTarget) {
                 // Each frame casts one vote: -1 when the lowest target is within
                 // soundEventResetThreshold of 0.8, +1 otherwise. When the timer runs out, the sign
                 // of the tally picks crouched (0.8) or standing height, and a tie keeps the
@@ -689,7 +689,7 @@ public partial class Actor : MonoBehaviour {
                 // one interval with 20 crouch votes and 10 stand votes the tally is -10, so the
                 // height becomes 0.8. The first frame in cover has the timer at 0, so a single
                 // vote decides at once.
-                int value = (!MathAux.Approx(num, 0.8f, soundEventResetThreshold)) ? 1 : -1;
+                int value = (!MathAux.Approx(lowestTargetHeight, 0.8f, soundEventResetThreshold)) ? 1 : -1;
                 this.coverHeightMeasurementCountDifference += value;
                 if (this.coverHeightEvaluationTimer < Mathf.Epsilon) {
                     if (this.coverHeightMeasurementCountDifference < 0) {
@@ -708,7 +708,7 @@ public partial class Actor : MonoBehaviour {
                     this.coverHeightEvaluationTimer -= UnityEngine.Time.deltaTime;
                 }
             } else {
-                this.desiredCapsuleHeight = this.DetermineTargetCapsuleHeight(num);
+                this.desiredCapsuleHeight = this.DetermineTargetCapsuleHeight(lowestTargetHeight);
                 this.coverHeightEvaluationTimer = 0f;
             }
         } else {
@@ -755,15 +755,15 @@ public partial class Actor : MonoBehaviour {
     public void UpdateCrawlCoverStatus() {
         if (this.CanTakeCover()) {
             int navigationCollisionLayers = RepubliqueCollision.NavigationCollisionLayers;
-            float num = this.GetCapsuleRadius() + 0.1f;
+            float probeRadius = this.GetCapsuleRadius() + 0.1f;
             if (this.traversalStatus == TraversalStatus.TRAVERSING && this.nextDestination != null && this.nextDestination.crawlCover) {
-                Vector3 a = this.nextDestination.position - this.transform.position;
-                a.y = 0f;
+                Vector3 toDestination = this.nextDestination.position - this.transform.position;
+                toDestination.y = 0f;
                 // Horizontal distance only: 6 m or more from crawl-cover destination clears crawl
                 // status.
-                if (a.sqrMagnitude >= 36f) {
+                if (toDestination.sqrMagnitude >= 36f) {
                     this.crawlCoverStatus = CrawlCoverStatus.NotInCrawlCover;
-                } else if (this.crawlCoverStatus == CrawlCoverStatus.InCrawlCover || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, num, navigationCollisionLayers)) {
+                } else if (this.crawlCoverStatus == CrawlCoverStatus.InCrawlCover || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, probeRadius, navigationCollisionLayers)) {
                     this.crawlCoverStatus = CrawlCoverStatus.InCrawlCover;
                 } else if (this.crawlCoverStatus == CrawlCoverStatus.EnteringCrawlCover || this.coverDetector.TestIsEnteringCrawlCover(this.transform.position, this.transform.forward, Vector3.up, this.initialColliderHeight, 0.5f, navigationCollisionLayers)) {
                     this.crawlCoverStatus = CrawlCoverStatus.EnteringCrawlCover;
@@ -774,7 +774,7 @@ public partial class Actor : MonoBehaviour {
                 if (this.IsCrawling()) {
                     // Off the crawl route, crawl persists while using air-duct cover or while
                     // still under cover.
-                    if (this._airDuctUsageState != AirDuct.AirDuctUsageState.NONE || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, num, navigationCollisionLayers)) {
+                    if (this._airDuctUsageState != AirDuct.AirDuctUsageState.NONE || this.coverDetector.TestIsUnderCrawlCover(this.transform.position, this.transform.forward, this.initialColliderHeight, probeRadius, navigationCollisionLayers)) {
                         this.crawlCoverStatus = CrawlCoverStatus.InCrawlCover;
                         return;
                     }
