@@ -110,8 +110,7 @@ public partial class Actor : MonoBehaviour {
                 if (influencer != null) {
                     influencer.UpdatePrediction();
                     Waypoint farthestValidPrediction = influencer.GetInfluencePrediction().GetFarthestValidPrediction();
-                    Vector3 vector = (farthestValidPrediction != null) ? farthestValidPrediction.transform.position : influencer.transform.position;
-                    position = vector;
+                    position = (farthestValidPrediction != null) ? farthestValidPrediction.transform.position : influencer.transform.position;
                 } else {
                     position = waypointStart.CachedTransform.position;
                 }
@@ -146,8 +145,7 @@ public partial class Actor : MonoBehaviour {
         if (this.currentAnimationStateInfo[0].TagHash != AnimHashes.cornerPeek) {
             float heightRange = this.initialColliderHeight - 0.8f;
             float heightAboveCrouch = this.GetCurrentCapsuleHeight() - 0.8f;
-            float num3 = heightAboveCrouch / heightRange;
-            this.currentHeightNormalized = Mathf.Clamp01(num3);
+            this.currentHeightNormalized = Mathf.Clamp01(heightAboveCrouch / heightRange);
         }
     }
 
@@ -329,19 +327,16 @@ public partial class Actor : MonoBehaviour {
     }
 
     private void UpdateFlagsBasedOnTurnAnimations() {
-        bool flag = true;
         if (this.IsPlayingTurnAnimation(true)) {
             if (this.animator.IsInTransition(0)) {
                 this.respectAnimationRotation |= (this.coverTurn || this.IsGamepadPlayer());
             } else {
-                this.respectAnimationRotation |= flag;
+                this.respectAnimationRotation |= true;
                 // MatchTarget starts once per turn, and only for non-cover turns without gamepad.
                 if (!this.coverTurn && !this.IsGamepadPlayer() && !this.startedMatchTargetForTurn && !this.animator.isMatchingTarget) {
-                    float positionWeight;
-                    float rotationWeight;
+                    float positionWeight = 0f;
+                    float rotationWeight = 1f;
                     Vector3 position = this.transform.position;
-                    positionWeight = 0f;
-                    rotationWeight = 1f;
                     float normalizedTime = this.animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
                     float matchEnd = this.animator.GetFloat(AnimHashes.matchEnd);
                     // A matchEnd parameter above 0.1 is used as the end time, clamped to 1.
@@ -456,13 +451,11 @@ public partial class Actor : MonoBehaviour {
     }
 
     public bool IsPlayingAnimationTag(int animationTag, int animationLayer = 0) {
-        bool result = this.IsPlayingAnimationTag(animationTag, animationLayer, out float num, false);
-        return result;
+        return this.IsPlayingAnimationTag(animationTag, animationLayer, out _, false);
     }
 
     public bool IsPlayingAnimationTag(int animationTag, int animationLayer, bool mustBeCurrentAnimation) {
-        bool result = this.IsPlayingAnimationTag(animationTag, animationLayer, out float num, mustBeCurrentAnimation);
-        return result;
+        return this.IsPlayingAnimationTag(animationTag, animationLayer, out _, mustBeCurrentAnimation);
     }
 
     /// <summary>
@@ -490,13 +483,11 @@ public partial class Actor : MonoBehaviour {
     }
 
     public bool IsPlayingAnimationName(int animationName, int animationLayer) {
-        bool result = this.IsPlayingAnimationName(animationName, animationLayer, out float num, false);
-        return result;
+        return this.IsPlayingAnimationName(animationName, animationLayer, out _, false);
     }
 
     public bool IsPlayingAnimationName(int animationName, int animationLayer, bool mustBeCurrentAnimation) {
-        bool result = this.IsPlayingAnimationName(animationName, animationLayer, out float num, mustBeCurrentAnimation);
-        return result;
+        return this.IsPlayingAnimationName(animationName, animationLayer, out _, mustBeCurrentAnimation);
     }
 
     public bool IsPlayingAnimationName(int animationName, int animationLayer, out float normalizedTime, bool mustBeCurrentAnimation) {
