@@ -245,17 +245,17 @@ public partial class Actor : MonoBehaviour
         {
             // Picks the engagement alignment nearest in the horizontal plane. Ties keep the
             // earlier entry. An empty list yields NONE.
-            float num = float.PositiveInfinity;
+            float closestSqrDist = float.PositiveInfinity;
             List<AlignmentNode> engagementAlignments = component.GetEngagementAlignments();
             alignmentSelected = null;
             int count = engagementAlignments.Count;
             for (int i = 0; i < count; i++)
             {
                 float sqrDist = MathAux.SqrMagnitudeIgnoreY(positionReference, engagementAlignments[i].transform.position);
-                if (sqrDist < num)
+                if (sqrDist < closestSqrDist)
                 {
                     alignmentSelected = engagementAlignments[i];
-                    num = sqrDist;
+                    closestSqrDist = sqrDist;
                 }
             }
             if (alignmentSelected != null)
@@ -624,14 +624,14 @@ public partial class Actor : MonoBehaviour
             // An Int-driven animation gets 1 when the container holds items and 2 when it is
             // empty. Other kinds play only when there are items. Otherwise the animation is left
             // null, and UpdateUseItemContainer falls back to its timeline.
-            bool flag = itemContainerPOI.ItemContainer.GetItemCount() > 0;
+            bool hasItems = itemContainerPOI.ItemContainer.GetItemCount() > 0;
             if (playbackData.PlayType == AnimParameterType.Int)
             {
-                int value = flag ? 1 : 2;
+                int value = hasItems ? 1 : 2;
                 this.animator.SetInteger(playbackData.ParameterHash, value);
                 this.itemContainerAnimation = playbackData;
             }
-            else if (flag)
+            else if (hasItems)
             {
                 this.PlayAnimation(playbackData);
                 this.itemContainerAnimation = playbackData;
@@ -659,10 +659,10 @@ public partial class Actor : MonoBehaviour
         {
             if (!this.pickedUpItemsOnContainer)
             {
-                float @float = this.animator.GetFloat(AnimHashes.pickedUpItem);
+                float pickedUpItem = this.animator.GetFloat(AnimHashes.pickedUpItem);
                 // The animation curve signals the pickup moment. The flag makes it happen once per
                 // use.
-                if (@float > 0.25f)
+                if (pickedUpItem > 0.25f)
                 {
                     this.PickUpItemsFromContainer(itemContainerPOI);
                 }
@@ -770,10 +770,10 @@ public partial class Actor : MonoBehaviour
                 // seconds are converted first. For example, 0.25 s over a 2 s state gives 0.125. A
                 // zero-length state makes the division infinite, and the animation then plays
                 // without blending.
-                float num = playback.CrossfadeTime / this.animator.GetCurrentAnimatorStateInfo(0).length;
-                if (!float.IsInfinity(num))
+                float crossfadeFraction = playback.CrossfadeTime / this.animator.GetCurrentAnimatorStateInfo(0).length;
+                if (!float.IsInfinity(crossfadeFraction))
                 {
-                    this.animator.CrossFade(playback.NameHash, num, 0, 0f);
+                    this.animator.CrossFade(playback.NameHash, crossfadeFraction, 0, 0f);
                 }
                 else
                 {
@@ -839,14 +839,12 @@ public partial class Actor : MonoBehaviour
 
     public bool IsPlayingAnimation(IAnimationPlaybackData anim, bool currentOnly = false)
     {
-        float num;
-        return this.IsPlayingAnimation(anim, 0, out num, currentOnly);
+        return this.IsPlayingAnimation(anim, 0, out _, currentOnly);
     }
 
     public bool IsPlayingAnimation(IAnimationPlaybackData anim, int layer, bool currentOnly = false)
     {
-        float num;
-        return this.IsPlayingAnimation(anim, layer, out num, currentOnly);
+        return this.IsPlayingAnimation(anim, layer, out _, currentOnly);
     }
 
     public bool IsPlayingAnimation(IAnimationPlaybackData anim, int layer, out float n, bool currentOnly = false)
@@ -907,7 +905,7 @@ public partial class Actor : MonoBehaviour
     {
         if (this.targetAINode != null)
         {
-            bool flag = true;
+            bool dropEngagementNode = true;
             // The engagement node is kept only if some step of the new plan still refers to its
             // object, through property 0 while engaging or through property 11 or 13. When
             // property 0 is present and points elsewhere, 11 and 13 are not checked for that step.
@@ -922,7 +920,7 @@ public partial class Actor : MonoBehaviour
                     {
                         if (!(this.targetAINode == null) && this.engagementStatus == Actor.EngagementStatus.ENGAGING && worldStateProperty.contextualData == this.targetAINode.gameObject)
                         {
-                            flag = false;
+                            dropEngagementNode = false;
                         }
                     }
                     else if (this.targetAINode != null)
@@ -930,20 +928,20 @@ public partial class Actor : MonoBehaviour
                         worldStateProperty = worldState.GetWorldStateProperty(11);
                         if (worldStateProperty != null && worldStateProperty.contextualData == this.targetAINode.gameObject)
                         {
-                            flag = false;
+                            dropEngagementNode = false;
                         }
                         else
                         {
                             worldStateProperty = worldState.GetWorldStateProperty(13);
                             if (worldStateProperty != null && worldStateProperty.contextualData == this.targetAINode.gameObject)
                             {
-                                flag = false;
+                                dropEngagementNode = false;
                             }
                         }
                     }
                 }
             }
-            if (flag)
+            if (dropEngagementNode)
             {
                 this.SetEngagementNode(null);
             }
@@ -978,8 +976,8 @@ public partial class Actor : MonoBehaviour
                             {
                                 // Melee position uses a slightly larger value in or entering cover
                                 // (1.69 vs 1.44). Spray uses the weapon's squared range.
-                                float num = (!this.EnteringOrInCover()) ? 1.44f : 1.6899998f;
-                                result = !this.CheckInPositionToDoMeleeAttack(component, num);
+                                float meleeRangeSqr = (!this.EnteringOrInCover()) ? 1.44f : 1.6899998f;
+                                result = !this.CheckInPositionToDoMeleeAttack(component, meleeRangeSqr);
                                 break;
                             }
                         case Weapon.AnimationType.Spray:
