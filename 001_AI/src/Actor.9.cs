@@ -907,15 +907,16 @@ public partial class Actor : MonoBehaviour
         {
             bool dropEngagementNode = true;
             // The engagement node is kept only if some step of the new plan still refers to its
-            // object, through property 0 while engaging or through property 11 or 13. When
-            // property 0 is present and points elsewhere, 11 and 13 are not checked for that step.
+            // object, through AtTargetPosition while engaging or through TargetFollowed or Struggle.
+            // When AtTargetPosition is present and points elsewhere, the other two are not checked
+            // for that step.
             for (int i = 0; i < newPlan.Count; i++)
             {
                 PlanStep planStep = newPlan[i];
                 WorldState worldState = planStep.worldState;
                 if (worldState != null)
                 {
-                    WorldStateProperty worldStateProperty = worldState.GetWorldStateProperty(0);
+                    WorldStateProperty worldStateProperty = worldState.GetWorldStateProperty(PROPERTY_KEY.AtTargetPosition);
                     if (worldStateProperty != null)
                     {
                         if (!(this.targetAINode == null) && this.engagementStatus == Actor.EngagementStatus.ENGAGING && worldStateProperty.contextualData == this.targetAINode.gameObject)
@@ -925,14 +926,14 @@ public partial class Actor : MonoBehaviour
                     }
                     else if (this.targetAINode != null)
                     {
-                        worldStateProperty = worldState.GetWorldStateProperty(11);
+                        worldStateProperty = worldState.GetWorldStateProperty(PROPERTY_KEY.TargetFollowed);
                         if (worldStateProperty != null && worldStateProperty.contextualData == this.targetAINode.gameObject)
                         {
                             dropEngagementNode = false;
                         }
                         else
                         {
-                            worldStateProperty = worldState.GetWorldStateProperty(13);
+                            worldStateProperty = worldState.GetWorldStateProperty(PROPERTY_KEY.Struggle);
                             if (worldStateProperty != null && worldStateProperty.contextualData == this.targetAINode.gameObject)
                             {
                                 dropEngagementNode = false;

@@ -45,8 +45,7 @@ namespace AI
 		public override bool ValidateContextPreconditions(Actor context, WorldState goal)
 		{
 			bool isValid;
-			// Reads index 0, so the target must be the goal's first property.
-			WorldStateProperty goalPos = goal.GetWorldStateProperty(0); // Goal position only has one world state property
+			WorldStateProperty goalPos = goal.GetWorldStateProperty(PROPERTY_KEY.AtTargetPosition); // Goal position only has one world state property
 			
 			if ( goalPos != null )
 			{
