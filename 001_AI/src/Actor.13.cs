@@ -91,17 +91,17 @@ public partial class Actor : MonoBehaviour
 	{
 		if (this.traversalStatus == TraversalStatus.TRAVERSING || this.traversalStatus == TraversalStatus.WAITING)
 		{
-			Vector3 vector;
-			if (this.GetCurrentDestination(out vector))
+			Vector3 currentDestination;
+			if (this.GetCurrentDestination(out currentDestination))
 			{
 				// Heights are ignored only when within 3 of each other, so a different floor still
 				// fails; points must then match within 0.1.
-				if (test2D && MathAux.Approx(destinationCheck.y, vector.y, 3f))
+				if (test2D && MathAux.Approx(destinationCheck.y, currentDestination.y, 3f))
 				{
 					destinationCheck.y = 0f;
-					vector.y = 0f;
+					currentDestination.y = 0f;
 				}
-				return MathAux.Approx(destinationCheck, vector, 0.1f);
+				return MathAux.Approx(destinationCheck, currentDestination, 0.1f);
 			}
 		}
 		return false;
@@ -219,13 +219,13 @@ public partial class Actor : MonoBehaviour
 					// from the sheet falls back to the generic line.
 					if (component.IsHidingSpot && this.currentPerception.perceivedThreatLevel < Actor.PerceivedSafetyLevel.IN_DANGER)
 					{
-						string text;
-						bool cueForWalkingToHidingSpot = HopeDialogIds.GetCueForWalkingToHidingSpot(component.HidingSpotType, out text);
+						string walkToCue;
+						bool cueForWalkingToHidingSpot = HopeDialogIds.GetCueForWalkingToHidingSpot(component.HidingSpotType, out walkToCue);
 						if (cueForWalkingToHidingSpot)
 						{
-							if (DialogManager.DoesCueExist(this.wildDialogSheet, text))
+							if (DialogManager.DoesCueExist(this.wildDialogSheet, walkToCue))
 							{
-								this.PlayDialog(text);
+								this.PlayDialog(walkToCue);
 							}
 							else
 							{
@@ -458,11 +458,11 @@ public partial class Actor : MonoBehaviour
 	
 	private void UltratechApproachingCorner()
 	{
-		bool flag = this.traversalStatus == TraversalStatus.TRAVERSING || this.traversalStatus == TraversalStatus.WAITING;
-		float num;
+		bool isMoving = this.traversalStatus == TraversalStatus.TRAVERSING || this.traversalStatus == TraversalStatus.WAITING;
+		float distanceToCorner;
 		// Only codes 0, 4 and 5 act here; the rest leave the state at APPROACHING_CORNER so the
 		// test repeats next update.
-		switch (this.TestPeekAlignment(out num))
+		switch (this.TestPeekAlignment(out distanceToCorner))
 		{
 		case 0:
 			// A peek requested through TryToPeek starts straight away, skipping the threat and
@@ -474,7 +474,7 @@ public partial class Actor : MonoBehaviour
 			}
 			else if (this.currentPerception.perceivedThreatLevel < Actor.PerceivedSafetyLevel.IN_DANGER)
 			{
-				if (this.CouldSeeAThreatAroundCorner(this.coverFacing, num, false))
+				if (this.CouldSeeAThreatAroundCorner(this.coverFacing, distanceToCorner, false))
 				{
 					if (!this.TooCloseToInfluencerToPeek())
 					{
@@ -499,7 +499,7 @@ public partial class Actor : MonoBehaviour
 		case 5:
 			// Too near or too far only cancels once the actor has stopped moving, so a corner
 			// still being walked toward keeps the peek pending.
-			if (!flag)
+			if (!isMoving)
 			{
 				this.ResetUltratech();
 			}
@@ -521,8 +521,8 @@ public partial class Actor : MonoBehaviour
 		// (distance is then infinity), 2 no outside corner ahead, 3 the corner is a door, 0 the
 		// corner lies strictly between the minimum and maximum peek distance, 4 it is at or past
 		// the maximum, 5 it is at or inside the minimum.
-		float num = MathAux.AngleSignedInDegrees(base.transform.right * this.CoverFacingToFloat() * -1f, this.mostRecentCoverNormal, base.transform.up);
-		if (Mathf.Abs(num) < 10f)
+		float coverNormalAngle = MathAux.AngleSignedInDegrees(base.transform.right * this.CoverFacingToFloat() * -1f, this.mostRecentCoverNormal, base.transform.up);
+		if (Mathf.Abs(coverNormalAngle) < 10f)
 		{
 			DoorCollider doorCollider;
 			if (this.IsFacingOutsideCorner(this.coverFacing, out distanceToCornerInFront, out doorCollider))
@@ -555,13 +555,13 @@ public partial class Actor : MonoBehaviour
 			for (int i = 0; i < allInfluencers.Count; i++)
 			{
 				Influencer influencer = allInfluencers[i];
-				Vector3 vector = base.transform.position - influencer.transform.position;
-				bool flag = Vector3.Dot(influencer.transform.forward, vector) > 0f;
-				float num = Vector3.SqrMagnitude(vector);
+				Vector3 fromInfluencer = base.transform.position - influencer.transform.position;
+				bool inFront = Vector3.Dot(influencer.transform.forward, fromInfluencer) > 0f;
+				float sqrDistance = Vector3.SqrMagnitude(fromInfluencer);
 				// Squared radii: 16 (4 units) when this actor is in front of the influencer, 4 (2
 				// units) when beside or behind it.
-				float num2 = (!flag) ? 4f : 16f;
-				if (num < num2)
+				float minSqrDistance = (!inFront) ? 4f : 16f;
+				if (sqrDistance < minSqrDistance)
 				{
 					return true;
 				}
@@ -582,21 +582,21 @@ public partial class Actor : MonoBehaviour
 				float sightDistanceSqr = this.sensors.SightDistanceSqr;
 				// Assumed view direction: a 25% blend from facing away from the waypoint toward
 				// the cover side.
-				Vector3 a = Vector3.Lerp(-this.currentWaypoint.transform.forward, this.currentWaypoint.transform.right * this.CoverFacingToFloat(), 0.25f);
+				Vector3 viewDirection = Vector3.Lerp(-this.currentWaypoint.transform.forward, this.currentWaypoint.transform.right * this.CoverFacingToFloat(), 0.25f);
 				// Probe point sits 0.3 beyond the corner, raised to sensor height so the sight
 				// line starts where the eyes would be.
-				Vector3 b = base.transform.position + base.transform.right * this.LeftRightFacingToFloat(testFacing) * (distanceToCorner + 0.3f);
-				b.y = this.sensors.transform.position.y;
+				Vector3 probePoint = base.transform.position + base.transform.right * this.LeftRightFacingToFloat(testFacing) * (distanceToCorner + 0.3f);
+				probePoint.y = this.sensors.transform.position.y;
 				for (int i = 0; i < allInfluencers.Count; i++)
 				{
 					Influencer influencer = allInfluencers[i];
-					Vector3 vector = influencer.transform.position - b;
-					vector.y = 0f;
-					float num = Vector3.Angle(a, vector);
-					if (num < horizontalSightAngle)
+					Vector3 toInfluencer = influencer.transform.position - probePoint;
+					toInfluencer.y = 0f;
+					float angle = Vector3.Angle(viewDirection, toInfluencer);
+					if (angle < horizontalSightAngle)
 					{
-						float num2 = Vector3.SqrMagnitude(vector);
-						if (num2 < sightDistanceSqr)
+						float sqrDistance = Vector3.SqrMagnitude(toInfluencer);
+						if (sqrDistance < sightDistanceSqr)
 						{
 							if (this.IsTargetAThreat(influencer.gameObject))
 							{
@@ -604,9 +604,9 @@ public partial class Actor : MonoBehaviour
 								{
 									// Sight is tested to 1.6 above the influencer's feet; any
 									// blocking hit on the sight layers means not visible.
-									Vector3 b2 = influencer.transform.position + Vector3.up * 1.6f;
+									Vector3 sightTarget = influencer.transform.position + Vector3.up * 1.6f;
 									RaycastHit raycastHit;
-									if (!Physics.Linecast(b, b2, out raycastHit, RepubliqueCollision.BlockActorSightLayers))
+									if (!Physics.Linecast(probePoint, sightTarget, out raycastHit, RepubliqueCollision.BlockActorSightLayers))
 									{
 										return true;
 									}
@@ -629,13 +629,12 @@ public partial class Actor : MonoBehaviour
 	
 	private void UltratechStartingPeek()
 	{
-		float num;
-		if (this.IsPlayingAnimationTag(AnimHashes.cornerPeek, 0, out num, true))
+		if (this.IsPlayingAnimationTag(AnimHashes.cornerPeek, 0, out _, true))
 		{
-			float @float = this.animator.GetFloat(AnimHashes.ultratech);
+			float ultratech = this.animator.GetFloat(AnimHashes.ultratech);
 			// The ultratech parameter above 0.1 marks the peek as actually showing; if the clip
 			// ends first the sequence finishes without peeking.
-			if (@float > 0.1f)
+			if (ultratech > 0.1f)
 			{
 				this.EnterUltratechState(Actor.UltratechState.PEEKING);
 			}
@@ -673,15 +672,15 @@ public partial class Actor : MonoBehaviour
 	
 	private void UltratechPeeking()
 	{
-		float @float = this.animator.GetFloat(AnimHashes.ultratech);
-		if (@float > 0.1f)
+		float ultratech = this.animator.GetFloat(AnimHashes.ultratech);
+		if (ultratech > 0.1f)
 		{
 			this.ultratechSawGuardTooFar = false;
 			List<Sensors.CachedObjectComponents> objectsDetected = this.sensors.GetObjectsDetected();
 			if (objectsDetected != null)
 			{
-				bool flag = false;
-				bool flag2 = false;
+				bool sawTarget = false;
+				bool sawOther = false;
 				for (int i = 0; i < objectsDetected.Count; i++)
 				{
 					Sensors.CachedObjectComponents cachedObjectComponents = objectsDetected[i];
@@ -689,27 +688,27 @@ public partial class Actor : MonoBehaviour
 					Actor actor = cachedObjectComponents.actor;
 					if (actor != null && !actor.IsPlayer() && !actor.IsIncapacitated() && this.sensors.IsTargetVisible(gameObject))
 					{
-						float num = Vector3.SqrMagnitude(this._cachedTransform.position - cachedObjectComponents.transform.position);
+						float sqrDistance = Vector3.SqrMagnitude(this._cachedTransform.position - cachedObjectComponents.transform.position);
 						// 49 is 7 units squared; farther visible actors only set the too-far flag.
-						if (num < 49f)
+						if (sqrDistance < 49f)
 						{
 							// While not attacking, any actor noticed in the last 0.5 seconds
 							// triggers SAW_OTHER; while attacking, only the goal target gives
 							// SAW_TARGET, which takes precedence over SAW_OTHER below.
 							if (this.attackingStatus == AttackingStatus.NOT_ATTACKING)
 							{
-								flag2 = this.sensors.BecameAwareOfActorRecently(actor, 0.5f);
+								sawOther = this.sensors.BecameAwareOfActorRecently(actor, 0.5f);
 							}
-							else if (num < 49f && this.attackingStatus != AttackingStatus.COMPLETED_ATTACKING)
+							else if (sqrDistance < 49f && this.attackingStatus != AttackingStatus.COMPLETED_ATTACKING)
 							{
 								GameObject goalTarget = this.GetGoalTarget();
 								if (goalTarget == gameObject)
 								{
-									flag = true;
+									sawTarget = true;
 								}
 								else
 								{
-									flag2 = this.sensors.BecameAwareOfActorRecently(actor, 0.5f);
+									sawOther = this.sensors.BecameAwareOfActorRecently(actor, 0.5f);
 								}
 							}
 						}
@@ -719,11 +718,11 @@ public partial class Actor : MonoBehaviour
 						}
 					}
 				}
-				if (flag)
+				if (sawTarget)
 				{
 					this.EnterUltratechState(Actor.UltratechState.SAW_TARGET);
 				}
-				else if (flag2)
+				else if (sawOther)
 				{
 					this.EnterUltratechState(Actor.UltratechState.SAW_OTHER);
 				}
@@ -825,23 +824,23 @@ public partial class Actor : MonoBehaviour
 		ProfileHelper.BeginiOSSample("UpdateObstacleAvoidance");
 		if (this.obstacleAvoidanceTrigger != null && this.ShouldDetectAvoidanceScenarios() && this.nextDestination != null && this.obstacleAvoidanceTrigger.ActorsInTrigger.Count > 0)
 		{
-			bool flag;
+			bool closeOrFacingDestination;
 			Vector3 toDestination = this.nextDestination.position - base.transform.position;
 			if (toDestination.y < 1f)
 			{
 				// Close counts as under 0.4 horizontally (0.16 squared) and less than 1 above;
 				// otherwise the actor must face within 15 degrees of the destination.
-				flag = (MathAux.SqrMagnitudeIgnoreY(toDestination) < 0.16000001f);
+				closeOrFacingDestination = (MathAux.SqrMagnitudeIgnoreY(toDestination) < 0.16000001f);
 			}
 			else
 			{
-				flag = false;
+				closeOrFacingDestination = false;
 			}
-			if (!flag)
+			if (!closeOrFacingDestination)
 			{
-				flag = (Vector3.Angle(base.transform.forward, toDestination) < 15f);
+				closeOrFacingDestination = (Vector3.Angle(base.transform.forward, toDestination) < 15f);
 			}
-			if (flag)
+			if (closeOrFacingDestination)
 			{
 				for (int i = 0; i < this.obstacleAvoidanceTrigger.ActorsInTrigger.Count; i++)
 				{
@@ -874,7 +873,7 @@ public partial class Actor : MonoBehaviour
 	{
 		// Clearance is both capsule radii combined, for example 0.3 + 0.3 gives 0.6.
 		float moveDistance = this.GetCapsuleRadius() + other.GetCapsuleRadius();
-		bool flag = this.CanMoveOutOfWayOfOthers();
+		bool canMoveAside = this.CanMoveOutOfWayOfOthers();
 		if (scenario == ObstacleAvoidance.Scenario.STANDING_ON_DESTINATION)
 		{
 			other.MoveOutOfActorsWay(this, moveDistance);
@@ -883,11 +882,11 @@ public partial class Actor : MonoBehaviour
 		{
 			// This actor moves first when allowed; then the other is asked to move; if both fail,
 			// each shifts by its own radius so together they clear the full gap.
-			if (!flag || !this.AvoidActorOnPathpoints(other, moveDistance, obstructedPathpoints))
+			if (!canMoveAside || !this.AvoidActorOnPathpoints(other, moveDistance, obstructedPathpoints))
 			{
 				if (!other.MoveOutOfActorsWay(this, moveDistance))
 				{
-					if (flag)
+					if (canMoveAside)
 					{
 						this.AvoidActorOnPathpoints(other, this.GetCapsuleRadius(), obstructedPathpoints);
 						other.MoveOutOfActorsWay(this, other.GetCapsuleRadius());
@@ -897,11 +896,11 @@ public partial class Actor : MonoBehaviour
 		}
 		else if (scenario == ObstacleAvoidance.Scenario.STANDING_IN_PATH)
 		{
-			if (!flag || !this.AvoidActorInPath(other, Facing.RIGHT, moveDistance, true))
+			if (!canMoveAside || !this.AvoidActorInPath(other, Facing.RIGHT, moveDistance, true))
 			{
 				if (!other.MoveOutOfActorsWay(this, moveDistance))
 				{
-					if (flag)
+					if (canMoveAside)
 					{
 						this.AvoidActorInPath(other, Facing.RIGHT, this.GetCapsuleRadius(), true);
 						other.MoveOutOfActorsWay(this, other.GetCapsuleRadius());
@@ -933,67 +932,67 @@ public partial class Actor : MonoBehaviour
 			{
 				facing = Facing.RIGHT;
 			}
-			bool flag2 = this.AvoidActorInPath(other, facing, moveDistance, false);
-			bool flag3 = other.AvoidActorInPath(this, facing, moveDistance, false);
+			bool movedSelf = this.AvoidActorInPath(other, facing, moveDistance, false);
+			bool movedOther = other.AvoidActorInPath(this, facing, moveDistance, false);
 			// The opposite side is tried only when neither actor could move.
-			if (!flag2 && !flag3)
+			if (!movedSelf && !movedOther)
 			{
-				flag2 |= this.AvoidActorInPath(other, this.ReverseLeftRightFacing(facing), moveDistance, false);
-				flag3 |= other.AvoidActorInPath(this, this.ReverseLeftRightFacing(facing), moveDistance, false);
+				movedSelf |= this.AvoidActorInPath(other, this.ReverseLeftRightFacing(facing), moveDistance, false);
+				movedOther |= other.AvoidActorInPath(this, this.ReverseLeftRightFacing(facing), moveDistance, false);
 			}
 		}
 	}
 	
 	private bool AvoidActorOnPathpoints(Actor other, float moveDistance, List<PathPoint> obstructedPathpoints)
 	{
-		Vector3[] array = new Vector3[obstructedPathpoints.Count];
-		Vector3[] array2 = new Vector3[obstructedPathpoints.Count];
-		Vector3 vector = (this.nextDestination != null) ? (this.nextDestination.position - base.transform.position) : base.transform.forward;
-		vector.y = 0f;
+		Vector3[] rightPoints = new Vector3[obstructedPathpoints.Count];
+		Vector3[] leftPoints = new Vector3[obstructedPathpoints.Count];
+		Vector3 travelDirection = (this.nextDestination != null) ? (this.nextDestination.position - base.transform.position) : base.transform.forward;
+		travelDirection.y = 0f;
 		// Perpendicular to the travel direction on the ground plane; with Unity's left-handed
 		// cross product, a heading of +Z gives +X, the right-hand side. The left side uses its
 		// negation.
-		Vector3 normalized = -Vector3.Cross(vector, Vector3.up).normalized;
-		Vector3 b = base.transform.position + Vector3.up * 0.4f;
+		Vector3 rightSide = -Vector3.Cross(travelDirection, Vector3.up).normalized;
+		Vector3 raisedPosition = base.transform.position + Vector3.up * 0.4f;
 		// One flag per side; each goes false at the first pathpoint that cannot be offset on that
 		// side, and the loop only stops early once both have failed.
-		bool flag = true;
-		bool flag2 = true;
+		bool rightFits = true;
+		bool leftFits = true;
 		for (int i = 0; i < obstructedPathpoints.Count; i++)
 		{
 			PathPoint previousPathpoint;
-			Vector3 vector2;
+			Vector3 segmentEnd;
 			if (this.currentPath != null && this.currentPath.Path != null && !this.currentPath.Empty())
 			{
 				if (this.currentPath.Path.Contains(obstructedPathpoints[i]))
 				{
-					int num = this.currentPath.Path.IndexOf(obstructedPathpoints[i]);
+					int pathIndex = this.currentPath.Path.IndexOf(obstructedPathpoints[i]);
 					// The segment end is the following pathpoint, falling back to the next
 					// destination, then a point 0.4 above the feet; for the last pathpoint it is
 					// the actor's own position.
-					if (num + 1 < this.currentPath.Path.Count)
+					if (pathIndex + 1 < this.currentPath.Path.Count)
 					{
-						PathPoint pathPoint = this.currentPath.Path[num + 1];
+						PathPoint pathPoint = this.currentPath.Path[pathIndex + 1];
 						if (pathPoint != null)
 						{
-							vector2 = pathPoint.position;
+							segmentEnd = pathPoint.position;
 						}
 						else if (this.nextDestination != null)
 						{
-							vector2 = this.nextDestination.position;
+							segmentEnd = this.nextDestination.position;
 						}
 						else
 						{
-							vector2 = b;
+							segmentEnd = raisedPosition;
 						}
 					}
 					else
 					{
-						vector2 = base.transform.position;
+						segmentEnd = base.transform.position;
 					}
-					if (num - 1 >= 0)
+					if (pathIndex - 1 >= 0)
 					{
-						previousPathpoint = this.currentPath.Path[num - 1];
+						previousPathpoint = this.currentPath.Path[pathIndex - 1];
 					}
 					else
 					{
@@ -1002,42 +1001,42 @@ public partial class Actor : MonoBehaviour
 				}
 				else
 				{
-					vector2 = base.transform.position + Vector3.up * 0.4f;
+					segmentEnd = base.transform.position + Vector3.up * 0.4f;
 					previousPathpoint = this.currentPath.Path.Last<PathPoint>();
 				}
 			}
 			else
 			{
-				vector2 = base.transform.position + Vector3.up * 0.4f;
+				segmentEnd = base.transform.position + Vector3.up * 0.4f;
 				previousPathpoint = null;
 			}
-			if (flag)
+			if (rightFits)
 			{
-				Vector3 vector3;
-				if (this.CanPlaceAvoidancePointBetween(obstructedPathpoints[i].position, normalized, vector2, previousPathpoint, moveDistance, out vector3))
+				Vector3 rightPoint;
+				if (this.CanPlaceAvoidancePointBetween(obstructedPathpoints[i].position, rightSide, segmentEnd, previousPathpoint, moveDistance, out rightPoint))
 				{
-					array[i] = vector3;
+					rightPoints[i] = rightPoint;
 				}
 				else
 				{
-					flag = false;
-					if (!flag2)
+					rightFits = false;
+					if (!leftFits)
 					{
 						break;
 					}
 				}
 			}
-			if (flag2)
+			if (leftFits)
 			{
-				Vector3 vector4;
-				if (this.CanPlaceAvoidancePointBetween(obstructedPathpoints[i].position, -normalized, vector2, previousPathpoint, moveDistance, out vector4))
+				Vector3 leftPoint;
+				if (this.CanPlaceAvoidancePointBetween(obstructedPathpoints[i].position, -rightSide, segmentEnd, previousPathpoint, moveDistance, out leftPoint))
 				{
-					array2[i] = vector4;
+					leftPoints[i] = leftPoint;
 				}
 				else
 				{
-					flag2 = false;
-					if (!flag)
+					leftFits = false;
+					if (!rightFits)
 					{
 						break;
 					}
@@ -1046,21 +1045,21 @@ public partial class Actor : MonoBehaviour
 		}
 		// The right side wins when both work. Pathpoints are only moved after every point on a
 		// side was placed, so a half-shifted path is never applied.
-		if (flag)
+		if (rightFits)
 		{
 			for (int j = 0; j < obstructedPathpoints.Count; j++)
 			{
-				obstructedPathpoints[j].position = array[j];
+				obstructedPathpoints[j].position = rightPoints[j];
 				obstructedPathpoints[j].avoidancePoint = true;
 			}
 			this.avoidanceStatus = AvoidanceStatus.ACTIVELY_AVOIDING;
 			return true;
 		}
-		if (flag2)
+		if (leftFits)
 		{
 			for (int k = 0; k < obstructedPathpoints.Count; k++)
 			{
-				obstructedPathpoints[k].position = array2[k];
+				obstructedPathpoints[k].position = leftPoints[k];
 				obstructedPathpoints[k].avoidancePoint = true;
 			}
 			this.avoidanceStatus = AvoidanceStatus.ACTIVELY_AVOIDING;
