@@ -460,11 +460,10 @@ public partial class Actor : MonoBehaviour
 	{
 		bool isMoving = this.traversalStatus == TraversalStatus.TRAVERSING || this.traversalStatus == TraversalStatus.WAITING;
 		float distanceToCorner;
-		// Only codes 0, 4 and 5 act here; the rest leave the state at APPROACHING_CORNER so the
-		// test repeats next update.
+		// Other results leave the state at APPROACHING_CORNER so the test repeats next update.
 		switch (this.TestPeekAlignment(out distanceToCorner))
 		{
-		case 0:
+		case PeekAlignmentTestResult.ALIGNED:
 			// A peek requested through TryToPeek starts straight away, skipping the threat and
 			// proximity checks below.
 			if (this.peekScheduled)
@@ -495,8 +494,8 @@ public partial class Actor : MonoBehaviour
 				this.ResetUltratech();
 			}
 			break;
-		case 4:
-		case 5:
+		case PeekAlignmentTestResult.TOO_FAR:
+		case PeekAlignmentTestResult.TOO_CLOSE:
 			// Too near or too far only cancels once the actor has stopped moving, so a corner
 			// still being walked toward keeps the peek pending.
 			if (!isMoving)
@@ -517,10 +516,6 @@ public partial class Actor : MonoBehaviour
 	
 	private int TestPeekAlignment(out float distanceToCornerInFront)
 	{
-		// Return codes: 1 means the cover normal is 10 degrees or more off the actor's side
-		// (distance is then infinity), 2 no outside corner ahead, 3 the corner is a door, 0 the
-		// corner lies strictly between the minimum and maximum peek distance, 4 it is at or past
-		// the maximum, 5 it is at or inside the minimum.
 		float coverNormalAngle = MathAux.AngleSignedInDegrees(base.transform.right * this.CoverFacingToFloat() * -1f, this.mostRecentCoverNormal, base.transform.up);
 		if (Mathf.Abs(coverNormalAngle) < 10f)
 		{
@@ -529,22 +524,22 @@ public partial class Actor : MonoBehaviour
 			{
 				if (doorCollider != null)
 				{
-					return 3;
+					return PeekAlignmentTestResult.DOOR_BLOCKING;
 				}
 				if (distanceToCornerInFront > this.ultratechMinimumCornerPeekDistnance)
 				{
 					if (distanceToCornerInFront < this.ultratechMaximumCornerPeekDistnance)
 					{
-						return 0;
+						return PeekAlignmentTestResult.ALIGNED;
 					}
-					return 4;
+					return PeekAlignmentTestResult.TOO_FAR;
 				}
-				return 5;
+				return PeekAlignmentTestResult.TOO_CLOSE;
 			}
-			return 2;
+			return PeekAlignmentTestResult.NOT_FACING_CORNER;
 		}
 		distanceToCornerInFront = float.PositiveInfinity;
-		return 1;
+		return PeekAlignmentTestResult.NOT_ALIGNED_TO_COVER;
 	}
 	
 	private bool TooCloseToInfluencerToPeek()
