@@ -42,10 +42,10 @@ public partial class Actor : MonoBehaviour
 
 			Vector3 testPosition;
 			Vector3 heightOffset = Vector3.up * Actor.minimumColliderHeight;
-			bool flag;
+			bool intersects;
 			// Both lines are horizontal and cross at right angles, so this gives the other actor's
 			// position projected onto our line of travel.
-			Vector2 intersectPoint2d = MathAux.InfiniteLinesIntersectIgnoreY(transform.position, transform.position + dirToDestination, other.transform.position, other.transform.position + dirRelativeToOtherActor, out flag);
+			Vector2 intersectPoint2d = MathAux.InfiniteLinesIntersectIgnoreY(transform.position, transform.position + dirToDestination, other.transform.position, other.transform.position + dirRelativeToOtherActor, out intersects);
 			Vector3 intersectPoint = new Vector3(intersectPoint2d.x, other.transform.position.y + Actor.minimumColliderHeight, intersectPoint2d.y);
 			if (CanPlaceAvoidancePointBetween(intersectPoint, LeftRightFacingToFloat(attemptFacing) * dirRelativeToOtherActor, transform.position + heightOffset, sourcePoint, moveDistance, out testPosition))
 			{
@@ -272,8 +272,8 @@ public partial class Actor : MonoBehaviour
 		NavMeshHit hit;
 		if (!NavMesh.Raycast(pointPosition, canMoveTo, out hit, RepubliqueNavmesh.AllNavigableLayers))
 		{
-			bool flag = DirectConnectionWithCapsuleCast(pointPosition + testHeight, canMoveTo - (pointPosition + testHeight), distance, GetCapsuleRadius() * 0.95f, RepubliqueCollision.GetActorStraightPathTestLayers(isPlayer));
-			if (flag)
+			bool directConnection = DirectConnectionWithCapsuleCast(pointPosition + testHeight, canMoveTo - (pointPosition + testHeight), distance, GetCapsuleRadius() * 0.95f, RepubliqueCollision.GetActorStraightPathTestLayers(isPlayer));
+			if (directConnection)
 			{
 				bool overlapping;
 
