@@ -1031,7 +1031,7 @@ public partial class Actor : MonoBehaviour
     public void ActivateRadioCall(int radioCallType)
     {
         // This is the initial call, the actual animation will be played in the ExecuteRadioCall when the state is checked
-        if (radioCallType != 0)
+        if (radioCallType != RadioCallType.NoCallRequired)
         {
             if(radioCallType == 2) // call for help
             {
@@ -1171,7 +1171,7 @@ public partial class Actor : MonoBehaviour
         // The reset always happens, so every call type ends with no scheduled call and the radio
         // bool cleared.
         radioStatus = RadioStatus.NO_CALL;
-        scheduledRadioCall = 0;
+        scheduledRadioCall = RadioCallType.NoCallRequired;
         animator.SetBool(AnimHashes.useRadio, false);
     }
 

@@ -123,7 +123,7 @@ namespace AI
 			}
 			else
 			{
-				type = 0;
+				type = RadioCallType.NoCallRequired;
 				prop = null;
 			}
 
