@@ -762,10 +762,10 @@ private Weapon LoadWeapon(string assetName)
 
 	private void MoveDirectlyToDestination(Vector3 destination, float speed)
 	{
-		List<PathPoint> list = new List<PathPoint>();
-		list.Add(new PathPoint(destination));
+		List<PathPoint> pathPoints = new List<PathPoint>();
+		pathPoints.Add(new PathPoint(destination));
 		TraversablePath traversablePath = new TraversablePath();
-		traversablePath.SetPath(list);
+		traversablePath.SetPath(pathPoints);
 		this.StartTraversingPath(traversablePath);
 	}
 
@@ -912,7 +912,6 @@ private Weapon LoadWeapon(string assetName)
 	/// </summary>
 	public int GotoDestination(Vector3 destination, Waypoint waypointDestination, out Vector3 actualDestination, bool forceShortestPath)
 	{
-		int result;
 		Waypoint waypoint = this.FindBetterDestinationForGoto(waypointDestination, out actualDestination);
 		if (waypoint != null)
 		{
@@ -923,8 +922,7 @@ private Weapon LoadWeapon(string assetName)
 			waypoint = waypointDestination;
 			actualDestination = destination;
 		}
-		result = this.MoveToDestination(actualDestination, waypoint, forceShortestPath);
-		return result;
+		return this.MoveToDestination(actualDestination, waypoint, forceShortestPath);
 	}
 
 	private bool ShouldTryToMoveDestinationsToCover()
