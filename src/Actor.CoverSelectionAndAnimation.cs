@@ -89,8 +89,8 @@ public partial class Actor : MonoBehaviour {
     /// </summary>
     private Waypoint FindSmartCornerOnSameEdge(Waypoint waypointStart, int cornerNeighborSearchDepth = 1) {
         if (waypointStart.GetOcclusionStatus() < Waypoint.OcclusionStatus.MightBeSeen) {
-            List<Waypoint> list = InfluenceMap.GetInstance().FindCornerNeighborsOnSide(waypointStart, cornerNeighborSearchDepth, waypointStart.GetOcclusionStatus(), Waypoint.OcclusionStatus.MightBeSeen);
-            if (list != null && list.Count > 0) {
+            List<Waypoint> cornerNeighbors = InfluenceMap.GetInstance().FindCornerNeighborsOnSide(waypointStart, cornerNeighborSearchDepth, waypointStart.GetOcclusionStatus(), Waypoint.OcclusionStatus.MightBeSeen);
+            if (cornerNeighbors != null && cornerNeighbors.Count > 0) {
                 Vector3 position;
                 Influencer influencer = null;
                 List<Influencer> allInfluencers = this.influencee.GetAllInfluencers();
@@ -116,8 +116,8 @@ public partial class Actor : MonoBehaviour {
                 }
                 Waypoint result = null;
                 float closestSqrDistance = float.PositiveInfinity;
-                for (int j = 0; j < list.Count; j++) {
-                    Waypoint waypoint = list[j];
+                for (int j = 0; j < cornerNeighbors.Count; j++) {
+                    Waypoint waypoint = cornerNeighbors[j];
                     float sqrDistance = Vector3.SqrMagnitude(waypoint.CachedTransform.position - position);
                     if (sqrDistance < closestSqrDistance) {
                         result = waypoint;
@@ -153,18 +153,18 @@ public partial class Actor : MonoBehaviour {
         this.animator.applyRootMotion = this.ShouldApplyRootMotion();
         float value = this.IsMoving() ? 1f : 0f;
         if (isPlayer) {
-            bool value2 = EnteringOrInCover();
-            this.animator.SetBool(AnimHashes.cover, value2);
-            bool value3 = IsCrawling();
-            this.animator.SetBool(AnimHashes.crawling, value3);
+            bool enteringOrInCover = EnteringOrInCover();
+            this.animator.SetBool(AnimHashes.cover, enteringOrInCover);
+            bool crawling = IsCrawling();
+            this.animator.SetBool(AnimHashes.crawling, crawling);
             if (this.currentAnimationStateInfo[0].TagHash != AnimHashes.cornerPeek) {
                 this.animator.SetFloat(AnimHashes.coverHeight, this.currentHeightNormalized);
                 // Gamepad entry into cover at a near-perpendicular angle forces direction 0.
-                float value4 = this.IsGamepadPlayer() && this.isEnteringCoverAtNearPerpendicular ? 0f : this.CoverFacingToFloat();
-                this.animator.SetFloat(AnimHashes.direction, value4);
+                float coverDirection = this.IsGamepadPlayer() && this.isEnteringCoverAtNearPerpendicular ? 0f : this.CoverFacingToFloat();
+                this.animator.SetFloat(AnimHashes.direction, coverDirection);
             }
-            bool value5 = this.ShouldPlayEscortAnimations();
-            this.animator.SetBool(AnimHashes.escorted, value5);
+            bool escorted = this.ShouldPlayEscortAnimations();
+            this.animator.SetBool(AnimHashes.escorted, escorted);
             // Stays true until the startled tag appears as the current or next state, then is
             // written false once. No write happens while the flag is false.
             if (this.becameStartled) {
@@ -636,8 +636,8 @@ public partial class Actor : MonoBehaviour {
     private bool CalculateDesiredCapsuleHeight_IsApproachingCover() {
         bool result;
         if (this.traversalStatus == TraversalStatus.TRAVERSING && (nextCover != null) && this.CanTryToCover()) {
-            Vector3 vector = this.nextCover.position - base.transform.position;
-            float sqrMagnitude = vector.sqrMagnitude;
+            Vector3 toNextCover = this.nextCover.position - base.transform.position;
+            float sqrMagnitude = toNextCover.sqrMagnitude;
             // A capsule taller than 1.30 reacts to cover within 6 m (36 is 6 squared). Once
             // lowered it uses distToCareAboutNextCoverWithHysteresisSqr instead, so the approach
             // state does not flicker at the boundary.
