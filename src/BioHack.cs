@@ -306,18 +306,18 @@ public abstract class BioHack : BaseHack
 
     public float GetScaleFactor()
     {
-	    float a;
+	    float scaleFactor;
 	    if (this.bioObject != null)
 	    {
 		    // A non-positive BioObject scale falls back to 0.5, and no BioObject counts as 1. The
 		    // product is clamped to 0..1. Example: scale 0.8 with multiplier 2 gives 1.
-		    a = ((this.bioObject.ScaleFactor <= 0f) ? 0.5f : this.bioObject.ScaleFactor);
+		    scaleFactor = ((this.bioObject.ScaleFactor <= 0f) ? 0.5f : this.bioObject.ScaleFactor);
 	    }
 	    else
 	    {
-		    a = 1f;
+		    scaleFactor = 1f;
 	    }
-	    return UnityEngine.Mathf.Clamp01(a * fadeFactorMultiplier);
+	    return UnityEngine.Mathf.Clamp01(scaleFactor * fadeFactorMultiplier);
     }
 
     public virtual float GetAlphaFactor()
@@ -488,17 +488,17 @@ public abstract class BioHack : BaseHack
 
     protected virtual string DetermineLabelText()
     {
-	    string a;
+	    string labelText;
 	    // Hold-mode startup shows a separate localized label instead of the hack name.
 	    if (this.state == State.STARTUP && this.IsOnHoldMode())
 	    {
-		    a = HardcodedLocalizedTextManager.getLocalizedString("BioHack83934008");
+		    labelText = HardcodedLocalizedTextManager.getLocalizedString("BioHack83934008");
 	    }
 	    else
 	    {
-		    a = this.hackName;
+		    labelText = this.hackName;
 	    }
-	    return a;
+	    return labelText;
     }
 
     private void OnEnable()
@@ -605,7 +605,7 @@ public abstract class BioHack : BaseHack
     {
 	    // STARTUP and CANCELLING advance on TimeManager.RealtimeDeltaTime. HACKTIVATED and
 	    // COOLDOWN use Time.deltaTime, so the two phases can run on different clocks.
-	    float a = TimeManager.RealtimeDeltaTime;
+	    float realtimeDeltaTime = TimeManager.RealtimeDeltaTime;
 	    switch (this.state)
 	    {
 	    case State.IDLE:
@@ -617,11 +617,11 @@ public abstract class BioHack : BaseHack
 			    {
 				    if (!this.IsOnHoldMode() || this.buttonPressed)
 				    {
-					    this.UpdateProgressTimer(a, this.hackStartTime, false);
+					    this.UpdateProgressTimer(realtimeDeltaTime, this.hackStartTime, false);
 				    }
 				    else if (this.timeLeftInCurrentState < this.hackStartTime)
 				    {
-					    this.UpdateProgressTimer(a * -3f, this.hackStartTime, false);
+					    this.UpdateProgressTimer(realtimeDeltaTime * -3f, this.hackStartTime, false);
 				    }
 				    else
 				    {
@@ -655,8 +655,8 @@ public abstract class BioHack : BaseHack
 			    // Lifetime drains faster while an actor uses this smart object. The timer shown
 			    // divides by the same modifier, so it reads in seconds at the current rate.
 			    // Example: 8s left at modifier 4 displays 2s.
-			    float b = Time.deltaTime * this.rateModifier;
-			    this.UpdateProgressTimer(b, this.hackLifetime, true);
+			    float modifiedDeltaTime = Time.deltaTime * this.rateModifier;
+			    this.UpdateProgressTimer(modifiedDeltaTime, this.hackLifetime, true);
 			    float c = this.timeLeftInCurrentState / this.rateModifier;
 			    if (this.hackWidget != null)
 			    {
@@ -688,7 +688,7 @@ public abstract class BioHack : BaseHack
 			    {
 				    if (this.timeLeftInCurrentState > 0f)
 				    {
-					    this.UpdateProgressTimer(a, this.hackStartTime, true);
+					    this.UpdateProgressTimer(realtimeDeltaTime, this.hackStartTime, true);
 				    }
 				    else
 				    {
@@ -697,7 +697,7 @@ public abstract class BioHack : BaseHack
 			    }
 			    else if (this.timeLeftInCurrentState < this.hackStartTime)
 			    {
-				    this.UpdateProgressTimer(a * -3f, this.hackStartTime, true);
+				    this.UpdateProgressTimer(realtimeDeltaTime * -3f, this.hackStartTime, true);
 			    }
 			    else
 			    {
@@ -748,25 +748,25 @@ public abstract class BioHack : BaseHack
 
     protected override bool CanActivate()
     {
-	    bool a;
+	    bool canActivate;
 	    // Gameplay control counts only for hacks flagged to run outside the network view, and only
 	    // when they are not in hold mode. Those hacks may also proceed during a camera jump.
 	    if (NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Network || NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Gameplay)
 	    {
 		    if (this.canExecuteOutsideOmniOrDuringCameraSwitch && !this.IsOnHoldMode())
 		    {
-			    a = (NetworkMode.Instance.state == NetworkMode.State.IDLE || NetworkMode.Instance.state == NetworkMode.State.CAMERA_JUMP);
+			    canActivate = (NetworkMode.Instance.state == NetworkMode.State.IDLE || NetworkMode.Instance.state == NetworkMode.State.CAMERA_JUMP);
 		    }
 		    else
 		    {
-			    a = (NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Network && NetworkMode.Instance.state == NetworkMode.State.IDLE);
+			    canActivate = (NetworkMode.Instance.ControlState == NetworkMode.UserControlState.Network && NetworkMode.Instance.state == NetworkMode.State.IDLE);
 		    }
 	    }
 	    else
 	    {
-		    a = false;
+		    canActivate = false;
 	    }
-	    return a;
+	    return canActivate;
     }
 
     protected void AttemptTransition(State toState)
@@ -869,8 +869,8 @@ public abstract class BioHack : BaseHack
 				    // Cancelling a finite hack rescales the rewound cancel progress back onto the
 				    // lifetime. Example: start time 2s, lifetime 10s, 1s left in the cancel gives
 				    // 1 / 2 * 10 = 5s of hack left.
-				    float b = this.timeLeftInCurrentState / this.hackStartTime;
-				    this.timeLeftInCurrentState = this.hackLifetime * b;
+				    float cancelProgress = this.timeLeftInCurrentState / this.hackStartTime;
+				    this.timeLeftInCurrentState = this.hackLifetime * cancelProgress;
 				    if (this.hackWidget != null)
 				    {
 					    this.hackWidget.UpdateTimer(this.timeLeftInCurrentState);
@@ -957,8 +957,8 @@ public abstract class BioHack : BaseHack
 	    // The cancel timer is the remaining share of the lifetime mapped onto the start time.
 	    // Example: lifetime 10s with 4s left and a start time of 2s gives a cancel of 0.4 * 2 =
 	    // 0.8s. An infinite lifetime always needs the full start time.
-	    float a = this.HasInfiniteHackLifetime ? 1f : (this.timeLeftInCurrentState / this.hackLifetime);
-	    this.timeLeftInCurrentState = this.hackStartTime * a;
+	    float remainingLifetimeFraction = this.HasInfiniteHackLifetime ? 1f : (this.timeLeftInCurrentState / this.hackLifetime);
+	    this.timeLeftInCurrentState = this.hackStartTime * remainingLifetimeFraction;
 	    this.state = State.CANCELLING;
 	    this.UpdateHackLabelText();
     }
@@ -1244,23 +1244,23 @@ public abstract class BioHack : BaseHack
 
     public virtual bool CanUseHack()
     {
-	    bool a;
+	    bool canUse;
 	    if (!this.overrideDisabled)
 	    {
 		    if (this.HasAbilityToUse())
 		    {
-			    a = CinematicReader.IsAllowedToBeInteracted(base.transform);
+			    canUse = CinematicReader.IsAllowedToBeInteracted(base.transform);
 		    }
 		    else
 		    {
-			    a = false;
+			    canUse = false;
 		    }
 	    }
 	    else
 	    {
-		    a = false;
+		    canUse = false;
 	    }
-	    return a;
+	    return canUse;
     }
 
     private void OnActivateHackDynamicEvents()
