@@ -51,8 +51,8 @@ public partial class Actor : MonoBehaviour
         {
             // Non-player searchers get fugitiveFound set to whether the spot is occupied when they
             // start.
-            bool value = poi.ActorWithinHidingSpot != null;
-            this.animator.SetBool(AnimHashes.fugitiveFound, value);
+            bool fugitiveFound = poi.ActorWithinHidingSpot != null;
+            this.animator.SetBool(AnimHashes.fugitiveFound, fugitiveFound);
         }
         this.PlayInteractableAnimation(poi.GetAnimationId());
     }
@@ -313,8 +313,8 @@ public partial class Actor : MonoBehaviour
         AlignmentNode alignment;
         if (hidingPOI.GetAnimationId().Hash == InteractAnimConverter.Convert(AnimHashes.AnimationType.Alcove).Hash)
         {
-            Facing value = this.DefineAlcoveSideFromPosition(hidingPOI, base.transform.position, out alignment);
-            this.animator.SetInteger(AnimHashes.alcoveSide, (int)value);
+            Facing alcoveSide = this.DefineAlcoveSideFromPosition(hidingPOI, base.transform.position, out alignment);
+            this.animator.SetInteger(AnimHashes.alcoveSide, (int)alcoveSide);
         }
         else
         {
@@ -420,12 +420,12 @@ public partial class Actor : MonoBehaviour
         {
             // Only an actor fully INSIDE can request to leave. The request goes through the
             // world-state command rather than starting the leave directly.
-            AI.WorldStateCommand value = new AI.WorldStateCommand
+            AI.WorldStateCommand leaveCommand = new AI.WorldStateCommand
             {
                 propertyKey = AI.PROPERTY_KEY.OutOfHidingSpot,
                 gameObject = null
             };
-            this.inputInformation.WorldStateCommand = value;
+            this.inputInformation.WorldStateCommand = leaveCommand;
         }
     }
 
@@ -446,18 +446,18 @@ public partial class Actor : MonoBehaviour
             AlignmentNode alignmentNode;
             if (animationId.Hash == InteractAnimConverter.Convert(AnimHashes.AnimationType.Alcove).Hash)
             {
-                Facing value;
+                Facing alcoveSide;
                 // A captured actor exits on the side facing its captor. Otherwise it exits toward
                 // the last click point.
                 if (this.captor != null)
                 {
-                    value = this.DefineAlcoveSideFromPosition(this.currentHidingSpot, this.captor.transform.position, out alignmentNode);
+                    alcoveSide = this.DefineAlcoveSideFromPosition(this.currentHidingSpot, this.captor.transform.position, out alignmentNode);
                 }
                 else
                 {
-                    value = this.DefineAlcoveSideFromPosition(this.currentHidingSpot, this.inputInformation.ClickCommand.point, out alignmentNode);
+                    alcoveSide = this.DefineAlcoveSideFromPosition(this.currentHidingSpot, this.inputInformation.ClickCommand.point, out alignmentNode);
                 }
-                this.animator.SetInteger(AnimHashes.alcoveSide, (int)value);
+                this.animator.SetInteger(AnimHashes.alcoveSide, (int)alcoveSide);
             }
             else
             {
@@ -627,8 +627,8 @@ public partial class Actor : MonoBehaviour
             bool hasItems = itemContainerPOI.ItemContainer.GetItemCount() > 0;
             if (playbackData.PlayType == AnimParameterType.Int)
             {
-                int value = hasItems ? 1 : 2;
-                this.animator.SetInteger(playbackData.ParameterHash, value);
+                int containerState = hasItems ? 1 : 2;
+                this.animator.SetInteger(playbackData.ParameterHash, containerState);
                 this.itemContainerAnimation = playbackData;
             }
             else if (hasItems)
