@@ -159,13 +159,13 @@ public class Door : MonoBehaviour
 	private void Start()
 	{
 		MakeSubscriptions();
-		InitLockedStateBasedOnProgresssion();
 		
 		// Deserialized doors get their state from OnDeserialized instead.
 		if (!SerializationHelper.IsDeserialized(gameObject))		// First-time initialization only!
 		{
 			SetupInitialWorldState();
 		}
+		InitLockedStateBasedOnProgresssion();
 		
 		for (int i = 0; i < panels.Length; ++i)
 		{

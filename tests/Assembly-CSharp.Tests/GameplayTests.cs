@@ -461,6 +461,30 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void ANewDoorWhoseUnlockEventHasAlreadyFiredStartsUnlockedForGood()
+	{
+		NewLevel();
+		NewHope();
+		ProgressionMgr.Instance.SetEventIDToTriggered("CH2_STARTED");
+		GameObject doorObject = new GameObject("Door");
+		doorObject.SetActive(false);
+		TestScene.SetField(doorObject.AddComponent<UsageRestrictions>(), "_hackerLevelRequired", 1);
+		Door door = doorObject.AddComponent<Door>();
+		TestScene.SetField(door, "_onEventIDTriggeredUnlockDoor", "CH2_STARTED");
+		TestScene.SetField(door, "recheckEventsOnInit", true);
+		Animation slide = doorObject.AddComponent<Animation>();
+		AnimationClip clip = new AnimationClip();
+		clip.name = "Slide";
+		slide.clip = clip;
+		TestScene.SetField(door, "_doorModelAnimation", slide);
+		doorObject.SetActive(true);
+		TestScene.Run(0.1f);
+
+		Assert.False(door.IsLocked);
+		Assert.True(door.PermanentUnlocked);
+	}
+
+	[Fact]
 	public void AnIdleFuseBoxTurnedOffAndOnAgainLeavesItsLightAsItWas()
 	{
 		NewLevel();
