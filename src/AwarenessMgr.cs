@@ -194,8 +194,10 @@ public class AwarenessMgr : MonoBehaviour {
 		TargetAwarenessRating targetRating = GetTargetAwarenessRating( target );
 		if( targetRating != null ) {
 			if( rating > Mathf.Epsilon ) {
+				if( rating >= targetRating.Rating ) {
+					targetRating.LastIncreasePosition = target.transform.position;
+				}
 				targetRating.SetRating( rating, this );
-				targetRating.LastIncreasePosition = target.transform.position;
 				targetRating.Sensed |= senseType;
 			} else {
 				targetRatings.Remove( target );
@@ -457,8 +459,8 @@ public class AwarenessMgr : MonoBehaviour {
 
 						float rating = Mathf.Max( 0.0f, currentRating - deltaRating );
 
-						// No sense flag is added, and SetTargetAwarenessRating still updates
-						// LastIncreasePosition for any rating above Epsilon.
+						// No sense flag is added, and LastIncreasePosition keeps the spot where
+						// the rating last rose.
 						SetTargetAwarenessRating( target, rating );
 					}
 				}

@@ -83,6 +83,15 @@ public class ActorTests
 		}
 		Assert.Equal(new[] { AwarenessLevel.None, AwarenessLevel.Low, AwarenessLevel.Med, AwarenessLevel.High }, levels);
 		Assert.Same(hope.gameObject, guard.GetCurrentPerception().target);
+
+		// Out of his sight behind him, she is remembered where he last saw her while his awareness fades.
+		hope.transform.position = new Vector3(0f, 0f, -3f);
+		TestScene.Run(0.5f);
+		TargetAwarenessRating rating = guard.AwarenessMgr.GetTargetAwarenessRating(hope.gameObject);
+		Vector3 lastSeen = rating.LastIncreasePosition;
+		hope.transform.position = new Vector3(2f, 0f, -3f);
+		TestScene.Run(0.25f);
+		Assert.Equal(lastSeen, rating.LastIncreasePosition);
 	}
 
 	[Fact]
