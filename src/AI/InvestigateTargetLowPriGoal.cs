@@ -89,7 +89,7 @@ namespace AI
                 if (currentPerception.target != null)
                 {
                     TargetAwarenessRating tar = contextOwner.AwarenessMgr.GetTargetAwarenessRating(currentPerception.target);
-                    result = tar.CurrentAwarenessLevel >= AwarenessLevel.Med;
+                    result = tar != null && tar.CurrentAwarenessLevel >= AwarenessLevel.Med;
                 }
                 else
                 {

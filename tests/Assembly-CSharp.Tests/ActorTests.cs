@@ -405,6 +405,39 @@ public class ActorTests
 		Assert.IsType<IdleGoal>(ai.CurrentGoal);
 	}
 
+	[Fact]
+	public void AGuardSearchingWhereHeGlimpsedHopeIsSentToACameraOnceSheHasFadedFromHisMind()
+	{
+		List<Waypoint> corridor = PlannerTests.Corridor(4);
+		Actor guard = MakeActor("Guard", false, pathfinder);
+		AICharacter ai = Drive(guard, new[] { "IdleGoal", "InvestigateTargetLowPriGoal" }, new[] { "IdleAction", "GotoTargetAction", "LookAroundAction", "LookAtAction" });
+		Actor hope = MakeActor("Hope", true);
+		hope.transform.position = new Vector3(1.5f, 0f, 6f);
+		TestScene.Run(1f / 16f);
+		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		for (int frame = 0; frame < 192 && guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject) < AwarenessLevel.Med; frame++)
+		{
+			TestScene.Run(1f / 64f);
+		}
+		guard.Sensors.SightDistance = 1f;
+		TestScene.Run(1f / 64f);
+		GameObject camera = new GameObject("Camera");
+		guard.SetInvestigationTarget(camera);
+		List<string> errors = new List<string>();
+		Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text + stack); };
+		Application.logMessageReceived += log;
+		for (int frame = 0; frame < 256 && guard.GetCurrentPerception().target != camera; frame++)
+		{
+			TestScene.Run(1f / 64f);
+		}
+		TestScene.Run(0.25f);
+		Application.logMessageReceived -= log;
+
+		Assert.Same(camera, guard.GetCurrentPerception().target);
+		Assert.IsType<InvestigateTargetLowPriGoal>(ai.CurrentGoal);
+		Assert.Empty(errors);
+	}
+
 	static GuardPriorityTrigger Zone(string name, params CharacterSpawner[] guards)
 	{
 		GameObject zoneObject = new GameObject(name);
