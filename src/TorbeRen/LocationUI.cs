@@ -38,7 +38,6 @@ namespace TorbeRen
         void Start()
         {
             sheetRequester.Request();
-            textAudio.Dispose();
         }
 
         void Update()
@@ -53,6 +52,7 @@ namespace TorbeRen
 
         void OnDestroy()
         {
+            textAudio.Dispose();
             sheetRequester.Dispose();
         }
 

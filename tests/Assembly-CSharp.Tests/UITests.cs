@@ -45,6 +45,35 @@ public class UITests : System.IDisposable
 	}
 
 	[Fact]
+	public void AGlobeLocationsPanelPlaysTheScrollSoundWhileItsTextsSpellOut()
+	{
+		new GameObject("CriWare").AddComponent<CriWareInitializer>();
+		AudioCuePlayer.InitializePool(true);
+		Camera main = new GameObject("Main Camera").AddComponent<Camera>();
+		main.tag = "MainCamera";
+		new GameObject("UIManager").AddComponent<TorbeRen.UIManager>();
+		TorbeRen.LocationOnGlobe location = new GameObject("Location").AddComponent<TorbeRen.LocationOnGlobe>();
+		location.enabled = false;
+		GameObject prefab = EngineLoop.NewPrefab("LocationUI");
+		TorbeRen.LocationUI panel = prefab.AddComponent<TorbeRen.LocationUI>();
+		foreach (string part in new[] { "uiMain", "uiTarget" })
+			TestScene.SetField(panel, part, new GameObject(part).AddComponent<RectTransform>());
+		foreach (string part in new[] { "titleText", "cityText", "coordinatesText" })
+		{
+			GameObject text = new GameObject(part);
+			text.transform.SetParent(prefab.transform, false);
+			TestScene.SetField(panel, part, text.AddComponent<UnityEngine.UI.Text>());
+			text.AddComponent<ZappingUguiText>();
+		}
+		TestScene.SetField(panel, "photoImage", new GameObject("photo").AddComponent<UnityEngine.UI.Image>());
+
+		TorbeRen.LocationUI.Instantiate(panel, location, "Observatory", "Santiago", "33.4 S 70.6 W", null);
+		TestScene.Run(0.1f);
+
+		Assert.Contains(AudioCuePlayer.Debug_GetActiveCuePlayers, cue => cue.CueName == "UI_GlobeUI_TextScroll");
+	}
+
+	[Fact]
 	public void TimeStampEventStartsTheRecordingClockAtItsTimeAndStopsIt()
 	{
 		GameObject recordingObject = new GameObject("Recording");
