@@ -46,15 +46,15 @@ public class PickUpInventory : PickUpItem
 			// Play dialog for goodie bag pick up succcess
 			actor.PlayItemPickupDialog("GoodieBag");
 
-			// Success, pickup will always succeed in the case of a player, which is the only user of this class.
-			if (_eventOnObjectRemoved != null)
-			{
-				_eventOnObjectRemoved.StartEvent();
-			}
-
 			// Leftover items keep the bag in the world, and the result reports a partial pickup.
 			if (inventory.Items.Count == 0)
 			{
+				// Success, pickup will always succeed in the case of a player, which is the only user of this class.
+				if (_eventOnObjectRemoved != null)
+				{
+					_eventOnObjectRemoved.StartEvent();
+				}
+
 				originalOwner.UpdateStateDataFromPickUp(this);
 				// Fortunately, PickUpInventory is not currently used for corpses, which do not use LootSpawner.
 				LootSpawner.Instance.Despawn(this);

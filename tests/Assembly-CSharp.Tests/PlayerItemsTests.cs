@@ -32,6 +32,42 @@ public class PlayerItemsTests
 		Assert.Equal(2, hope.GetInventory().GetItemQuantity(battery));
 	}
 
+	static BaseItemInstance Item(string id)
+	{
+		BaseItemInstance item;
+		ItemDatabase.Instance.ConstructBaseItemInstance(null, id, out item);
+		return item;
+	}
+
+	[Fact]
+	public void ALootBagWithAnItemThePlayerCannotTakeYetStaysAndStartsItsEmptiedEventOnlyOnceEmptied()
+	{
+		Actor hope = ActorTests.MakeActor("Hope", true);
+		new GameObject("LootSpawner").AddComponent<LootSpawner>();
+		CharacterSpawner spawner = new GameObject("Spawner").AddComponent<CharacterSpawner>();
+		PickUpInventory bag = new GameObject("Bag").AddComponent<PickUpInventory>();
+		GameplayTests.CountingEvent emptied = new GameObject("Emptied").AddComponent<GameplayTests.CountingEvent>();
+		TestScene.SetField(bag, "_eventOnObjectRemoved", emptied);
+		MasterInventory loot = new MasterInventory(null, null);
+		loot.AddItem(Item(ItemDatabase.CellphoneBatteryId));
+		loot.AddItem(Item(ItemDatabase.ScrewDriverId));
+		bag.SetStateData(spawner, loot, Vector3.zero, Quaternion.identity);
+		hope.AddItem(Item(ItemDatabase.ScrewDriverId));
+		TestScene.Run(0.05f);
+
+		// Hope's hull enters the bag's trigger, as the physics engine reports it.
+		bag.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		Assert.True(hope.GetInventory().HasItem(ItemDatabase.CellphoneBatteryId));
+		Assert.Single(loot.Items);
+		Assert.Equal(0, emptied.Starts);
+
+		hope.GetInventory().DiscardItem(ItemDatabase.ScrewDriverId);
+		TestScene.Run(2f);
+		bag.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
+		Assert.Empty(loot.Items);
+		Assert.Equal(1, emptied.Starts);
+	}
+
 	[Fact]
 	public void SearchingABoxTakesItsBatteriesAndRunsItsFullTwoSeconds()
 	{
