@@ -101,21 +101,22 @@ namespace MireillePathUI {
         }
 
         /// <summary>
-        /// Unsubscribes first, so a repeated OnExit is ignored. Events fire before the instance is
-        /// destroyed, and the spawn flag is cleared last.
+        /// Unsubscribes first, so a repeated OnExit is ignored. The instance is released and the
+        /// spawn flag cleared before the events fire, so an event chained to a launch opens the UI
+        /// again.
         /// </summary>
         void HandleExitUI(bool completed) {
             _manager.OnExit -= HandleExitUI;
             RestoreGameState();
+            Destroy(_uiInstance);
+            _uiInstance = null;
+            _manager = null;
+            _spawnedUI = false;
             if (completed) {
                 ActivateCompleteEvents();
             } else {
                 ActivateExitIncompleteEvents();
             }
-            Destroy(_uiInstance);
-            _uiInstance = null;
-            _manager = null;
-            _spawnedUI = false;
         }
 
         /// <summary>

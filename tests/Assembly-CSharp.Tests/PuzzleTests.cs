@@ -165,6 +165,14 @@ public class PuzzleTests
 		Assert.Equal(1, unsolved.Starts);
 		Assert.Equal(1, solved.Starts);
 		Assert.Null(Object.FindObjectOfType<MireillePathUI.Manager>());
+
+		// Quitting with the exit chained to the launch event opens the UI again.
+		TestScene.SetField(launcher, "_activateEventOnExitIncomplete", open);
+		open.StartEvent();
+		TestScene.Run(1f);
+		Object.FindObjectOfType<MireillePathUI.Manager>().OnQuit();
+		TestScene.Run(1f);
+		Assert.NotNull(Object.FindObjectOfType<MireillePathUI.Manager>());
 	}
 
 	// A puzzle hack as a level holds it, opened by a story event.
