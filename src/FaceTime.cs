@@ -101,10 +101,10 @@ public class FaceTime : MonoBehaviour {
             {
                 currentFrame++;
             }
-            // With 8 per row, frame 10 gives u = 0.25 and v = 0.875, so the quad spans u 0.25 to
-            // 0.375 and v 0.875 to 1.0.
+            // With 8 per row, frame 10 gives u = 0.25 and v = 0.75, so the quad spans u 0.25 to
+            // 0.375 and v 0.75 to 0.875.
             var u = (currentFrame % framesPerRow) * frameUVSize;
-            var v = 1f - (currentFrame / framesPerRow) * frameUVSize;
+            var v = 1f - (currentFrame / framesPerRow + 1) * frameUVSize;
 
             uvs[0].x = u;
             uvs[0].y = v;
