@@ -54,7 +54,7 @@ public class UIMainMenuProgressionLockedWindow : MonoBehaviour
 		// pressing back on the selected controller closes the confirmation window
 		if( GlobalSingletonWrapper<ActiveControlsManager>.Instance.UsingGamepadControls() && input != null && input.GetButtonDown("Cancel"))
 		{
-			HandleCancelButtonClicked();
+			cancelButton.SendMessage("OnClick");
 		}
 	}
 	#endregion
