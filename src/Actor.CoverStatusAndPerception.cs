@@ -934,7 +934,7 @@ public partial class Actor : MonoBehaviour {
             bool stopsHopeAndCanNotBeUnlocked = isPlayer && door.ShouldStopHopeWhenUnlocked();
             if (!canBeUnlocked || stopsHopeAndCanNotBeUnlocked)
             {
-                if (stopsHopeAndCanNotBeUnlocked || door.IsPercentClosed(0.5f) || (door.IsPercentClosed(coverHeightEvaluationInterval) && !IsApproxAtPosition(doorPosition, 0.8f)))
+                if (stopsHopeAndCanNotBeUnlocked || door.IsPercentClosed(0.5f) || (door.IsPercentClosed(0.2f) && !IsApproxAtPosition(doorPosition, 0.8f)))
                 {
                     if (nextDestination != null)
                     {
