@@ -907,7 +907,7 @@ public partial class Actor : MonoBehaviour
 					{
 						animator.SetInteger(AnimHashes.weaponEquipping, 1);
 					}
-					else if (currentHolsterAnimationTime > minimumColliderHeight)
+					else if (currentHolsterAnimationTime > 0.5f)
 					{
 						SetUnholsteredWeapon(requestedWeaponToHolster, true);
 						playHolsterAnimation = false;
