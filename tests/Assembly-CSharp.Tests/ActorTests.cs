@@ -372,13 +372,12 @@ public class ActorTests
 		Assert.False(hope.IsConfined());
 	}
 
-	[Fact]
-	public void AGuardWhoGlimpsesHopeLooksAroundWhereSheWasLastSeenUntilSheTurnsUpFarOff()
+	// A searching guard who has glimpsed Hope until he is moderately aware of her; she is out of his sight from then on.
+	static AICharacter GuardWhoGlimpsedHope(out Actor hope)
 	{
-		List<Waypoint> corridor = PlannerTests.Corridor(4);
 		Actor guard = MakeActor("Guard", false, pathfinder);
 		AICharacter ai = Drive(guard, new[] { "IdleGoal", "InvestigateTargetLowPriGoal" }, new[] { "IdleAction", "GotoTargetAction", "LookAroundAction", "LookAtAction" });
-		Actor hope = MakeActor("Hope", true);
+		hope = MakeActor("Hope", true);
 		hope.transform.position = new Vector3(1.5f, 0f, 6f);
 		TestScene.Run(1f / 16f);
 		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
@@ -387,9 +386,18 @@ public class ActorTests
 			TestScene.Run(1f / 64f);
 		}
 
-		// She is out of his sight from here on.
 		guard.Sensors.SightDistance = 1f;
 		TestScene.Run(1f / 64f);
+		return ai;
+	}
+
+	[Fact]
+	public void AGuardWhoGlimpsesHopeLooksAroundWhereSheWasLastSeenUntilSheTurnsUpFarOff()
+	{
+		List<Waypoint> corridor = PlannerTests.Corridor(4);
+		Actor hope;
+		AICharacter ai = GuardWhoGlimpsedHope(out hope);
+		Actor guard = ai.GetComponent<Actor>();
 		Assert.IsType<InvestigateTargetLowPriGoal>(ai.CurrentGoal);
 		Assert.True(guard.IsHeadedToDestinationPoint(corridor[3].transform.position, true));
 
@@ -408,19 +416,9 @@ public class ActorTests
 	[Fact]
 	public void AGuardSearchingWhereHeGlimpsedHopeIsSentToACameraOnceSheHasFadedFromHisMind()
 	{
-		List<Waypoint> corridor = PlannerTests.Corridor(4);
-		Actor guard = MakeActor("Guard", false, pathfinder);
-		AICharacter ai = Drive(guard, new[] { "IdleGoal", "InvestigateTargetLowPriGoal" }, new[] { "IdleAction", "GotoTargetAction", "LookAroundAction", "LookAtAction" });
-		Actor hope = MakeActor("Hope", true);
-		hope.transform.position = new Vector3(1.5f, 0f, 6f);
-		TestScene.Run(1f / 16f);
-		guard.Sensors.SendMessage("OnTriggerEnter", hope.GetComponent<CapsuleCollider>());
-		for (int frame = 0; frame < 192 && guard.AwarenessMgr.GetObjectAwarenessLevel(hope.gameObject) < AwarenessLevel.Med; frame++)
-		{
-			TestScene.Run(1f / 64f);
-		}
-		guard.Sensors.SightDistance = 1f;
-		TestScene.Run(1f / 64f);
+		PlannerTests.Corridor(4);
+		AICharacter ai = GuardWhoGlimpsedHope(out _);
+		Actor guard = ai.GetComponent<Actor>();
 		GameObject camera = new GameObject("Camera");
 		guard.SetInvestigationTarget(camera);
 		List<string> errors = new List<string>();
@@ -430,7 +428,6 @@ public class ActorTests
 		{
 			TestScene.Run(1f / 64f);
 		}
-		TestScene.Run(0.25f);
 		Application.logMessageReceived -= log;
 
 		Assert.Same(camera, guard.GetCurrentPerception().target);
